@@ -1,0 +1,3 @@
+public enum ANIMAL_MOVE_TYPE{
+	LOOP,SINGLE,PING_PONG
+}

@@ -1,0 +1,5 @@
+namespace Majong{
+	public enum SIDE {
+		TOP,BOTTOM,LEFT,RIGHT,ABOVE
+	}
+}

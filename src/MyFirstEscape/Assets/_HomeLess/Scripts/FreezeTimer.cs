@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace game
+{
+	public class FreezeTimer : MonoBehaviour
+	{
+		public Sprite res;
+		public AudioClip activate_sound;
+		public float timer = 15f;
+
+		private void Start()
+		{
+			InventoryEvents.addDelegate(res, freeze);	
+		}
+
+		public void freeze()
+		{
+		}
+	}
+}
