@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Configuration;
 using System;
 using System.Runtime.InteropServices;
 

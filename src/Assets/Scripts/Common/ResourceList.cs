@@ -7,7 +7,7 @@ using System.Text;
 namespace game
 {
 
-    [_UnityEngine.Serializable]
+    [System.Serializable]
     public class ResourceList : SerializableDictionary<_UnityEngine.Sprite, int>
     {
         public static _UnityEngine.Sprite[] BaseResources = new _UnityEngine.Sprite[4];

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace game
 {
-	[_UnityEngine.Serializable]
+	[System.Serializable]
 	public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, _UnityEngine.ISerializationCallbackReceiver
 	{
 		[_UnityEngine.SerializeField]

@@ -1,0 +1,9 @@
+using UnityEngine.Events;
+
+namespace game
+{
+    [System.Serializable]
+    public class UnityEventFloat : UnityEvent<float>
+    {
+    }
+}
