@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,6 +18,23 @@ namespace Tests
 
         public Play(string firstScene = "LogoScene")
         {
+            Start(firstScene);
+        }
+
+        /// <summary>Starts the program anew, as a fresh process would: the game's static state is reset, the saved data stays.</summary>
+        public void Start(string firstScene = "LogoScene")
+        {
+            foreach (Type t in typeof(game.GameController).Assembly.GetTypes())
+            {
+                if (t.ContainsGenericParameters)
+                    continue;
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                if (t.TypeInitializer != null)
+                    t.TypeInitializer.Invoke(null, null);
+            }
+            Scenes.BuildType = game.BUILDS_TYPE.STANDART;
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Scenes.Start(DataPath, firstScene);
         }

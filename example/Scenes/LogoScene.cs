@@ -7,10 +7,16 @@ namespace Example
 {
     public static partial class Scenes
     {
+        /// <summary>The build type the player's GameController holds.</summary>
+        public static BUILDS_TYPE BuildType = BUILDS_TYPE.STANDART;
+
         // The first scene: the persistent game objects, and the logo image that CLogoScene fades.
         [Scene("LogoScene")]
         static void LogoScene()
         {
+            var cursor = new Texture2D(32, 32);
+            Add<GameController>(Obj("GameController"), "build_type", BuildType, "game_cursor", cursor, "hit_cursor", cursor,
+                "finger_cursor", cursor, "build_cursor", cursor, "attack_cursor", cursor, "heal_cursor", cursor);
             Add<CSceneManager>(Obj("SceneManager"));
             GameObject canvas = UI("Canvas");
             Add<Canvas>(canvas);

@@ -12,7 +12,9 @@ namespace game
         FINGER_CURSOR,
         BUILD_CURSOR,
         ATTACK_CURSOR,
-        HEAL_CURSOR
+        HEAL_CURSOR,
+        MENU_CURSOR,
+        NONE
     }
     public enum E_ENEMY_TYPES
     {
@@ -122,7 +124,8 @@ namespace game
     {
         NONE = 0,
         HIDDEN,
-        FOUND
+        FOUND,
+        NOT_FOUND
     };
 
     public enum READ_PROFILE_RESULT

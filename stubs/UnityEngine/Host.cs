@@ -133,11 +133,23 @@ namespace UnityEngine
         public static void Quit() { quitRequested = true; }
     }
 
+    public struct Resolution
+    {
+        public int width, height;
+    }
+
     public static class Screen
     {
         public static int width = 1920;
         public static int height = 1080;
-        public static bool fullScreen = true;
+        public static Resolution currentResolution = new Resolution { width = 1920, height = 1080 };
+
+        // Like Unity, the player remembers the mode in its PlayerPrefs.
+        public static bool fullScreen
+        {
+            get { return PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode", 1) == 1; }
+            set { PlayerPrefs.SetInt("Screenmanager Is Fullscreen mode", value ? 1 : 0); }
+        }
     }
 
     public enum CursorMode { Auto, ForceSoftware }

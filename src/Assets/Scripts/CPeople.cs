@@ -503,7 +503,7 @@ namespace game
             return AllRenderer[0].enabled;
         }
 
-        public void setEffectByName(string _name, bool b)
+        public void setEffectByName(string _name, bool b = true)
         {
             GameObject setchild = CommonIncludes.getChildGameObject(gameObject, _name);
             if (setchild)
@@ -512,7 +512,7 @@ namespace game
             }
         }
 
-        public void pauseMove(bool b) // MANUAL PAUSE MOVE
+        public void pauseMove(bool b = true) // MANUAL PAUSE MOVE
 		{
 			if (isArrived)
 				return;

@@ -85,7 +85,7 @@ namespace game
             }
 
         }
-        public void goRun(bool b)
+        public void goRun(bool b = true)
         {
             if (b)
             {
@@ -488,7 +488,7 @@ namespace game
             else bag = res;
             return is_bag;
         }
-        public void SetWorkAnimation(string animationName,float animationTime)
+        public void SetWorkAnimation(string animationName,float animationTime = 0)
         {
             if(animationTime > 0)
             {

@@ -155,7 +155,7 @@ public class CInGameAwards : MonoBehaviour {
 		
 	}
 	
-	public void addProgress(string _name, int _count) {
+	public void addProgress(string _name, int _count = 1) {
 		SingleAward award = awards.Find(a => a.name == _name);
 		if (award != null) {
 			award.count += _count;

@@ -474,7 +474,7 @@ namespace game
                 timing_slider.gameObject.SetActive(false);
             finishWorking(null);
         }
-        public void finishWorking(CWorker worker)
+        public void finishWorking(CWorker worker = null)
         {
             if (config.current_stage < 0)
                 return;

@@ -459,7 +459,7 @@ namespace game
             }
         }
 
-        public virtual void setTarget(bool b, CWorker warrior = null)
+        public virtual void setTarget(bool b = false, CWorker warrior = null)
         {
             target_setted = b;
 
