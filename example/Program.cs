@@ -8,13 +8,13 @@ namespace Example
 {
     // Starts the game as the Unity player does: in its own folder, in the first scene, then runs frames.
     // Prints each scene the game moves to and each exception or error the game logs.
-    //   dotnet run --project example [-- --seconds N] [--data DIR] [--verbose]
+    //   dotnet run --project example [-- --seconds N] [--data DIR] [--scene NAME] [--verbose]
     public static class Program
     {
         public static int Main(string[] args)
         {
             float seconds = 120f;
-            string data = null;
+            string data = null, scene = "LogoScene";
             bool verbose = false;
             for (int i = 0; i < args.Length; i++)
             {
@@ -22,12 +22,14 @@ namespace Example
                     seconds = float.Parse(args[++i], CultureInfo.InvariantCulture);
                 else if (args[i] == "--data" && i + 1 < args.Length)
                     data = Path.GetFullPath(args[++i]);
+                else if (args[i] == "--scene" && i + 1 < args.Length)
+                    scene = args[++i];
                 else if (args[i] == "--verbose")
                     verbose = true;
             }
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("scene: " + scene.name);
-            Scenes.Start(data ?? Application.persistentDataPath);
+            Scenes.Start(data ?? Application.persistentDataPath, scene);
             int printed = 0;
             while (Time.time < seconds && Scenes.Unbuilt == null && !Host.QuitRequested)
             {
