@@ -8,7 +8,8 @@ namespace Example
 {
     // Starts the game as the Unity player does: in its own folder, in the first scene, then runs frames.
     // Prints each scene the game moves to and each exception or error the game logs.
-    //   dotnet run --project example [-- --seconds N] [--data DIR] [--scene NAME] [--verbose]
+    //   dotnet run --project example [-- --seconds N] [--data DIR] [--scene NAME] [--play] [--verbose]
+    // --play: the host plays as a player would where a scene knows how (see Scenes.AutoPlay).
     public static class Program
     {
         public static int Main(string[] args)
@@ -24,6 +25,8 @@ namespace Example
                     data = Path.GetFullPath(args[++i]);
                 else if (args[i] == "--scene" && i + 1 < args.Length)
                     scene = args[++i];
+                else if (args[i] == "--play")
+                    Scenes.AutoPlay = true;
                 else if (args[i] == "--verbose")
                     verbose = true;
             }
@@ -38,7 +41,7 @@ namespace Example
                 {
                     Host.Entry e = Host.Log[printed];
                     if (verbose || e.type == LogType.Exception || e.type == LogType.Error)
-                        Console.WriteLine("  " + e + (e.exception != null ? "\n" + e.exception.StackTrace : ""));
+                        Console.WriteLine("  " + e + (e.exception != null ? "\n" + (verbose ? e.exception.StackTrace : e.exception.StackTrace.Split('\n')[0]) : ""));
                 }
                 Scenes.Watch();
             }

@@ -59,16 +59,43 @@ namespace Tests
             }
         }
 
-        public void Run(float seconds)
+        public void Run(float seconds, float frame = 1f / 60f)
         {
             float end = Time.time + seconds;
             while (Time.time < end)
-                Host.Frame();
+                Host.Frame(frame);
         }
 
         public static T Find<T>(string name = null) where T : Component
         {
             return UnityEngine.Object.FindObjectsOfType<T>().First(c => name == null || c.name == name);
+        }
+
+        /// <summary>The player points at an object (Unity sends OnMouseEnter, then OnMouseOver each frame).</summary>
+        public static void Hover(Component c)
+        {
+            c.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+            c.SendMessage("OnMouseOver", SendMessageOptions.DontRequireReceiver);
+        }
+
+        /// <summary>The player clicks an object with the left button.</summary>
+        public static void Click(Component c)
+        {
+            Hover(c);
+            Host.MouseButton(0, true);
+            c.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            Host.Frame();
+            Host.MouseButton(0, false);
+            c.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+        }
+
+        /// <summary>The player clicks an object with the right button.</summary>
+        public static void RightClick(Component c)
+        {
+            Host.MouseButton(1, true);
+            Host.Frame();
+            Host.MouseButton(1, false);
+            c.SendMessage("OnMouseOver", SendMessageOptions.DontRequireReceiver);
         }
 
         /// <summary>No exception or error was logged, but for the Windows-only calls that fail here as they would in Unity.</summary>

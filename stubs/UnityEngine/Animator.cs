@@ -11,6 +11,7 @@ namespace UnityEngine
         public class State
         {
             public string name;
+            public int layer;
             public float length = 1f;
             public bool loop;
             public readonly List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();
@@ -36,10 +37,10 @@ namespace UnityEngine
         public readonly List<State> states = new List<State>();
         public readonly List<Transition> transitions = new List<Transition>();
 
-        /// <summary>Not Unity: adds a state as the asset holds it; the first one is the default.</summary>
-        public RuntimeAnimatorController AddState(string stateName, float length = 1f, bool loop = false)
+        /// <summary>Not Unity: adds a state of a layer as the asset holds it; a layer's first state is its default.</summary>
+        public RuntimeAnimatorController AddState(string stateName, float length = 1f, bool loop = false, int layer = 0)
         {
-            states.Add(new State { name = stateName, length = length, loop = loop });
+            states.Add(new State { name = stateName, length = length, loop = loop, layer = layer });
             return this;
         }
 
@@ -64,9 +65,9 @@ namespace UnityEngine
         public static Condition Trigger(string p) { return new Condition { parameter = p, mode = Mode.If }; }
         public static Condition When(string p, Mode mode, float threshold = 0f) { return new Condition { parameter = p, mode = mode, threshold = threshold }; }
 
-        internal State Find(int hash)
+        internal State Find(int hash, int layer)
         {
-            return states.Find(s => Animator.StringToHash(s.name) == hash || Animator.StringToHash("Base Layer." + s.name) == hash);
+            return states.Find(s => (layer < 0 || s.layer == layer) && (Animator.StringToHash(s.name) == hash || Animator.StringToHash(Animator.LayerName(s.layer) + "." + s.name) == hash));
         }
     }
 
@@ -86,11 +87,13 @@ namespace UnityEngine
     {
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
-        [NonSerialized] RuntimeAnimatorController.State current;
-        [NonSerialized] float normalized;
-        [NonSerialized] int pendingPlay;
+        [NonSerialized] readonly Dictionary<int, RuntimeAnimatorController.State> current = new Dictionary<int, RuntimeAnimatorController.State>();
+        [NonSerialized] readonly Dictionary<int, float> normalized = new Dictionary<int, float>();
+        [NonSerialized] readonly List<KeyValuePair<RuntimeAnimatorController.State, float>> pendingPlay = new List<KeyValuePair<RuntimeAnimatorController.State, float>>();
         [NonSerialized] readonly Dictionary<int, float> values = new Dictionary<int, float>();
         [NonSerialized] readonly HashSet<int> triggers = new HashSet<int>();
+
+        internal static string LayerName(int layer) { return layer == 0 ? "Base Layer" : "Layer " + layer; }
 
         public static int StringToHash(string name)
         {
@@ -104,8 +107,17 @@ namespace UnityEngine
             return (int)~crc;
         }
 
+        // Like Unity, the state changes at the animator's next update.
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(StringToHash(stateName), layer, normalizedTime); }
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { pendingPlay = stateNameHash; }
+
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            RuntimeAnimatorController.State s = runtimeAnimatorController != null ? runtimeAnimatorController.Find(stateNameHash, layer) : null;
+            if (s == null)
+                Debug.LogWarning("Animator.GotoState: State could not be found");
+            else
+                pendingPlay.Add(new KeyValuePair<RuntimeAnimatorController.State, float>(s, float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime));
+        }
 
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
         public void SetTrigger(int id) { triggers.Add(id); }
@@ -121,14 +133,15 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            if (current == null)
+            RuntimeAnimatorController.State s;
+            if (!current.TryGetValue(layerIndex, out s) || s == null)
                 return new AnimatorStateInfo();
             return new AnimatorStateInfo
             {
-                nameHash = StringToHash(current.name),
-                pathHash = StringToHash("Base Layer." + current.name),
-                len = current.length / Math.Max(Math.Abs(speed), 1e-6f),
-                time = normalized
+                nameHash = StringToHash(s.name),
+                pathHash = StringToHash(LayerName(layerIndex) + "." + s.name),
+                len = s.length / Math.Max(Math.Abs(speed), 1e-6f),
+                time = normalized[layerIndex]
             };
         }
 
@@ -136,14 +149,19 @@ namespace UnityEngine
         {
             values.Clear();
             triggers.Clear();
-            pendingPlay = 0;
-            Enter(runtimeAnimatorController != null && runtimeAnimatorController.states.Count > 0 ? runtimeAnimatorController.states[0] : null);
+            pendingPlay.Clear();
+            current.Clear();
+            if (runtimeAnimatorController == null)
+                return;
+            foreach (RuntimeAnimatorController.State s in runtimeAnimatorController.states)
+                if (!current.ContainsKey(s.layer))
+                    Enter(s, 0f);
         }
 
-        void Enter(RuntimeAnimatorController.State state)
+        void Enter(RuntimeAnimatorController.State state, float time)
         {
-            current = state;
-            normalized = 0f;
+            current[state.layer] = state;
+            normalized[state.layer] = time;
         }
 
         bool Holds(RuntimeAnimatorController.Condition c)
@@ -164,41 +182,40 @@ namespace UnityEngine
         internal override void EngineUpdate()
         {
             RuntimeAnimatorController controller = runtimeAnimatorController;
-            if (controller == null || current == null)
+            if (controller == null)
                 return;
-            if (pendingPlay != 0)
-            {
-                RuntimeAnimatorController.State s = controller.Find(pendingPlay);
-                pendingPlay = 0;
-                if (s != null)
-                    Enter(s);
-            }
-            float before = normalized;
-            normalized += Time.deltaTime * speed / Math.Max(current.length, 1e-6f);
-            RuntimeAnimatorController.State state = current;
+            foreach (var play in pendingPlay.ToArray())
+                Enter(play.Key, play.Value);
+            pendingPlay.Clear();
+            foreach (int layer in new List<int>(current.Keys))
+                UpdateLayer(controller, layer);
+        }
+
+        void UpdateLayer(RuntimeAnimatorController controller, int layer)
+        {
+            RuntimeAnimatorController.State state = current[layer];
+            float before = normalized[layer];
+            float now = before + Time.deltaTime * speed / Math.Max(state.length, 1e-6f);
+            normalized[layer] = now;
             for (int i = 0; i < state.events.Count; i++)
             {
                 float at = state.events[i].Key;
-                bool crossed = state.loop ? Math.Floor(normalized - at) > Math.Floor(before - at) || (before == 0f && at == 0f)
-                    : before <= at && normalized > at || (before == 0f && at == 0f);
-                if (crossed && current == state)
+                bool crossed = state.loop ? Math.Floor(now - at) > Math.Floor(before - at) : before <= at && now > at;
+                if ((crossed || (before == 0f && at == 0f)) && current[layer] == state && !destroyed)
                     SendMessage(state.events[i].Value, state.eventArguments[i], SendMessageOptions.DontRequireReceiver);
             }
             foreach (RuntimeAnimatorController.Transition t in controller.transitions)
             {
-                if (t.from != null && t.from != current.name)
+                RuntimeAnimatorController.State to = controller.states.Find(s => s.name == t.to && s.layer == layer);
+                if (to == null || (t.from != null && t.from != current[layer].name) || (t.from == null && to == current[layer]))
                     continue;
-                if (t.from == null && t.to == current.name)
-                    continue;
-                if (t.exitTime >= 0f && normalized < t.exitTime)
-                    continue;
-                if (t.conditions.Count == 0 && t.exitTime < 0f)
+                if ((t.exitTime >= 0f && normalized[layer] < t.exitTime) || (t.conditions.Count == 0 && t.exitTime < 0f))
                     continue;
                 if (!t.conditions.TrueForAll(Holds))
                     continue;
                 foreach (RuntimeAnimatorController.Condition c in t.conditions)
                     triggers.Remove(StringToHash(c.parameter));
-                Enter(controller.states.Find(s => s.name == t.to));
+                Enter(to, 0f);
                 break;
             }
         }

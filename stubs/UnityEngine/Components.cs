@@ -21,7 +21,7 @@ namespace UnityEngine
             {
                 if (sharedMaterial != null && !instanced)
                 {
-                    sharedMaterial = new Material(sharedMaterial);
+                    sharedMaterial = new Material(sharedMaterial) { name = sharedMaterial.name + " (Instance)" };
                     instanced = true;
                 }
                 return sharedMaterial;

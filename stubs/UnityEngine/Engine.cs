@@ -22,6 +22,16 @@ namespace UnityEngine
         static int endOfFrameStage;
 
         internal static void Register(GameObject go) { all.Add(go); roots.Add(go); }
+
+        internal static void MakeAsset(GameObject go)
+        {
+            var list = new List<GameObject>();
+            Subtree(go, list);
+            foreach (GameObject g in list)
+                all.Remove(g);
+            roots.Remove(go);
+            go.isAsset = true;
+        }
         internal static void Root(GameObject go) { roots.Add(go); }
         internal static void Unroot(GameObject go) { roots.Remove(go); }
         internal static List<GameObject> Roots() { return new List<GameObject>(roots); }

@@ -14,7 +14,11 @@ namespace UnityEngine
             public LogType type;
             public string message;
             public Exception exception;
-            public override string ToString() { return type + ": " + message; }
+            public override string ToString()
+            {
+                int end = message.IndexOf('\n');
+                return type + ": " + (end < 0 ? message : message.Substring(0, end));
+            }
         }
 
         public static readonly List<Entry> Log = new List<Entry>();
@@ -33,6 +37,15 @@ namespace UnityEngine
             Application.quitRequested = false;
             PlayerPrefs.Load();
             SceneManagement.SceneManager.Reset();
+        }
+
+        /// <summary>Makes a built object a prefab asset: outside every scene, inactive in the hierarchy, kept across
+        /// loads; Instantiate makes live copies of it.</summary>
+        public static T Prefab<T>(T prefab) where T : Object
+        {
+            GameObject go = prefab as GameObject ?? (prefab as Component).gameObject;
+            Engine.MakeAsset(go);
+            return prefab;
         }
 
         public static void KeyDown(KeyCode key) { Input.Press(key, true); }

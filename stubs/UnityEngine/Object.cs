@@ -95,7 +95,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
-        [NonSerialized] internal bool keptOnLoad;
+        [NonSerialized] internal bool keptOnLoad, isAsset;
         internal bool activeFlag = true;
         public string tag = "Untagged";
         public int layer;
@@ -126,7 +126,7 @@ namespace UnityEngine
         {
             get
             {
-                if (destroyed || !activeFlag || components.Count == 0)
+                if (destroyed || isAsset || !activeFlag || components.Count == 0)
                     return false;
                 Transform p = transform.parent;
                 return p == null || p.gameObject.activeInHierarchy;
@@ -278,6 +278,8 @@ namespace UnityEngine
         {
             owner.SendMessage(methodName, value, options);
         }
+
+        public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, null, options); }
     }
 
     public class Behaviour : Component
