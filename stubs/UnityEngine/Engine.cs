@@ -15,7 +15,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Invocation> invocations = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo>[] messages = { new Dictionary<KeyValuePair<Type, string>, MethodInfo>(), new Dictionary<KeyValuePair<Type, string>, MethodInfo>() };
         internal static int loading;
         internal static string pendingScene;
         internal static int frame;
@@ -65,9 +65,9 @@ namespace UnityEngine
 
         internal static MethodInfo FindMessage(Type type, string name, int argCount)
         {
-            string key = type.FullName + ":" + name + ":" + argCount;
+            var key = new KeyValuePair<Type, string>(type, name);
             MethodInfo found;
-            if (messages.TryGetValue(key, out found))
+            if (messages[argCount].TryGetValue(key, out found))
                 return found;
             for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
@@ -75,7 +75,7 @@ namespace UnityEngine
                     .Where(m => m.Name == name && !m.IsGenericMethod && m.GetParameters().Length <= 1).ToArray();
                 found = candidates.FirstOrDefault(m => m.GetParameters().Length == argCount) ?? candidates.FirstOrDefault();
             }
-            messages[key] = found;
+            messages[argCount][key] = found;
             return found;
         }
 
@@ -109,7 +109,7 @@ namespace UnityEngine
         static void Call(Behaviour b, string name)
         {
             var mb = b as MonoBehaviour;
-            if (mb != null)
+            if (mb != null && FindMessage(mb.GetType(), name, 0) != null)
                 CallMessage(mb, name, null, false);
         }
 
@@ -222,15 +222,23 @@ namespace UnityEngine
         static List<Behaviour> ActiveBehaviours()
         {
             var list = new List<Behaviour>();
-            foreach (GameObject go in all.ToArray())
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.components)
-                    {
-                        var b = c as Behaviour;
-                        if (b != null && b.enabled)
-                            list.Add(b);
-                    }
+            foreach (GameObject go in roots.ToArray())
+                CollectActive(go, list);
             return list;
+        }
+
+        static void CollectActive(GameObject go, List<Behaviour> list)
+        {
+            if (!go.activeFlag || go.destroyed)
+                return;
+            foreach (Component c in go.components)
+            {
+                var b = c as Behaviour;
+                if (b != null && b.enabled)
+                    list.Add(b);
+            }
+            foreach (Transform t in go.transform.children)
+                CollectActive(t.gameObject, list);
         }
 
         internal static List<Object> FindObjects(Type type)
@@ -597,14 +605,16 @@ namespace UnityEngine
                     b.started = true;
                     Call(b, "Start");
                 }
+            List<Behaviour> fixedUpdates = ActiveBehaviours().FindAll(b => b is MonoBehaviour && FindMessage(b.GetType(), "FixedUpdate", 0) != null);
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
             {
                 Time.fixedTime += Time.fixedDeltaTime;
-                foreach (Behaviour b in ActiveBehaviours())
+                foreach (Behaviour b in fixedUpdates)
                     if (b.started && b.isActiveAndEnabled)
                         Call(b, "FixedUpdate");
             }
-            foreach (Behaviour b in ActiveBehaviours())
+            List<Behaviour> active = ActiveBehaviours();
+            foreach (Behaviour b in active)
                 if (b.started && b.isActiveAndEnabled)
                 {
                     Call(b, "Update");
@@ -612,7 +622,7 @@ namespace UnityEngine
                 }
             RunInvocations();
             Resume(false);
-            foreach (Behaviour b in ActiveBehaviours())
+            foreach (Behaviour b in active)
                 if (b.started && b.isActiveAndEnabled)
                     Call(b, "LateUpdate");
             endOfFrameStage = 1;
