@@ -8,7 +8,7 @@ namespace Example
 {
     // Starts the game as the Unity player does: in its own folder, in the first scene, then runs frames.
     // Prints each scene the game moves to and each exception or error the game logs.
-    //   dotnet run --project example [-- --seconds N] [--data DIR] [--scene NAME] [--verbose]
+    //   dotnet run --project example [-- --seconds N] [--data DIR] [--scene NAME] [--press STEPS] [--verbose]
     public static class Program
     {
         public static int Main(string[] args)
@@ -24,6 +24,8 @@ namespace Example
                     data = Path.GetFullPath(args[++i]);
                 else if (args[i] == "--scene" && i + 1 < args.Length)
                     scene = args[++i];
+                else if (args[i] == "--press" && i + 1 < args.Length)
+                    Player.Plan(args[++i]);
                 else if (args[i] == "--verbose")
                     verbose = true;
             }
@@ -41,6 +43,7 @@ namespace Example
                         Console.WriteLine("  " + e + (e.exception != null ? "\n" + e.exception.StackTrace : ""));
                 }
                 Scenes.Watch();
+                Player.Step();
             }
             if (Scenes.Unbuilt != null)
                 Console.WriteLine("scene " + Scenes.Unbuilt + " is not built yet: the run ends here");

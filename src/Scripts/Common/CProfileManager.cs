@@ -8,21 +8,23 @@ namespace game
 {
     /// <summary>
     /// Профили игроков: свойства текущего профиля для каждой сложности, по файлу с хэшем на профиль.
-    /// Общие ключи (имена профилей) - в PlayerPrefs.
+    /// Общие ключи (имена профилей, последний выбранный профиль) - в PlayerPrefs.
     /// </summary>
     public static class CProfileManager
     {
         const string HASH_PREFIX = "hash=";
         const string DIFFICULTY_PREFIX = "difficulty=";
+        const string CURRENT_PROFILE_KEY = "CurrentProfile";
 
         static string current_profile = null;
+        static bool is_restored = false;
         static DIFFICULTY_NAMES difficulty = DIFFICULTY_NAMES.NORMAL;
         static Dictionary<DIFFICULTY_NAMES, Dictionary<string, int>> profile_properties = newProperties();
 
         public static DIFFICULTY_NAMES Difficulty
         {
-            get { return difficulty; }
-            set { difficulty = value; }
+            get { restoreCurrentProfile(); return difficulty; }
+            set { restoreCurrentProfile(); difficulty = value; }
         }
 
         static Dictionary<string, int> properties
@@ -36,6 +38,19 @@ namespace game
             foreach (DIFFICULTY_NAMES d in System.Enum.GetValues(typeof(DIFFICULTY_NAMES)))
                 all[d] = new Dictionary<string, int>();
             return all;
+        }
+
+        /// <summary>
+        /// При первом обращении текущим становится профиль, выбранный в прошлый запуск (если он цел)
+        /// </summary>
+        static void restoreCurrentProfile()
+        {
+            if (is_restored)
+                return;
+            is_restored = true;
+            string name = PlayerPrefs.GetString(CURRENT_PROFILE_KEY, string.Empty);
+            if (name != string.Empty)
+                loadProfile(name);
         }
 
         static string profilePath(string name)
@@ -56,27 +71,32 @@ namespace game
 
         public static int getProperty(string key)
         {
+            restoreCurrentProfile();
             int value;
             return properties.TryGetValue(key, out value) ? value : 0;
         }
 
         public static void setProperty(string key, int value)
         {
+            restoreCurrentProfile();
             properties[key] = value;
         }
 
         public static bool isExist()
         {
+            restoreCurrentProfile();
             return current_profile != null;
         }
 
         public static string getCurentProfileName()
         {
+            restoreCurrentProfile();
             return current_profile ?? string.Empty;
         }
 
         public static void createProfile(string name)
         {
+            is_restored = true;
             current_profile = name;
             difficulty = DIFFICULTY_NAMES.NORMAL;
             profile_properties = newProperties();
@@ -87,6 +107,7 @@ namespace game
                 props["isShowHint"] = 1;
             }
             saveProfile();
+            PlayerPrefs.SetString(CURRENT_PROFILE_KEY, name);
         }
 
         /// <summary>
@@ -120,14 +141,17 @@ namespace game
                 if (parts.Length == 3)
                     loaded[(DIFFICULTY_NAMES)int.Parse(parts[0])][parts[1]] = int.Parse(parts[2]);
             }
+            is_restored = true;
             current_profile = name;
             profile_properties = loaded;
             difficulty = profile_difficulty ?? saved_difficulty;
+            PlayerPrefs.SetString(CURRENT_PROFILE_KEY, name);
             return READ_PROFILE_RESULT.READ_SUCCESS;
         }
 
         public static void saveProfile()
         {
+            restoreCurrentProfile();
             if (!isExist())
                 return;
             var body = new StringBuilder(DIFFICULTY_PREFIX + (int)difficulty);
@@ -139,13 +163,14 @@ namespace game
             File.WriteAllText(path, HASH_PREFIX + hash(body.ToString()) + "\n" + body);
         }
 
+        /// <summary>
+        /// Удаляет сохраненный профиль; текущим он остается, пока вызывающий не выберет другой
+        /// </summary>
         public static void deleteProfile(string name)
         {
             File.Delete(profilePath(name));
-            if (name != current_profile)
-                return;
-            current_profile = null;
-            profile_properties = newProperties();
+            if (PlayerPrefs.GetString(CURRENT_PROFILE_KEY, string.Empty) == name)
+                PlayerPrefs.DeleteKey(CURRENT_PROFILE_KEY);
         }
 
         // общие ключи, не зависящие от профиля

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>Acts as the player for `--press "step,step,..."`: one step each half second of game time, as soon as
+    /// its object is on screen. A step is the name of a button or toggle to press, name=value to set a slider,
+    /// name:text to type text into an input field (what was there is erased first), or key:Name to press a key.</summary>
+    public static class Player
+    {
+        static readonly Queue<string> steps = new Queue<string>();
+        static float next;
+        static KeyCode held = KeyCode.None;
+
+        public static void Plan(string list)
+        {
+            foreach (string s in list.Split(','))
+                if (s.Trim().Length > 0)
+                    steps.Enqueue(s.Trim());
+        }
+
+        public static void Step()
+        {
+            if (held != KeyCode.None)
+            {
+                Host.KeyUp(held);
+                held = KeyCode.None;
+            }
+            if (steps.Count == 0 || Time.time < next || !Do(steps.Peek()))
+                return;
+            Console.WriteLine("  player: " + steps.Dequeue());
+            next = Time.time + 0.5f;
+        }
+
+        static bool Do(string step)
+        {
+            int colon = step.IndexOf(':'), equals = step.IndexOf('=');
+            if (step.StartsWith("key:"))
+            {
+                held = (KeyCode)Enum.Parse(typeof(KeyCode), step.Substring(4));
+                Host.KeyDown(held);
+                return true;
+            }
+            GameObject go = GameObject.Find(colon > 0 ? step.Substring(0, colon) : equals > 0 ? step.Substring(0, equals) : step);
+            if (go == null)
+                return false;
+            if (colon > 0)
+            {
+                InputField field = go.GetComponent<InputField>();
+                field.text = "";
+                foreach (char c in step.Substring(colon + 1))
+                    field.Type(c);
+            }
+            else if (equals > 0)
+                go.GetComponent<Slider>().value = float.Parse(step.Substring(equals + 1), CultureInfo.InvariantCulture);
+            else if (go.GetComponent<Toggle>() != null)
+                go.GetComponent<Toggle>().isOn = !go.GetComponent<Toggle>().isOn;
+            else if (go.GetComponent<Button>().interactable)
+                go.GetComponent<Button>().onClick.Invoke();
+            else
+                return false;
+            return true;
+        }
+    }
+}
