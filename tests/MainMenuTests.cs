@@ -145,6 +145,7 @@ namespace Tests
                 Press("play_button");
                 Assert.Equal("MapScene", Play.Scene);
                 Assert.Equal(1, GameController.Current_level_number);
+                Play.Clean();
             }
         }
 
@@ -168,6 +169,7 @@ namespace Tests
                 Press("collection_button");
                 Assert.Equal("MapScene", Play.Scene);
                 Assert.Equal(51, GameController.Current_level_number);
+                Play.Clean();
             }
         }
 

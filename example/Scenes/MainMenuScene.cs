@@ -49,7 +49,7 @@ namespace Example
             Label("title", settings, "%Settings_Title%");
             GameObject warning = UI("warning_panel", settings, false);
             Label("title", warning, "%Settings_WindowedWarning%");
-            Press(Btn("warning_ok_button", warning, "%OK%"), () => warning.SetActive(false));
+            Btn("warning_ok_button", warning, "%OK%").onClick.AddListener(() => warning.SetActive(false));
             var control = Add<SettingsPanelControl>(settings, "soundSlider", Sld("sound_slider", settings, "%Settings_Sound%"),
                 "misucSlider", Sld("music_slider", settings, "%Settings_Music%"), "cursorButton", Tgl("cursor_toggle", settings, "%Settings_Cursor%"),
                 "full_screen_button", Tgl("full_screen_toggle", settings, "%Settings_FullScreen%"),
