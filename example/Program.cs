@@ -8,7 +8,7 @@ namespace Example
 {
     // Starts the game as the Unity player does: in its own folder, in the first scene, then runs frames.
     // Prints each scene the game moves to and each exception or error the game logs.
-    //   dotnet run --project example [-- --seconds N] [--data DIR] [--scene NAME] [--play] [--verbose]
+    //   dotnet run --project example [-- --seconds N] [--data DIR] [--scene NAME] [--press STEPS] [--play] [--verbose]
     // --play: the host plays as a player would where a scene knows how (see Scenes.AutoPlay).
     public static class Program
     {
@@ -27,6 +27,8 @@ namespace Example
                     scene = args[++i];
                 else if (args[i] == "--play")
                     Scenes.AutoPlay = true;
+                else if (args[i] == "--press" && i + 1 < args.Length)
+                    Player.Plan(args[++i]);
                 else if (args[i] == "--verbose")
                     verbose = true;
             }
@@ -44,6 +46,7 @@ namespace Example
                         Console.WriteLine("  " + e + (e.exception != null ? "\n" + (verbose ? e.exception.StackTrace : e.exception.StackTrace.Split('\n')[0]) : ""));
                 }
                 Scenes.Watch();
+                Player.Step();
             }
             if (Scenes.Unbuilt != null)
                 Console.WriteLine("scene " + Scenes.Unbuilt + " is not built yet: the run ends here");
