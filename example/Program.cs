@@ -31,9 +31,11 @@ namespace Example
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("scene: " + scene.name);
             Scenes.Start(data ?? Application.persistentDataPath, scene);
             int printed = 0;
-            while (Time.time < seconds && Scenes.Unbuilt == null && !Host.QuitRequested)
+            float played = 0f; // frames run, paused time included: a scene that sets timeScale to 0 still ends
+            while (played < seconds && Scenes.Unbuilt == null && !Host.QuitRequested)
             {
                 Host.Frame();
+                played += Time.unscaledDeltaTime;
                 for (; printed < Host.Log.Count; printed++)
                 {
                     Host.Entry e = Host.Log[printed];
