@@ -59,6 +59,8 @@ namespace game
         void LateUpdate()
         {
             block_object_click = false;
+            if (Input.GetKeyUp(KeyCode.Escape) && !game_pause && in_game_menu && !in_game_menu.activeSelf)
+                showInGameMenu(true);
         }
 
         // ---- ресурсы ----
@@ -109,6 +111,10 @@ namespace game
             if (res == null)
                 return;
             resource.AddResourceList(res);
+            // взятые предметы (не базовые ресурсы, с картинкой) - в инвентарь
+            foreach (var item in res)
+                if (item.Value > 0 && !ResourceList.isBase(item.Key) && ResourceList.isNeedShow(item.Key))
+                    CUIinventory.ChangeInventoryObject(item.Key, item.Value);
             OnResourceCountChange.Invoke();
         }
 
@@ -201,7 +207,7 @@ namespace game
             on_tutorial_hide = on_hide;
             tutorial_panel.SetActive(text != string.Empty);
             tutorial_panel.transform.position = pos;
-            tutorial_panel.GetComponentInChildren<Text>(true).text = text;
+            tutorial_panel.GetComponentInChildren<Text>(true).text = TextReplaceController.getTextByKey(text);
         }
 
         public void hideTutorial()
