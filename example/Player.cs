@@ -6,13 +6,14 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    /// <summary>Acts as the player for `--press "step,step,..."`: one step each half second of game time, as soon as
+    /// <summary>Acts as the player for `--press "step,step,..."`: one step each half second (of frames, paused or not), as soon as
     /// its object is on screen. A step is the name of a button or toggle to press, name=value to set a slider,
-    /// name:text to type text into an input field (what was there is erased first), or key:Name to press a key.</summary>
+    /// name:text to type text into an input field (what was there is erased first), key:Name to press a key, or click
+    /// for a left click on the screen (not on an object).</summary>
     public static class Player
     {
         static readonly Queue<string> steps = new Queue<string>();
-        static float next;
+        static float next, clock;
         static KeyCode held = KeyCode.None;
 
         public static void Plan(string list)
@@ -29,15 +30,22 @@ namespace Example
                 Host.KeyUp(held);
                 held = KeyCode.None;
             }
-            if (steps.Count == 0 || Time.time < next || !Do(steps.Peek()))
+            clock += Time.unscaledDeltaTime;
+            if (steps.Count == 0 || clock < next || !Do(steps.Peek()))
                 return;
             Console.WriteLine("  player: " + steps.Dequeue());
-            next = Time.time + 0.5f;
+            next = clock + 0.5f;
         }
 
         static bool Do(string step)
         {
             int colon = step.IndexOf(':'), equals = step.IndexOf('=');
+            if (step == "click")
+            {
+                Host.MouseButton(0, true);
+                Host.MouseButton(0, false);
+                return true;
+            }
             if (step.StartsWith("key:"))
             {
                 held = (KeyCode)Enum.Parse(typeof(KeyCode), step.Substring(4));

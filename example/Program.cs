@@ -8,8 +8,9 @@ namespace Example
 {
     // Starts the game as the Unity player does: in its own folder, in the first scene, then runs frames.
     // Prints each scene the game moves to and each exception or error the game logs.
-    //   dotnet run --project example [-- --seconds N] [--data DIR] [--scene NAME] [--press STEPS] [--play] [--verbose]
+    //   dotnet run --project example [-- --seconds N] [--data DIR] [--scene NAME] [--press STEPS] [--play] [--cheats] [--verbose]
     // --play: the host plays as a player would where a scene knows how (see Scenes.AutoPlay).
+    // --cheats: the game is a build with cheats (GameController's build type). --seconds counts the frames' time, paused or not.
     public static class Program
     {
         public static int Main(string[] args)
@@ -27,6 +28,8 @@ namespace Example
                     scene = args[++i];
                 else if (args[i] == "--play")
                     Scenes.AutoPlay = true;
+                else if (args[i] == "--cheats")
+                    Scenes.BuildType = game.BUILDS_TYPE.CHEATS;
                 else if (args[i] == "--press" && i + 1 < args.Length)
                     Player.Plan(args[++i]);
                 else if (args[i] == "--verbose")
@@ -36,7 +39,7 @@ namespace Example
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("scene: " + scene.name);
             Scenes.Start(data ?? Application.persistentDataPath, scene);
             int printed = 0;
-            while (Time.time < seconds && Scenes.Unbuilt == null && !Host.QuitRequested)
+            for (float clock = 0f; clock < seconds && Scenes.Unbuilt == null && !Host.QuitRequested; clock += Time.unscaledDeltaTime)
             {
                 Host.Frame();
                 for (; printed < Host.Log.Count; printed++)

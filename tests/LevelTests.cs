@@ -9,6 +9,7 @@ namespace Tests
 {
     // Level_1: the castle, a tree (wood in a bag, then it grows again), a field (food at once, then a timed cooldown), stones that block
     // the short road to the gold mine and the only road to the chest, a bridge built step by step, a well without workers.
+    // The level opens with a dialog that pauses it until the player clicks through.
     public class LevelTests
     {
         static CLevelController Level { get { return CLevelController.Instance; } }
@@ -19,8 +20,26 @@ namespace Tests
         static Play StartLevel()
         {
             var play = new Play("Level_1");
+            EndDialog();
             play.Run(0.5f);
             return play;
+        }
+
+        /// <summary>The player clicks on the screen, not on an object.</summary>
+        internal static void ClickScreen()
+        {
+            Host.MouseButton(0, true);
+            Host.Frame();
+            Host.MouseButton(0, false);
+            Host.Frame();
+        }
+
+        /// <summary>The level starts and the player clicks through its opening dialog.</summary>
+        internal static void EndDialog()
+        {
+            do
+                ClickScreen();
+            while (Level.GetComponent<CDialog>().dialog_panel.activeSelf);
         }
 
         [Fact]
@@ -197,6 +216,7 @@ namespace Tests
             using (var play = new Play("Level_1"))
             {
                 CProfileManager.Difficulty = difficulty;
+                EndDialog();
                 CLevelTiming timing = CLevelTiming.Instance;
                 play.Run(gold - 1f, 0.25f);
                 Assert.Equal(3, timing.medal);
@@ -214,6 +234,7 @@ namespace Tests
             using (var play = new Play("Level_1"))
             {
                 CProfileManager.Difficulty = DIFFICULTY_NAMES.EASY;
+                EndDialog();
                 play.Run(400f, 0.5f);
                 Assert.Equal(3, CLevelTiming.Instance.medal);
             }
@@ -226,6 +247,7 @@ namespace Tests
             {
                 CProfileManager.createProfile("Ann");
                 GameController.Current_level_number = 1;
+                EndDialog();
                 play.Run(0.5f);
                 Level.AddResource(Res(Wood, 30, Food, 10));
                 Play.Click(Uni("gold_mine"));

@@ -302,8 +302,8 @@ namespace Example
         }
 
         // Level 1: the castle at the bottom, a tree, a field, a gold mine behind stones that block the short road,
-        // a chest that only that road reaches, and a bridge built step by step. The long road to the mine goes round
-        // by the field.
+        // a chest (with a sandglass) that only that road reaches, and a bridge built step by step. The long road to the mine
+        // goes round by the field. Its menus and helpers are in LevelUI.cs.
         [Scene("Level_1")]
         static void Level_1()
         {
@@ -318,11 +318,11 @@ namespace Example
                 new CObective { object_name = "gold_mine", object_stage = -1, need_count = 1, dict_text = "objective_gold_mine" },
                 new CObective { object_name = "bridge", object_stage = -1, need_count = 1, dict_text = "objective_bridge" });
 
-            Uni("tree", "tree_title", new Vector3(-6f, -3f, 0f),
+            CUniversalObject tree = Uni("tree", "tree_title", new Vector3(-6f, -3f, 0f),
                 NewStage("stage1", Res(), Res(Wood, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("grow", Res(), Res(), false, 5f, E_PEOPLE_TYPE.E_TIME),
                 NewStage("stage2", Res(), Res(Wood, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
-            Uni("field", "field_title", new Vector3(6f, -3f, 0f),
+            CUniversalObject field = Uni("field", "field_title", new Vector3(6f, -3f, 0f),
                 NewStage("stage1", Res(Wood, 5), Res(Food, 10), true, 2f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("cooldown", Res(), Res(), false, 5f, E_PEOPLE_TYPE.E_TIME),
                 NewStage("stage2", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
@@ -332,14 +332,15 @@ namespace Example
             Uni("gold_mine", "gold_mine_title", new Vector3(0f, 6f, 0f),
                 NewStage("stage1", Res(Wood, 10, Food, 5), Res(Gold, 20), false, 3f, E_PEOPLE_TYPE.E_WORKER));
             Uni("chest", "chest_title", new Vector3(3.5f, 1f, 0f),
-                NewStage("stage1", Res(), Res(Gold, 10), true, 1f, E_PEOPLE_TYPE.E_WORKER));
+                NewStage("default_stage", Res(), Res(Gold, 10, Sandglass, 1), true, 1f, E_PEOPLE_TYPE.E_WORKER));
             Stage build = NewStage("stage1", Res(), Res(), true, 0f, E_PEOPLE_TYPE.E_WORKER, E_PEOPLE_TYPE.E_WORKER);
             build.isPapallelWorks = true;
             CUniversalObject bridge = Uni("bridge", "bridge_title", new Vector3(-5f, 3f, 0f), build);
             Add<NeedStepByStep>(bridge.gameObject, "resource", Wood, "price", 10f, "icons", new List<SpriteRenderer>());
-            Uni("well", "well_title", new Vector3(-1.5f, -3f, 0f), NewStage("stage1", Res(), Res(Mana, 5), true, 0f));
+            CUniversalObject well = Uni("well", "well_title", new Vector3(-1.5f, -3f, 0f), NewStage("stage1", Res(), Res(Mana, 5), true, 0f));
             CHero hero = Unit<CHero>("hero", E_PEOPLE_TYPE.E_HERO, Art("hero"));
             hero.transform.position = points[0];
+            Level1Helpers(level, field, tree, well);
             PlayLevel(level);
         }
     }
