@@ -113,8 +113,11 @@ namespace UnityEngine
                 CallMessage(mb, name, null, false);
         }
 
+        // Like Unity, an inactive object gets no message.
         internal static bool SendMessage(GameObject go, string name, object value, SendMessageOptions options)
         {
+            if (!go.activeInHierarchy)
+                return false;
             bool received = false;
             foreach (Component c in go.components.ToArray())
             {
