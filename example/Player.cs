@@ -8,7 +8,8 @@ namespace Example
 {
     /// <summary>Acts as the player for `--press "step,step,..."`: one step each half second of game time, as soon as
     /// its object is on screen. A step is the name of a button or toggle to press, name=value to set a slider,
-    /// name:text to type text into an input field (what was there is erased first), or key:Name to press a key.</summary>
+    /// name:text to type text into an input field (what was there is erased first), key:Name to press a key,
+    /// the name of an object of a level to click it (left; name:right for the right button), or wait:seconds.</summary>
     public static class Player
     {
         static readonly Queue<string> steps = new Queue<string>();
@@ -38,6 +39,12 @@ namespace Example
         static bool Do(string step)
         {
             int colon = step.IndexOf(':'), equals = step.IndexOf('=');
+            if (step.StartsWith("wait:"))
+            {
+                next = Time.time + float.Parse(step.Substring(5), CultureInfo.InvariantCulture);
+                steps.Dequeue();
+                return false;
+            }
             if (step.StartsWith("key:"))
             {
                 held = (KeyCode)Enum.Parse(typeof(KeyCode), step.Substring(4));
@@ -47,7 +54,21 @@ namespace Example
             GameObject go = GameObject.Find(colon > 0 ? step.Substring(0, colon) : equals > 0 ? step.Substring(0, equals) : step);
             if (go == null)
                 return false;
-            if (colon > 0)
+            if (go.GetComponent<Collider2D>() != null && go.GetComponent<Button>() == null)
+            {
+                go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+                if (step.EndsWith(":right"))
+                {
+                    Host.MouseButton(1, true);
+                    Host.Frame();
+                    Host.MouseButton(1, false);
+                    go.SendMessage("OnMouseOver", SendMessageOptions.DontRequireReceiver);
+                }
+                else
+                    go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+                go.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+            }
+            else if (colon > 0)
             {
                 InputField field = go.GetComponent<InputField>();
                 field.text = "";

@@ -67,6 +67,10 @@ namespace Example
             c.AddTransition(null, "GoBack", -1, Anim.Trigger("StopFight"));
             c.AddTransition(null, "Dance", -1, Anim.Trigger("Win"));
             c.AddTransition(null, "empty", -1, Anim.Trigger("ResetWorkingLayer"));
+            // a warrior runs to his enemy, and after the fight comes back to his work
+            c.AddState("RunToFight", 1f, true);
+            c.AddTransition(null, "RunToFight", -1, Anim.Trigger("GoToFight"));
+            c.AddTransition("GoBack", "Work", -1, Anim.Trigger("Arived"));
             return c;
         }
 
@@ -84,6 +88,10 @@ namespace Example
             GameObject image = Obj("image", unit);
             Add<SpriteRenderer>(image);
             Add<Animator>(image, "runtimeAnimatorController", WorkerController());
+            Material skin = new Material(Shader.Find("Custom/Outlined")) { name = "worker_material" };
+            Add<SkinnedMeshRenderer>(Obj("body", image), "sharedMaterial", skin, "sharedMaterials", new[] { skin });
+            foreach (string effect in new[] { "contusion", "scary_particle", "slow_particle", "shield", "invisible_particle" })
+                Obj(effect, unit, false);
             Add<BoxCollider>(Obj("radar_zone", unit), "size", new Vector3(2f, 2f, 10f));
             GameObject sound = Obj("sound", unit);
             Add<AudioSource>(sound, "playOnAwake", false);
@@ -100,6 +108,7 @@ namespace Example
             public CLevelConfig config;
             public Graf graf;
             public GameObject canvas;
+            public CUnitController units;
         }
 
         /// <summary>The level's singletons, UI and waypoints; the objects are added by the caller.</summary>
@@ -122,7 +131,7 @@ namespace Example
             Obj("income_pos", castle).transform.localPosition = new Vector3(0f, 1f, 0f);
             GameObject teleport = Obj("teleport");
             Add<Animator>(teleport, "runtimeAnimatorController", new Anim().AddState("idle").AddState("blast"));
-            Add<CUnitController>(castle, "WorkerPrefrab", UnitPrefab<CWorker>("worker", E_PEOPLE_TYPE.E_WORKER, Art("worker")),
+            level.units = Add<CUnitController>(castle, "WorkerPrefrab", UnitPrefab<CWorker>("worker", E_PEOPLE_TYPE.E_WORKER, Art("worker")),
                 "teleport_prefab", Host.Prefab(teleport));
 
             level.root = Obj("Level");
@@ -289,7 +298,7 @@ namespace Example
                     lc.level_result.transform.Find("continue_button").GetComponent<Button>().onClick.Invoke();
                     return;
                 }
-                CUniversalObject target = lc.objects_list.FirstOrDefault(o => o.config.getCurrentStage() != null && o.getVMarkerState() == 0
+                CUniversalObject target = lc.objects_list.FirstOrDefault(o => o.config.getCurrentStage() != null && o.getVMarkerState() == 0 && o.GetComponent<Collider2D>().enabled
                     && !o.is_working_now && o.config.getCurrentStage().Workers.All(w => w.workerType != E_PEOPLE_TYPE.E_TIME)
                     && lc.EnoughResources(o.config.getCurrentStage().Need.Resources) && CUnitController.Instance.UnitCanCome(o.place_pos, E_PEOPLE_TYPE.E_WORKER));
                 if (target)

@@ -583,10 +583,17 @@ namespace UnityEngine
             }
             if (type.IsValueType || IsSerializableClass(type))
             {
+                // like Unity, a class that keeps its data in other forms is told before and after it is copied
+                var before = value as ISerializationCallbackReceiver;
+                if (before != null)
+                    before.OnBeforeSerialize();
                 object copy = Activator.CreateInstance(type, true);
                 if (!type.IsValueType)
                     map[value] = copy;
                 CopyFields(value, copy, map);
+                var after = copy as ISerializationCallbackReceiver;
+                if (after != null)
+                    after.OnAfterDeserialize();
                 return copy;
             }
             return engineType ? value : Skip;

@@ -18,6 +18,8 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string method;
+            public bool hasArgument;
+            public object argument;
         }
 
         internal List<PersistentCall> persistentCalls = new List<PersistentCall>();
@@ -33,17 +35,25 @@ namespace UnityEngine.Events
             persistentCalls.Add(new PersistentCall { target = call.Target as Object, method = call.Method.Name });
         }
 
+        /// <summary>Not Unity: the same with the argument the scene gives the call (a bool, int, float, string or object),
+        /// passed instead of the event's own.</summary>
+        public void AddPersistentListener(Delegate call, object argument)
+        {
+            persistentCalls.Add(new PersistentCall { target = call.Target as Object, method = call.Method.Name, hasArgument = true, argument = argument });
+        }
+
         protected void InvokeAll(object[] args)
         {
             foreach (PersistentCall p in persistentCalls.ToArray())
             {
                 if (!p.target)
                     continue;
+                object[] given = p.hasArgument ? new[] { p.argument } : args;
                 MethodInfo m = p.target.GetType().GetMethod(p.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
-                    null, Array.ConvertAll(args, a => a.GetType()), null) ?? p.target.GetType().GetMethod(p.method, Type.EmptyTypes);
+                    null, Array.ConvertAll(given, a => a.GetType()), null) ?? p.target.GetType().GetMethod(p.method, Type.EmptyTypes);
                 try
                 {
-                    m.Invoke(p.target, m.GetParameters().Length == 0 ? null : args);
+                    m.Invoke(p.target, m.GetParameters().Length == 0 ? null : given);
                 }
                 catch (TargetInvocationException e)
                 {

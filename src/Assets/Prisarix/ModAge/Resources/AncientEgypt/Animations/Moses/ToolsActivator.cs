@@ -1,18 +1,15 @@
 using UnityEngine;
 
-namespace game
+/// <summary>
+/// Инструменты в руках персонажа на время анимации работы; SetReady убирает их, когда анимация закончена
+/// </summary>
+public class ToolsActivator : MonoBehaviour
 {
-    /// <summary>
-    /// Инструменты в руках работника на время работы; SetReady убирает их, когда анимация закончена
-    /// </summary>
-    public class ToolsActivator : MonoBehaviour
-    {
-        public GameObject[] tools = new GameObject[0];
+    public GameObject[] tools = new GameObject[0];
 
-        public void SetReady()
-        {
-            foreach (GameObject tool in tools)
-                tool.SetActive(false);
-        }
+    public void SetReady()
+    {
+        foreach (GameObject tool in tools)
+            tool.SetActive(false);
     }
 }
