@@ -256,8 +256,8 @@ namespace Example
             Wire(End(tower, 1), new Action(towerUpgrade.incUpgrade));
             Wire(End(tower, 1), new Action<bool>(guns.enable), true);
 
-            // the pigsty lets the enemies out again
-            CUniversalObject pigsty = Uni("pigsty", "pigsty_title", new Vector3(8f, 6f, 0f), Work("stage1", 1f));
+            // the pigsty by the castle lets the enemies out again
+            CUniversalObject pigsty = Uni("pigsty", "pigsty_title", new Vector3(-1.5f, -3.5f, 0f), Work("stage1", 1f));
             Loop(pigsty, 1);
             Wire(End(pigsty, 1), new Action(Add<OutputPigs>(pigsty.gameObject).nextPigs));
 
