@@ -94,6 +94,26 @@ namespace Tests
         }
 
         [Fact]
+        public void TheGoblinTowerConfusesWorkersInItsRangeForItsTimeUntilTheHeroPullsItDown()
+        {
+            using (var play = StartLevel())
+            {
+                Tower tower = Uni("goblin_tower").GetComponent<Tower>();
+                Play.Click(Uni("chest"));
+                CWorker worker = null;
+                play.Until(() => (worker = Worker(Uni("chest"))) != null);
+                play.Until(() => worker.soft_contusion, 20f);
+                Assert.Null(worker.getTarget());
+                Assert.True(worker.transform.Find("contusion").gameObject.activeSelf);
+                play.Run(3.1f);
+                Assert.False(worker.soft_contusion);
+                Play.Click(Uni("goblin_tower"));
+                play.Until(() => !tower.isEnabled(), 20f);
+                Play.Clean();
+            }
+        }
+
+        [Fact]
         public void EachUpgradeSetsTheNextPriceImageAndTimeAndTheTopLevelCannotBePressed()
         {
             using (var play = StartLevel())
