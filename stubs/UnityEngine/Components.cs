@@ -29,13 +29,22 @@ namespace UnityEngine
             set { sharedMaterial = value; instanced = false; }
         }
 
+        // Like material, the renderer's own copies.
         public Material[] materials
         {
-            get { return sharedMaterials; }
-            set { sharedMaterials = value; }
+            get
+            {
+                if (!instancedAll)
+                {
+                    sharedMaterials = Array.ConvertAll(sharedMaterials, m => m == null ? null : new Material(m) { name = m.name + " (Instance)" });
+                    instancedAll = true;
+                }
+                return sharedMaterials;
+            }
+            set { sharedMaterials = value; instancedAll = false; }
         }
 
-        [NonSerialized] bool instanced;
+        [NonSerialized] bool instanced, instancedAll;
     }
 
     public class SpriteRenderer : Renderer
