@@ -126,7 +126,7 @@ namespace game {
             max_collect_count = int.Parse(collect_current_level.name.Replace("Level_", string.Empty));            
             if (max_standard_count == 1) standard_levels[0].SetActive(true);
             complete_se_text.GetComponent<Text>().text = ((CProfileManager.getProperty("level" + standard_levels.Count + "_medal") > 0)?max_standard_count.ToString():((max_standard_count-1).ToString())) + "/" + standard_levels.Count;
-            complete_ce_text.GetComponent<Text>().text = ((CProfileManager.getProperty("level" + collect_levels.Count + "_medal") > 0 )?(max_collect_count-50).ToString():((max_collect_count-51).ToString())) + "/" + collect_levels.Count;
+            complete_ce_text.GetComponent<Text>().text = ((CProfileManager.getProperty("level" + level_count + "_medal") > 0 )?(max_collect_count-50).ToString():((max_collect_count-51).ToString())) + "/" + collect_levels.Count;
             anh_count_text.text = CProfileManager.getProperty("all_anh_parts") + "/ 20";
             finger.transform.position = standard_current_level.transform.position;
             finger_sprite = CommonIncludes.getChildGameObject(finger, "finger_img").GetComponent<Image>();
@@ -322,6 +322,7 @@ namespace game {
             }
             //level number
             int level_number = int.Parse(_pressedButton.name.Replace("Level_", string.Empty));        
+            GameController.Current_level_number = level_number;
             //check exist cartoon
             string _has_cartoon = CartoonController.showCartoonScene(level_number, true);
             if (_has_cartoon != string.Empty) {
@@ -330,7 +331,6 @@ namespace game {
             } else {
                 //check minigame
                 string _scene_to = _pressedButton.GetComponent<MapButtonConfig>().GoToSceneName;
-                GameController.Current_level_number = level_number;
                 CSceneManager.Instance.moveToScene(_scene_to == string.Empty ? _pressedButton.gameObject.name : _scene_to, false);
             }
         }
