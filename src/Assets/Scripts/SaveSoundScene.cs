@@ -8,7 +8,7 @@ namespace game
 {
     public class SaveSoundScene : MonoBehaviour
     {
-        public string resource_path = "assets\\music";
+        public string resource_path = "assets/music";
         public Sprite play_sprite;
         public Sprite stop_sprite;
         public Sprite dark_line_sprite;
@@ -110,8 +110,8 @@ namespace game
                 Directory.CreateDirectory(document_path);
             }
             int melodyIndex = Int32.Parse(button.transform.parent.name);
-            string fileName = @"\" + melodies[melodyIndex].name + ".mp3";
-            string fullFileName = @"\" + TextReplaceController.getTextByKey(melodies[melodyIndex].name) + ".mp3";
+            string fileName = "/" + melodies[melodyIndex].name + ".mp3";
+            string fullFileName = "/" + TextReplaceController.getTextByKey(melodies[melodyIndex].name) + ".mp3";
             if ((!File.Exists(document_path + fullFileName)) && (File.Exists(resource_path + fileName)))
             {
                 File.Copy(resource_path + fileName, document_path + fullFileName);

@@ -94,7 +94,7 @@ namespace game
             {
                 Directory.CreateDirectory(document_path);
             }
-            string fullName = @"\" + getFullName();
+            string fullName = "/" + getFullName();
             if ((!File.Exists(document_path + fullName)) && (File.Exists(resource_path + fullName)))
             {
                 File.Copy(resource_path + fullName, document_path + fullName);

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using game;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    public static partial class Scenes
+    {
+        /// <summary>The soundtrack's melodies, by the clip names that SaveSoundScene shows and copies (assets/music/NAME.mp3).</summary>
+        public static readonly string[] Melodies = { "OST_main_menu", "OST_map", "OST_cartoon", "OST_level1", "OST_level2" };
+
+        /// <summary>The wallpapers, by the names that SaveWallpaperScene reads (assets/wallpapers/NAME(WxH).jpg).</summary>
+        public static readonly string[] Wallpapers = { "wallpaper1", "wallpaper2", "wallpaper3", "wallpaper4" };
+
+        // The extras: a soundtrack panel (SaveSoundScene) and a wallpapers panel (SaveWallpaperScene), each opened
+        // by its button and closed again.
+        [Scene("ExtrasScene")]
+        static void ExtrasScene()
+        {
+            GameObject canvas = MapUI("Canvas", null, 0f, 0f, 1920f, 1080f);
+            Add<Canvas>(canvas);
+            GameObject soundPanel = MapUI("soundtrack_panel", canvas, 0f, 0f, 1200f, 900f, false);
+            GameObject wallPanel = MapUI("wallpapers_panel", canvas, 0f, 0f, 1200f, 900f, false);
+            Func<string, GameObject, float, float, string, Button> button = (name, parent, x, y, key) =>
+            {
+                GameObject go = MapUI(name, parent, x, y, 240f, 60f);
+                Add<Image>(go);
+                MapText("Text", go, key == null ? "" : "%" + key + "%");
+                return Add<Button>(go);
+            };
+            button("soundtrack_button", canvas, -300f, 0f, "extras_soundtrack").onClick.AddPersistentListener((Action<bool>)soundPanel.SetActive, true);
+            button("wallpapers_button", canvas, 300f, 0f, "extras_wallpapers").onClick.AddPersistentListener((Action<bool>)wallPanel.SetActive, true);
+
+            // soundtrack: a row for the first melody (SaveSoundScene copies it for the others), with its play and save buttons
+            Sprite play = MapSprite("play"), stop = MapSprite("stop");
+            AudioSource source = Add<AudioSource>(soundPanel, "playOnAwake", false);
+            var sound = Add<SaveSoundScene>(soundPanel);
+            GameObject row = MapUI("row", UI("list", soundPanel), 0f, 300f, 1000f, 80f);
+            Add<Image>(row);
+            MapText("sound_name", row);
+            GameObject playButton = MapUI("play", row, -400f, 0f, 60f, 60f);
+            Add<Image>(playButton, "sprite", play);
+            Add<Button>(playButton).onClick.AddPersistentListener((Action<GameObject>)sound.playButtonClick, playButton);
+            Button save = button("save", row, 400f, 0f, null);
+            save.onClick.AddPersistentListener((Action<Button>)sound.copyFile, save);
+            Text saved = MapText("save_text", soundPanel);
+            button("open_folder", soundPanel, -200f, -400f, "extras_open_folder").onClick.AddPersistentListener((Action)sound.goToFolder);
+            button("back", soundPanel, 200f, -400f, "extras_back").onClick.AddPersistentListener((Action<bool>)soundPanel.SetActive, false);
+            Set(sound, "play_sprite", play);
+            Set(sound, "stop_sprite", stop);
+            Set(sound, "dark_line_sprite", MapSprite("dark_line"));
+            Set(sound, "light_line_sprite", MapSprite("light_line"));
+            Set(sound, "melodies", Melodies.Select(m => Clip(m, 150f)).ToList());
+            Set(sound, "melody_rows", new List<GameObject> { row });
+            Set(sound, "save_text", saved.gameObject);
+
+            // wallpapers: the thumbnails, and the big picture with its two sizes
+            var wall = Add<SaveWallpaperScene>(wallPanel);
+            GameObject small = UI("small_pictures", wallPanel), big = UI("big_picture", wallPanel, false);
+            var thumbnails = new List<Image>();
+            for (int i = 0; i < Wallpapers.Length; i++)
+            {
+                GameObject go = MapUI("small" + (i + 1), small, -450f + i * 300f, 100f, 256f, 144f);
+                Image image = Add<Image>(go);
+                Add<Button>(go).onClick.AddPersistentListener((Action<Image>)wall.showBigImage, image);
+                thumbnails.Add(image);
+            }
+            Image picture = Add<Image>(MapUI("picture", big, 0f, 100f, 960f, 540f));
+            Func<string, float, Toggle> size = (res, x) =>
+            {
+                GameObject go = MapUI(res, big, x, -250f, 240f, 60f);
+                MapText("Label", go, res);
+                Toggle t = Add<Toggle>(go);
+                t.onValueChanged.AddPersistentListener((Action<string>)wall.setPictureResolution, res);
+                return t;
+            };
+            Toggle wide = size("(1920x1080)", -200f), square = size("(1280x1024)", 200f);
+            Button setWallpaper = button("set_wallpaper", big, 0f, -330f, "extras_set_wallpaper");
+            setWallpaper.onClick.AddPersistentListener((Action)wall.SetWallpaper);
+            button("open_folder", wallPanel, -200f, -400f, "extras_open_folder").onClick.AddPersistentListener((Action)wall.goToFolder);
+            button("back", wallPanel, 200f, -400f, "extras_back").onClick.AddPersistentListener((Action)wall.onBackButtonPress);
+            Text hint = MapText("text", wallPanel);
+            Set(wall, "SmallePicturesPanel", small);
+            Set(wall, "BigPicturePanel", big);
+            Set(wall, "toggle1", wide);
+            Set(wall, "toggle2", square);
+            Set(wall, "BigPicture", picture);
+            Set(wall, "setWallPapersButton", setWallpaper);
+            Set(wall, "small_images", thumbnails);
+            Set(wall, "text", hint);
+            Set(wall, "image_names", Wallpapers.ToList());
+
+            string shown = null;
+            OnFrame(() =>
+            {
+                if (!canvas)
+                    return;
+                string now = null;
+                if (soundPanel.activeSelf)
+                    now = "  soundtrack: " + string.Join(", ", soundPanel.GetComponentsInChildren<Text>().Where(t => t.name == "sound_name").Select(t => t.text))
+                        + (source.isPlaying ? "; playing " + source.clip.name : "") + (saved.gameObject.activeSelf ? "; " + saved.text : "");
+                else if (wallPanel.activeSelf)
+                    now = "  wallpapers: " + (big.activeSelf ? "big picture " + (picture.sprite != null ? picture.sprite.name : "none") + "; " + hint.text
+                        : string.Join(", ", thumbnails.Select(t => t.name + (t.sprite != null ? " " + t.sprite.texture.width + "x" + t.sprite.texture.height : " none"))));
+                else
+                    now = "  extras: soundtrack, wallpapers";
+                if (now != shown)
+                    Console.WriteLine(shown = now);
+            });
+        }
+    }
+}
