@@ -86,7 +86,7 @@ namespace Tests
                 Assert.True(bubble.getChildGameObject("puzzle").activeSelf && !bubble.getChildGameObject("ok").activeSelf);
                 Play.Find<SimpleButton>("Level_101").OnPointerEnter(null);
                 Assert.Equal("2 / 3", bubble.getChildGameObject("horses_value").GetComponent<Text>().text);
-                Assert.Equal("Tournament mini-game", bubble.getChildGameObject("mini_game_name").GetComponent<Text>().text);
+                Assert.Equal("Mini-game: the tournament", bubble.getChildGameObject("mini_game_name").GetComponent<Text>().text);
                 Assert.False(bubble.getChildGameObject("last_time_holder").activeSelf);
                 Play.Find<SimpleButton>("Level_101").OnPointerExit(null);
                 Assert.False(bubble.activeSelf);
