@@ -44,21 +44,20 @@ namespace Tests
             string music = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic), "NewYankee5_OST", "Map theme.mp3");
             string picture = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), "NewYankee5_Wallpapers", "wallpaper2(1280x1024).jpg");
             Array.ForEach(new[] { music, picture }, f => { if (File.Exists(f)) File.Delete(f); });
-            using (var play = MapTests.Open("ExtrasScene"))
+            using (MapTests.Open("SaveSoundScene"))
             {
-                Play.Find<Button>("soundtrack_button").onClick.Invoke();
-                Host.Frame();
                 Assert.Equal(new[] { "Main menu theme", "Map theme", "Cartoon theme", "Level theme 1", "Level theme 2" },
                     UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.name == "sound_name").Select(t => t.text));
                 GameObject row = GameObject.Find("1");
                 row.getChildGameObject("play").GetComponent<Button>().onClick.Invoke();
-                Assert.Equal("OST_map", Play.Find<SaveSoundScene>().GetComponent<AudioSource>().clip.name);
-                Assert.True(Play.Find<SaveSoundScene>().GetComponent<AudioSource>().isPlaying);
+                AudioSource preview = Play.Find<SaveSoundScene>().GetComponent<AudioSource>();
+                Assert.True(preview.isPlaying && preview.clip.name == "OST_map");
                 row.getChildGameObject("save").GetComponent<Button>().onClick.Invoke();
                 Assert.True(File.Exists(music));
-                Play.Find<Button>("back").onClick.Invoke();
-
-                Play.Find<Button>("wallpapers_button").onClick.Invoke();
+                Play.Clean();
+            }
+            using (MapTests.Open("SaveWallpaperScene"))
+            {
                 Play.Find<Button>("wallpaper2").onClick.Invoke();
                 Assert.Equal(16, Play.Find<Image>("picture").sprite.texture.width);
                 Play.Find<Toggle>("(1280x1024)").isOn = true;

@@ -15,40 +15,35 @@ namespace Example
         /// <summary>The wallpapers, by the names that SaveWallpaperScene reads (assets/wallpapers/NAME(WxH).jpg).</summary>
         public static readonly string[] Wallpapers = { "wallpaper1", "wallpaper2", "wallpaper3", "wallpaper4" };
 
-        // The extras: a soundtrack panel (SaveSoundScene) and a wallpapers panel (SaveWallpaperScene), each opened
-        // by its button and closed again.
-        [Scene("ExtrasScene")]
-        static void ExtrasScene()
+        static Button ExtrasButton(string name, GameObject parent, float x, float y, string key)
+        {
+            GameObject go = MapUI(name, parent, x, y, 240f, 60f);
+            Add<Image>(go);
+            MapText("Text", go, key == null ? "" : "%" + key + "%");
+            return Add<Button>(go);
+        }
+
+        // The soundtrack: a row for the first melody (SaveSoundScene copies it for the others) with its play and save
+        // buttons, and the folder button.
+        [Scene("SaveSoundScene")]
+        static void SaveSoundScene()
         {
             GameObject canvas = MapUI("Canvas", null, 0f, 0f, 1920f, 1080f);
             Add<Canvas>(canvas);
-            GameObject soundPanel = MapUI("soundtrack_panel", canvas, 0f, 0f, 1200f, 900f, false);
-            GameObject wallPanel = MapUI("wallpapers_panel", canvas, 0f, 0f, 1200f, 900f, false);
-            Func<string, GameObject, float, float, string, Button> button = (name, parent, x, y, key) =>
-            {
-                GameObject go = MapUI(name, parent, x, y, 240f, 60f);
-                Add<Image>(go);
-                MapText("Text", go, key == null ? "" : "%" + key + "%");
-                return Add<Button>(go);
-            };
-            button("soundtrack_button", canvas, -300f, 0f, "extras_soundtrack").onClick.AddPersistentListener((Action<bool>)soundPanel.SetActive, true);
-            button("wallpapers_button", canvas, 300f, 0f, "extras_wallpapers").onClick.AddPersistentListener((Action<bool>)wallPanel.SetActive, true);
-
-            // soundtrack: a row for the first melody (SaveSoundScene copies it for the others), with its play and save buttons
+            GameObject panel = MapUI("soundtrack_panel", canvas, 0f, 0f, 1200f, 900f);
             Sprite play = MapSprite("play"), stop = MapSprite("stop");
-            AudioSource source = Add<AudioSource>(soundPanel, "playOnAwake", false);
-            var sound = Add<SaveSoundScene>(soundPanel);
-            GameObject row = MapUI("row", UI("list", soundPanel), 0f, 300f, 1000f, 80f);
+            AudioSource source = Add<AudioSource>(panel, "playOnAwake", false);
+            var sound = Add<SaveSoundScene>(panel);
+            GameObject row = MapUI("row", UI("list", panel), 0f, 300f, 1000f, 80f);
             Add<Image>(row);
             MapText("sound_name", row);
             GameObject playButton = MapUI("play", row, -400f, 0f, 60f, 60f);
             Add<Image>(playButton, "sprite", play);
             Add<Button>(playButton).onClick.AddPersistentListener((Action<GameObject>)sound.playButtonClick, playButton);
-            Button save = button("save", row, 400f, 0f, null);
+            Button save = ExtrasButton("save", row, 400f, 0f, null);
             save.onClick.AddPersistentListener((Action<Button>)sound.copyFile, save);
-            Text saved = MapText("save_text", soundPanel);
-            button("open_folder", soundPanel, -200f, -400f, "extras_open_folder").onClick.AddPersistentListener((Action)sound.goToFolder);
-            button("back", soundPanel, 200f, -400f, "extras_back").onClick.AddPersistentListener((Action<bool>)soundPanel.SetActive, false);
+            Text saved = MapText("save_text", panel);
+            ExtrasButton("open_folder", panel, 0f, -400f, "extras_open_folder").onClick.AddPersistentListener((Action)sound.goToFolder);
             Set(sound, "play_sprite", play);
             Set(sound, "stop_sprite", stop);
             Set(sound, "dark_line_sprite", MapSprite("dark_line"));
@@ -57,7 +52,25 @@ namespace Example
             Set(sound, "melody_rows", new List<GameObject> { row });
             Set(sound, "save_text", saved.gameObject);
 
-            // wallpapers: the thumbnails, and the big picture with its two sizes
+            string shown = null;
+            OnFrame(() =>
+            {
+                if (!panel)
+                    return;
+                string now = "  soundtrack: " + string.Join(", ", panel.GetComponentsInChildren<Text>().Where(t => t.name == "sound_name").Select(t => t.text))
+                    + (source.isPlaying ? "; playing " + source.clip.name : "") + (saved.gameObject.activeSelf ? "; " + saved.text : "");
+                if (now != shown)
+                    Console.WriteLine(shown = now);
+            });
+        }
+
+        // The wallpapers: the thumbnails, and the big picture with its two sizes, the wallpaper and folder buttons.
+        [Scene("SaveWallpaperScene")]
+        static void SaveWallpaperScene()
+        {
+            GameObject canvas = MapUI("Canvas", null, 0f, 0f, 1920f, 1080f);
+            Add<Canvas>(canvas);
+            GameObject wallPanel = MapUI("wallpapers_panel", canvas, 0f, 0f, 1200f, 900f);
             var wall = Add<SaveWallpaperScene>(wallPanel);
             GameObject small = UI("small_pictures", wallPanel), big = UI("big_picture", wallPanel, false);
             var thumbnails = new List<Image>();
@@ -78,10 +91,10 @@ namespace Example
                 return t;
             };
             Toggle wide = size("(1920x1080)", -200f), square = size("(1280x1024)", 200f);
-            Button setWallpaper = button("set_wallpaper", big, 0f, -330f, "extras_set_wallpaper");
+            Button setWallpaper = ExtrasButton("set_wallpaper", big, 0f, -330f, "extras_set_wallpaper");
             setWallpaper.onClick.AddPersistentListener((Action)wall.SetWallpaper);
-            button("open_folder", wallPanel, -200f, -400f, "extras_open_folder").onClick.AddPersistentListener((Action)wall.goToFolder);
-            button("back", wallPanel, 200f, -400f, "extras_back").onClick.AddPersistentListener((Action)wall.onBackButtonPress);
+            ExtrasButton("open_folder", wallPanel, -200f, -400f, "extras_open_folder").onClick.AddPersistentListener((Action)wall.goToFolder);
+            ExtrasButton("back", wallPanel, 200f, -400f, "extras_back").onClick.AddPersistentListener((Action)wall.onBackButtonPress);
             Text hint = MapText("text", wallPanel);
             Set(wall, "SmallePicturesPanel", small);
             Set(wall, "BigPicturePanel", big);
@@ -96,17 +109,11 @@ namespace Example
             string shown = null;
             OnFrame(() =>
             {
-                if (!canvas)
+                if (!wallPanel)
                     return;
-                string now = null;
-                if (soundPanel.activeSelf)
-                    now = "  soundtrack: " + string.Join(", ", soundPanel.GetComponentsInChildren<Text>().Where(t => t.name == "sound_name").Select(t => t.text))
-                        + (source.isPlaying ? "; playing " + source.clip.name : "") + (saved.gameObject.activeSelf ? "; " + saved.text : "");
-                else if (wallPanel.activeSelf)
-                    now = "  wallpapers: " + (big.activeSelf ? "big picture " + (picture.sprite != null ? picture.sprite.name : "none") + "; " + hint.text
-                        : string.Join(", ", thumbnails.Select(t => t.name + (t.sprite != null ? " " + t.sprite.texture.width + "x" + t.sprite.texture.height : " none"))));
-                else
-                    now = "  extras: soundtrack, wallpapers";
+                string now = !wallPanel.activeSelf ? "  wallpapers: closed" : big.activeSelf
+                    ? "  wallpapers: big picture " + (picture.sprite != null ? picture.sprite.texture.width + "x" + picture.sprite.texture.height : "none") + "; " + hint.text
+                    : "  wallpapers: " + string.Join(", ", thumbnails.Select(t => t.name + (t.sprite != null ? " " + t.sprite.texture.width + "x" + t.sprite.texture.height : " none")));
                 if (now != shown)
                     Console.WriteLine(shown = now);
             });
