@@ -29,10 +29,24 @@ namespace Example
                 Host.KeyUp(held);
                 held = KeyCode.None;
             }
-            if (steps.Count == 0 || Time.time < next || !Do(steps.Peek()))
+            if (steps.Count == 0 || Time.time < next || !TryDo(steps.Peek()))
                 return;
             Console.WriteLine("  player: " + steps.Dequeue());
             next = Time.time + 0.5f;
+        }
+
+        // Like Unity's event system, what a handler throws is logged and the game goes on.
+        static bool TryDo(string step)
+        {
+            try
+            {
+                return Do(step);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                return true;
+            }
         }
 
         static bool Do(string step)
