@@ -53,16 +53,13 @@ namespace Example
             Add<Button>(skip).onClick.AddPersistentListener((Action)controller.closeCartoon);
             MapText("Text", skip, "%cartoon_skip%");
 
-            string shown = null;
+            string shown = "";
             OnFrame(() =>
             {
                 CartoonScene comic = comics.FirstOrDefault(c => c && c.gameObject.activeInHierarchy);
-                if (comic == null || !texts.Any(t => t.gameObject.activeSelf))
-                    return;
-                string now = "  cartoon: " + comic.name + ", picture " + comic.comics_image.sprite.name + ": "
-                    + string.Join(" / ", texts.Where(t => t.gameObject.activeSelf).Select(t => t.text));
-                if (now != shown)
-                    Console.WriteLine(shown = now);
+                string now = string.Join(" / ", texts.Where(t => t && t.gameObject.activeSelf).Select(t => t.text));
+                if (comic != null && now != shown)
+                    Console.WriteLine("  cartoon: " + comic.name + ", picture " + comic.comics_image.sprite.name + ": " + (shown = now));
             });
         }
     }

@@ -209,7 +209,7 @@ namespace Example
             OnFrame(() =>
             {
                 string now = DescribeMap(standard, collect, mini, roadSE, completeSE, completeCE, anh, finger, bubble);
-                if (now != shown)
+                if (now != null && now != shown)
                     Console.WriteLine(shown = now);
             });
         }
@@ -250,7 +250,7 @@ namespace Example
         static string DescribeMap(List<GameObject> standard, List<GameObject> collect, List<GameObject> mini, GameObject road,
             Text completeSE, Text completeCE, Text anh, GameObject finger, GameObject bubble)
         {
-            if (!finger)
+            if (!finger || completeSE.text == "")
                 return null;
             var levels = standard.Concat(collect).Concat(mini).Where(l => l.activeInHierarchy)
                 .Select(l => l.name + " " + (l.GetComponent<Image>().sprite != null ? l.GetComponent<Image>().sprite.name : "-")
