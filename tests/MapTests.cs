@@ -145,7 +145,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AboveTheBorderLevelALevelShowsTheOtherIcons()
+        public void LevelsAboveTheIconBorderShowTheSecondIcons()
         {
             using (Open("MapScene", Medals(5, "level6_medal", 3, "level7_medal", -1)))
                 Assert.Equal(new[] { "gold_2", "open_2" }, new[] { Icon(6), Icon(7) });
