@@ -32,10 +32,24 @@ namespace Example
                 held = KeyCode.None;
             }
             clock += Time.unscaledDeltaTime;
-            if (steps.Count == 0 || clock < next || !Do(steps.Peek()))
+            if (steps.Count == 0 || clock < next || !TryDo(steps.Peek()))
                 return;
             Console.WriteLine("  player: " + steps.Dequeue());
             next = clock + 0.5f;
+        }
+
+        // Like Unity's event system, what a handler throws is logged and the game goes on.
+        static bool TryDo(string step)
+        {
+            try
+            {
+                return Do(step);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                return true;
+            }
         }
 
         static bool Do(string step)
