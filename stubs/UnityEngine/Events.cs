@@ -18,6 +18,8 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string method;
+            public object argument;
+            public bool hasArgument;
         }
 
         internal List<PersistentCall> persistentCalls = new List<PersistentCall>();
@@ -33,17 +35,25 @@ namespace UnityEngine.Events
             persistentCalls.Add(new PersistentCall { target = call.Target as Object, method = call.Method.Name });
         }
 
+        /// <summary>Not Unity: what the editor does when a scene wires the event to a method with a fixed argument (int, float,
+        /// string, bool or an object), called with that argument whatever the event passes.</summary>
+        public void AddPersistentListener(Delegate call, object argument)
+        {
+            persistentCalls.Add(new PersistentCall { target = call.Target as Object, method = call.Method.Name, argument = argument, hasArgument = true });
+        }
+
         protected void InvokeAll(object[] args)
         {
             foreach (PersistentCall p in persistentCalls.ToArray())
             {
                 if (!p.target)
                     continue;
+                object[] callArgs = p.hasArgument ? new[] { p.argument } : args;
                 MethodInfo m = p.target.GetType().GetMethod(p.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
-                    null, Array.ConvertAll(args, a => a.GetType()), null) ?? p.target.GetType().GetMethod(p.method, Type.EmptyTypes);
+                    null, Array.ConvertAll(callArgs, a => a.GetType()), null) ?? p.target.GetType().GetMethod(p.method, Type.EmptyTypes);
                 try
                 {
-                    m.Invoke(p.target, m.GetParameters().Length == 0 ? null : args);
+                    m.Invoke(p.target, m.GetParameters().Length == 0 ? null : callArgs);
                 }
                 catch (TargetInvocationException e)
                 {
