@@ -31,7 +31,8 @@ namespace Example
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("scene: " + scene.name);
             Scenes.Start(data ?? Application.persistentDataPath, scene);
             int printed = 0;
-            while (Time.time < seconds && Scenes.Unbuilt == null && !Host.QuitRequested)
+            // frames of real time: a paused game (Time.timeScale 0) still runs its frames
+            for (float played = 0f; played < seconds && Scenes.Unbuilt == null && !Host.QuitRequested; played += 1f / 60f)
             {
                 Host.Frame();
                 for (; printed < Host.Log.Count; printed++)
