@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using game;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Example
+{
+    public static partial class Scenes
+    {
+        /// <summary>A minigame the map's mini-game button "Level_N" leads to (MapButtonConfig.GoToSceneName = scene).</summary>
+        public struct MiniGame
+        {
+            public int level;
+            public string scene;
+            public MINIGAME_TYPE type;
+            public MiniGame(int level, string scene, MINIGAME_TYPE type) { this.level = level; this.scene = scene; this.type = type; }
+        }
+
+        /// <summary>The minigames on the map. The race saves under the number its scene name ends with plus 100, the bat
+        /// shooting under GameController.Current_level_number (which the map sets to the button's number).</summary>
+        public static readonly MiniGame[] MiniGames =
+        {
+            new MiniGame(101, "MajongScene", MINIGAME_TYPE.MiniGame_Icons),
+            new MiniGame(102, "AncientEgypt_1_2", MINIGAME_TYPE.MiniGame_Icons),
+            new MiniGame(103, "CardGameScene", MINIGAME_TYPE.MiniGame_Icons),
+            new MiniGame(10002, "BatShootingScene", MINIGAME_TYPE.MiniGame_Shooting),
+        };
+
+        /// <summary>A blank placeholder sprite with the name the game reads.</summary>
+        static Sprite Art(string name, int width = 8, int height = 8)
+        {
+            Sprite s = Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
+            s.name = name;
+            return s;
+        }
+
+        static Camera MainCamera(float size)
+        {
+            GameObject go = Obj("Main Camera");
+            go.tag = "MainCamera";
+            go.transform.position = new Vector3(0f, 0f, -10f);
+            return Add<Camera>(go, "orthographicSize", size);
+        }
+
+        static Text Label(string name, GameObject parent, string text = "", bool active = true)
+        {
+            return Add<Text>(UI(name, parent, active), "text", text);
+        }
+
+        static Button Press(string name, GameObject parent, UnityAction onClick, bool active = true)
+        {
+            Button b = Add<Button>(UI(name, parent, active));
+            Add<Image>(b.gameObject);
+            if (onClick != null)
+                b.onClick.AddListener(onClick);
+            return b;
+        }
+
+        static RectTransform Place(GameObject go, float x, float y, float width = 100f, float height = 100f)
+        {
+            var rt = (RectTransform)go.transform;
+            rt.anchoredPosition = new Vector2(x, y);
+            rt.sizeDelta = new Vector2(width, height);
+            return rt;
+        }
+
+        /// <summary>The in-game menu the minigames share: continue, restart and exit, and the panel that asks before leaving
+        /// (its "yes_button" is wired by the game's showSimplePanel).</summary>
+        static GameObject MenuPanel(GameObject parent, UnityAction resume, UnityAction restart, UnityAction exit, out GameObject simple)
+        {
+            GameObject panel = UI("in_game_menu_panel", parent, false);
+            Add<Image>(panel);
+            Label("menu_title", panel, "Paused");
+            Press("continue_button", panel, resume);
+            Press("restart_button", panel, restart);
+            Press("exit_button", panel, exit);
+            GameObject ask = UI("simple_panel", panel, false);
+            simple = ask;
+            Label("title", ask);
+            Press("yes_button", ask, null);
+            Press("no_button", ask, () => ask.SetActive(false));
+            return panel;
+        }
+
+        /// <summary>Prints a text each time it changes, as the player would read it.</summary>
+        static void Show(string what, Func<string> text)
+        {
+            string shown = null;
+            OnFrame(() =>
+            {
+                string now = text();
+                if (now != shown && now != null)
+                    Console.WriteLine(string.Format("  {0,6:0.0}s {1}: {2}", Time.time, what, now));
+                shown = now;
+            });
+        }
+    }
+}
