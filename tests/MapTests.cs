@@ -176,7 +176,7 @@ namespace Tests
                 Play.Find<Button>("Level_10002").onClick.Invoke();
                 Play.Find<Button>("Level_10002").onClick.Invoke();
                 Host.Frame();
-                Assert.Equal("BatShooting", Play.Scene);
+                Assert.Equal("BatShootingScene", Play.Scene);
                 Assert.Equal(10002, GameController.Current_level_number);
             }
         }

@@ -101,17 +101,24 @@ namespace Example
             for (int n = StandardLevels + 1; n <= StandardLevels + CollectionLevels; n++)
                 collect.Add(level(n, collectHolder, false));
 
-            // the tournaments of the standard edition (their scenes are Level_101..Level_104) and the collector's edition's bat shooting
+            // the tournaments of the standard edition (their scenes are Level_101..Level_104), the other minigames
+            // (Scenes.MiniGames) and the collector's edition's bat shooting, each opened by a level's medal
+            var games = new List<MiniGame>();
+            for (int t = 101; t <= 104; t++)
+                games.Add(new MiniGame(t, "", MINIGAME_TYPE.MiniGame_Tournament));
+            games.AddRange(MiniGames);
             var mini = new List<GameObject>();
             GameObject miniHolder = UI("mini_levels", map);
-            foreach (int[] m in new[] { new[] { 101, 8 }, new[] { 102, 18 }, new[] { 103, 28 }, new[] { 104, 38 }, new[] { 10002, 55 } })
+            for (int i = 0; i < games.Count; i++)
             {
-                GameObject go = level(m[0], miniHolder, true);
-                Set(go.GetComponent<MapButtonConfig>(), "MinimumNeedLevel", m[1]);
-                Set(go.GetComponent<MapButtonConfig>(), "MiniGameType", m[0] < 10000 ? MINIGAME_TYPE.MiniGame_Tournament : MINIGAME_TYPE.MiniGame_Shooting);
-                Set(go.GetComponent<MapButtonConfig>(), "IsStandardEdition", m[0] < 10000);
-                Set(go.GetComponent<MapButtonConfig>(), "GoToSceneName", m[0] < 10000 ? "" : "BatShooting");
-                ((RectTransform)go.transform).anchoredPosition = LevelPosition(m[1]) + new Vector2(0f, 150f);
+                MiniGame m = games[i];
+                int need = m.level > 10000 ? 55 : 8 + 5 * i;
+                GameObject go = level(m.level, miniHolder, true);
+                Set(go.GetComponent<MapButtonConfig>(), "MinimumNeedLevel", need);
+                Set(go.GetComponent<MapButtonConfig>(), "MiniGameType", m.type);
+                Set(go.GetComponent<MapButtonConfig>(), "IsStandardEdition", m.level < 10000);
+                Set(go.GetComponent<MapButtonConfig>(), "GoToSceneName", m.scene);
+                ((RectTransform)go.transform).anchoredPosition = LevelPosition(need) + new Vector2(0f, 150f);
                 Add<Image>(UI("aura", go, false));
                 mini.Add(go);
             }
