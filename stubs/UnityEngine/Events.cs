@@ -2,7 +2,9 @@
 // persistent ones that a scene wires (a target object and a method name, remapped when the object is copied).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -18,6 +20,8 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string method;
+            public bool hasArgument;
+            public object argument;
         }
 
         internal List<PersistentCall> persistentCalls = new List<PersistentCall>();
@@ -33,21 +37,29 @@ namespace UnityEngine.Events
             persistentCalls.Add(new PersistentCall { target = call.Target as Object, method = call.Method.Name });
         }
 
+        /// <summary>Not Unity: the same with a static argument set in the scene (a bool, int, float, string or object).</summary>
+        public void AddPersistentListener(Delegate call, object argument)
+        {
+            persistentCalls.Add(new PersistentCall { target = call.Target as Object, method = call.Method.Name, hasArgument = true, argument = argument });
+        }
+
         protected void InvokeAll(object[] args)
         {
             foreach (PersistentCall p in persistentCalls.ToArray())
             {
                 if (!p.target)
                     continue;
-                MethodInfo m = p.target.GetType().GetMethod(p.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
-                    null, Array.ConvertAll(args, a => a.GetType()), null) ?? p.target.GetType().GetMethod(p.method, Type.EmptyTypes);
+                MethodInfo m = p.hasArgument
+                    ? p.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).First(x => x.Name == p.method && x.GetParameters().Length == 1)
+                    : p.target.GetType().GetMethod(p.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                        null, Array.ConvertAll(args, a => a.GetType()), null) ?? p.target.GetType().GetMethod(p.method, Type.EmptyTypes);
                 try
                 {
-                    m.Invoke(p.target, m.GetParameters().Length == 0 ? null : args);
+                    m.Invoke(p.target, p.hasArgument ? new[] { p.argument } : m.GetParameters().Length == 0 ? null : args);
                 }
                 catch (TargetInvocationException e)
                 {
-                    throw e.InnerException ?? e;
+                    ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
                 }
             }
             foreach (Delegate d in listeners.ToArray())
