@@ -8,7 +8,7 @@ namespace game
 		private ResourceList pause_price;
 		private Stage stage;
 		
-		private bool altar_active = true;
+		private bool altar_active = false;
 		private bool init_pause = true;
 
 		public bool reset_enemies_respawn;

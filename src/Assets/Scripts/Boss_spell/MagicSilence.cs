@@ -26,7 +26,7 @@ namespace game
 			}
 
 			markers.ForEach((m) => m.SetActive(b));
-			markers.ForEach((m) => m.GetComponentInChildren<Animator>().SetTrigger(b?"enable":"disable"));
+			markers.ForEach((m) => m.GetComponentInChildren<Animator>(true).SetTrigger(b?"enable":"disable"));
 
 			altars.ForEach((a) => 
 						{
