@@ -95,6 +95,23 @@ namespace Example
             return Host.Prefab(ice);
         }
 
+        /// <summary>A fire pillar: it lights by itself after a long while ("disable"), or sooner when a spell or a dragon
+        /// lights it; a worker puts it out for mana ("active"). Its fireball flies to its fire.</summary>
+        public static CUniversalObject FirePillar(string goName, Vector3 position)
+        {
+            var pillar = new List<Stage>();
+            for (int k = 0; k < 3; k++)
+            {
+                pillar.Add(TimedStage("disable", 150f));
+                pillar.Add(NewStage("active", Res(Mana, 5), Res(), true, 2f, E_PEOPLE_TYPE.E_WORKER));
+            }
+            CUniversalObject firerain = Uni("firerain", "firerain_title", position, pillar.ToArray());
+            firerain.name = goName;
+            Add<ParticleSystem>(Obj("fireball", firerain.gameObject));
+            Obj("fire", firerain.gameObject).transform.localPosition = new Vector3(0f, 0.5f, 0f);
+            return firerain;
+        }
+
         /// <summary>An enemy's animator controller: moving, stopped, attacking, dying.</summary>
         public static Anim RaiderAnimator()
         {
@@ -295,19 +312,8 @@ namespace Example
             YankeeBuilding mill = Workshop("mill", points[9] + new Vector3(1.5f, 0f, 0f), Food, true);
             CUniversalObject speedAltar = Altar("speed_altar", points[10] + new Vector3(1f, 0f, 0f), 10, 20f, 20f);
             WireAltar(speedAltar, new Action<bool>(Add<SpeedUpController>(speedAltar.gameObject).enableAltar));
-            foreach (int i in new[] { 11, 12 })
-            {
-                var pillar = new List<Stage>();
-                for (int k = 0; k < 3; k++)
-                {
-                    pillar.Add(TimedStage("disable", 150f));
-                    pillar.Add(NewStage("active", Res(Mana, 5), Res(), true, 2f, E_PEOPLE_TYPE.E_WORKER));
-                }
-                CUniversalObject firerain = Uni("firerain", "firerain_title", points[i] + new Vector3(0f, 0.5f, 0f), pillar.ToArray());
-                firerain.name = "firerain_" + i;
-                Add<ParticleSystem>(Obj("fireball", firerain.gameObject));
-                Obj("fire", firerain.gameObject).transform.localPosition = new Vector3(0f, 0.5f, 0f);
-            }
+            FirePillar("firerain_11", points[11] + new Vector3(0f, 0.5f, 0f));
+            FirePillar("firerain_12", points[12] + new Vector3(0f, 0.5f, 0f));
 
             // the village the warming keeps iced: its lumber camp and the warming, thawed for mana until the night
             GameObject village = Obj("north_village");
