@@ -94,6 +94,7 @@ public class Anubis : MonoBehaviour {
             body_effects[current_ability ? 0 : 1].GetComponent<ParticleSystem>().Play();
             CSoundManager.StartSound(this, audioSource, effect_sounds[current_ability ? 0 : 1], 0);
 
+            bool ability = current_ability;
             StartCoroutine(CommonIncludes.doAfterSeconds(cast_anim_timer, delegate
             {   
                 pause_state = false;
@@ -101,7 +102,7 @@ public class Anubis : MonoBehaviour {
                 if (!IsContusion)
                 {
                     slider.gameObject.SetActive(true);
-                    if (current_ability)
+                    if (ability)
                     {
                         burnRandomBonfire();
                     }
