@@ -105,8 +105,8 @@ namespace Example
             Uni("tree", "tree_title", points[10] + new Vector3(0f, 1f, 0f),
                 NewStage("stage1", Res(), Res(Wood, 10), false, 6f, E_PEOPLE_TYPE.E_WORKER), TimedStage("inactive", 60f),
                 NewStage("stage1", Res(), Res(Wood, 10), false, 6f, E_PEOPLE_TYPE.E_WORKER));
-            Workshop("mill", points[12] + new Vector3(-1.5f, 0f, 0f), Food, true);
-            Workshop("house", points[13] + new Vector3(1.5f, 0f, 0f), Gold, true);
+            Workshop("mill", points[12] + new Vector3(-1.5f, 0f, 0f), Food);
+            Workshop("house", points[13] + new Vector3(1.5f, 0f, 0f), Gold);
             Uni("wood", "wood_title", points[14] + new Vector3(-1f, 0f, 0f),
                 NewStage("stage1", Res(), Res(Wood, 20), false, 8f, E_PEOPLE_TYPE.E_WORKER), NewStage("stage2", Res(), Res(Wood, 20), false, 8f, E_PEOPLE_TYPE.E_WORKER));
 

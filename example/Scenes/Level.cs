@@ -290,7 +290,7 @@ namespace Example
                     lc.level_result.transform.Find("continue_button").GetComponent<Button>().onClick.Invoke();
                     return;
                 }
-                CUniversalObject target = lc.objects_list.FirstOrDefault(o => o.config.getCurrentStage() != null && !o.config.getCurrentStage().not_press && o.getVMarkerState() == 0
+                CUniversalObject target = lc.objects_list.FirstOrDefault(o => o.config.getCurrentStage() != null && !o.config.getCurrentStage().not_press && o.GetComponent<Collider2D>().enabled && o.getVMarkerState() == 0
                     && !o.is_working_now && o.config.getCurrentStage().Workers.All(w => w.workerType != E_PEOPLE_TYPE.E_TIME)
                     && lc.EnoughResources(o.config.getCurrentStage().Need.Resources) && CUnitController.Instance.UnitCanCome(o.place_pos, E_PEOPLE_TYPE.E_WORKER));
                 if (target)

@@ -153,14 +153,11 @@ namespace Example
             return enemyBase;
         }
 
-        // A building that is built and upgraded (UpgradeBuilding): each "build" stage's end raises its upgrade. A scene
-        // holding current_upgrade 0 starts it built, as a saved level does; the Exclamation shows when it can be paid.
-        static UpgradeBuilding Upgradable(string name, Vector3 position, ResourceList price, ResourceList upgradePrice, bool built)
+        // A building that stands built and can be upgraded once (UpgradeBuilding), as a saved level holds it
+        // (current_upgrade 0): its "build" stage's end raises the upgrade; the Exclamation shows when it can be paid.
+        static UpgradeBuilding Upgradable(string name, Vector3 position, ResourceList price, ResourceList upgradePrice)
         {
-            CUniversalObject uni = Uni(name, name + "_title", position,
-                NewStage("build", price, Res(), false, 2f, E_PEOPLE_TYPE.E_WORKER),
-                NewStage("build", Res(), Res(), false, 2f, E_PEOPLE_TYPE.E_WORKER),
-                StillStage("done"));
+            CUniversalObject uni = Uni(name, name + "_title", position, NewStage("build", price, Res(), false, 2f, E_PEOPLE_TYPE.E_WORKER), StillStage("done"));
             GameObject go = uni.gameObject;
             GameObject indicator = Obj("indicator", go);
             Add<SpriteRenderer>(Obj("up_image", indicator), "enabled", false);
@@ -170,16 +167,15 @@ namespace Example
             Warns(go, sign, true);
             UpgradeBuilding up = Add<UpgradeBuilding>(go, "upgrades", new List<UpgradeConfig> { new UpgradeConfig { price = upgradePrice, new_work_time = 2f } },
                 "objective_images", new List<Sprite> { Art(name + "_built"), Art(name + "_upgraded") }, "buildplace_objective", Art("buildplace"),
-                "max_upgr_objective", Art(name + "_max"), "current_upgrade", built ? 0 : -1);
+                "max_upgr_objective", Art(name + "_max"), "current_upgrade", 0);
             WhenEnds(uni.config.arr_stage[0], new Action(up.incUpgrade));
-            WhenEnds(uni.config.arr_stage[1], new Action(up.incUpgrade));
             return up;
         }
 
         /// <summary>A building whose workers work inside it (YankeeBuilding): one work place, sent by its button.</summary>
-        static YankeeBuilding Workshop(string name, Vector3 position, Sprite product, bool built)
+        static YankeeBuilding Workshop(string name, Vector3 position, Sprite product)
         {
-            GameObject go = Upgradable(name, position, Res(Wood, 10), Res(Wood, 10, Gold, 10), built).gameObject;
+            GameObject go = Upgradable(name, position, Res(Wood, 10), Res(Wood, 10, Gold, 10)).gameObject;
             Add<Slider>(UI("queue_timing", go));
             Add<Canvas>(UI("build_canvas", go), "enabled", false);
             GameObject canvas = UI("canvas", go);
@@ -200,10 +196,10 @@ namespace Example
             return building;
         }
 
-        /// <summary>A tower that shoots enemies in its radar once built.</summary>
-        static Tower Watchtower(Vector3 position, bool built)
+        /// <summary>A tower that shoots the enemies in its radar while built.</summary>
+        static Tower Watchtower(Vector3 position)
         {
-            GameObject go = Upgradable("tower", position, Res(Wood, 10), Res(Gold, 10), built).gameObject;
+            GameObject go = Upgradable("tower", position, Res(Wood, 10), Res(Gold, 10)).gameObject;
             GameObject bullet = Obj("bullet", go);
             Add<SpriteRenderer>(bullet, "enabled", false);
             CircleCollider2D radar = Add<CircleCollider2D>(Obj("radar", go), "radius", 3f);
@@ -308,8 +304,8 @@ namespace Example
             Uni("chest", "chest_title", points[16] + new Vector3(0.5f, 0.5f, 0f), NewStage("stage1", Res(), Res(Gold, 20), true, 1f, E_PEOPLE_TYPE.E_WORKER));
             Uni("gold_mine", "gold_mine_title", points[7] + new Vector3(0.5f, 0.5f, 0f),
                 NewStage("stage1", Res(Wood, 10), Res(Gold, 30), false, 3f, E_PEOPLE_TYPE.E_WORKER));
-            Tower tower = Watchtower(points[8] + new Vector3(1f, 0.5f, 0f), true);
-            YankeeBuilding mill = Workshop("mill", points[9] + new Vector3(1.5f, 0f, 0f), Food, true);
+            Tower tower = Watchtower(points[8] + new Vector3(1f, 0.5f, 0f));
+            YankeeBuilding mill = Workshop("mill", points[9] + new Vector3(1.5f, 0f, 0f), Food);
             CUniversalObject speedAltar = Altar("speed_altar", points[10] + new Vector3(1f, 0f, 0f), 10, 20f, 20f);
             WireAltar(speedAltar, new Action<bool>(Add<SpeedUpController>(speedAltar.gameObject).enableAltar));
             FirePillar("firerain_11", points[11] + new Vector3(0f, 0.5f, 0f));
@@ -317,7 +313,7 @@ namespace Example
 
             // the village the warming keeps iced: its lumber camp and the warming, thawed for mana until the night
             GameObject village = Obj("north_village");
-            YankeeBuilding camp = Workshop("lumbercamp", points[14] + new Vector3(1f, 0.5f, 0f), Wood, true);
+            YankeeBuilding camp = Workshop("lumbercamp", points[14] + new Vector3(1f, 0.5f, 0f), Wood);
             camp.transform.SetParent(village.transform, true);
             var thaw = new List<Stage>();
             for (int k = 0; k < 2; k++)
