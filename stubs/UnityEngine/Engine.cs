@@ -586,17 +586,16 @@ namespace UnityEngine
             }
             if (type.IsValueType || IsSerializableClass(type))
             {
-                // like Unity, a class that keeps its data in other forms is told before and after it is copied
-                var before = value as ISerializationCallbackReceiver;
-                if (before != null)
-                    before.OnBeforeSerialize();
                 object copy = Activator.CreateInstance(type, true);
                 if (!type.IsValueType)
                     map[value] = copy;
+                // Like Unity, a type that keeps its data in its own way is written out before the copy and read back after.
+                var receiver = value as ISerializationCallbackReceiver;
+                if (receiver != null)
+                    receiver.OnBeforeSerialize();
                 CopyFields(value, copy, map);
-                var after = copy as ISerializationCallbackReceiver;
-                if (after != null)
-                    after.OnAfterDeserialize();
+                if (receiver != null)
+                    ((ISerializationCallbackReceiver)copy).OnAfterDeserialize();
                 return copy;
             }
             return engineType ? value : Skip;

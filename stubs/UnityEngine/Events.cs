@@ -2,7 +2,9 @@
 // persistent ones that a scene wires (a target object and a method name, remapped when the object is copied).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -48,16 +50,17 @@ namespace UnityEngine.Events
             {
                 if (!p.target)
                     continue;
-                object[] given = p.hasArgument ? new[] { p.argument } : args;
-                MethodInfo m = p.target.GetType().GetMethod(p.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
-                    null, Array.ConvertAll(given, a => a.GetType()), null) ?? p.target.GetType().GetMethod(p.method, Type.EmptyTypes);
+                MethodInfo m = p.hasArgument
+                    ? p.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).First(x => x.Name == p.method && x.GetParameters().Length == 1)
+                    : p.target.GetType().GetMethod(p.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                        null, Array.ConvertAll(args, a => a.GetType()), null) ?? p.target.GetType().GetMethod(p.method, Type.EmptyTypes);
                 try
                 {
-                    m.Invoke(p.target, m.GetParameters().Length == 0 ? null : given);
+                    m.Invoke(p.target, p.hasArgument ? new[] { p.argument } : m.GetParameters().Length == 0 ? null : args);
                 }
                 catch (TargetInvocationException e)
                 {
-                    throw e.InnerException ?? e;
+                    ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
                 }
             }
             foreach (Delegate d in listeners.ToArray())
