@@ -25,7 +25,7 @@ namespace UnityEngine
             public readonly List<Condition> conditions = new List<Condition>();
         }
 
-        public enum Mode { If, IfNot, Greater, Less, Equals }
+        public enum Mode { If, Greater, Less, Equals }
 
         public struct Condition
         {
@@ -79,7 +79,6 @@ namespace UnityEngine
         public int shortNameHash { get { return nameHash; } }
         public int fullPathHash { get { return pathHash; } }
         public float length { get { return len; } }
-        public float normalizedTime { get { return time; } }
         public bool IsName(string name) { return Animator.StringToHash(name) == nameHash || Animator.StringToHash(name) == pathHash; }
     }
 
@@ -123,13 +122,10 @@ namespace UnityEngine
         public void SetTrigger(int id) { triggers.Add(id); }
         public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
         public void ResetTrigger(int id) { triggers.Remove(id); }
-        public void SetBool(string name, bool value) { values[StringToHash(name)] = value ? 1f : 0f; }
-        public void SetBool(int id, bool value) { values[id] = value ? 1f : 0f; }
         public void SetFloat(string name, float value) { values[StringToHash(name)] = value; }
         public void SetFloat(int id, float value) { values[id] = value; }
         public void SetInteger(string name, int value) { values[StringToHash(name)] = value; }
         public void SetInteger(int id, int value) { values[id] = value; }
-        public float GetFloat(string name) { float v; return values.TryGetValue(StringToHash(name), out v) ? v : 0f; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -172,7 +168,6 @@ namespace UnityEngine
             switch (c.mode)
             {
                 case RuntimeAnimatorController.Mode.If: return triggers.Contains(id) || v != 0f;
-                case RuntimeAnimatorController.Mode.IfNot: return !triggers.Contains(id) && v == 0f;
                 case RuntimeAnimatorController.Mode.Greater: return v > c.threshold;
                 case RuntimeAnimatorController.Mode.Less: return v < c.threshold;
                 default: return v == c.threshold;

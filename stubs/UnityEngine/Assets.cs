@@ -8,7 +8,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGBA32 = 4, DXT1 = 10 }
+    public enum TextureFormat { DXT1 = 10 }
 
     public class Texture : Object
     {
@@ -190,8 +190,6 @@ namespace UnityEngine
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllLines(FilePath, values.Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value)));
         }
-
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
 
         public static int GetInt(string key, int defaultValue = 0)
         {

@@ -12,7 +12,6 @@ namespace UnityEngine
         public Material sharedMaterial;
         public Material[] sharedMaterials = new Material[0];
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
-        public int sortingOrder;
 
         // Like Unity, reading material gives this renderer its own copy.
         public Material material
@@ -51,7 +50,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
     }
 
     public class SkinnedMeshRenderer : Renderer { }
@@ -72,7 +70,7 @@ namespace UnityEngine
                 foreach (Object o in Engine.FindObjects(typeof(Camera)))
                 {
                     var c = (Camera)o;
-                    if (c.enabled && c.CompareTag("MainCamera"))
+                    if (c.enabled && c.tag == "MainCamera")
                         return c;
                 }
                 return null;
@@ -111,7 +109,6 @@ namespace UnityEngine
         public float volume = 1f;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
         [NonSerialized] bool playing, paused;
         [NonSerialized] public float time;
 
@@ -123,8 +120,6 @@ namespace UnityEngine
             paused = false;
             time = 0f;
         }
-
-        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { }
 
         public void Stop() { playing = paused = false; time = 0f; }
         public void Pause() { paused = true; }

@@ -1,5 +1,5 @@
 // A stand-in for the Unity engine (not Unity itself): the player loop. Messages (Awake, OnEnable, Start, Update,
-// LateUpdate, OnDisable, OnDestroy, OnLevelWasLoaded), coroutines, Invoke, deferred Destroy, Instantiate and scene loads.
+// LateUpdate, OnDisable, OnDestroy, OnLevelWasLoaded), coroutines, deferred Destroy, Instantiate and scene loads.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +13,6 @@ namespace UnityEngine
         static readonly List<GameObject> roots = new List<GameObject>();
         static readonly List<GameObject> all = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<Invocation> invocations = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo>[] messages = { new Dictionary<KeyValuePair<Type, string>, MethodInfo>(), new Dictionary<KeyValuePair<Type, string>, MethodInfo>() };
         internal static int loading;
@@ -309,7 +308,6 @@ namespace UnityEngine
             {
                 Sleep(b);
                 StopCoroutines(b as MonoBehaviour, r => true);
-                CancelInvoke(b as MonoBehaviour, null);
                 if (b.awoken)
                     Call(b, "OnDestroy");
             }
@@ -406,45 +404,6 @@ namespace UnityEngine
                 if (other != null && !other.done)
                     continue;
                 Step(c);
-            }
-        }
-
-        // ---- Invoke ----
-
-        class Invocation
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public float at, repeat;
-        }
-
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            invocations.Add(new Invocation { owner = owner, method = method, at = Time.time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            invocations.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invocations.Exists(i => i.owner == owner && i.method == method);
-        }
-
-        static void RunInvocations()
-        {
-            foreach (Invocation i in invocations.ToArray())
-            {
-                if (Time.time < i.at || !invocations.Contains(i))
-                    continue;
-                if (i.repeat > 0f)
-                    i.at += i.repeat;
-                else
-                    invocations.Remove(i);
-                if (i.owner && i.owner.isActiveAndEnabled)
-                    CallMessage(i.owner, i.method, null, false);
             }
         }
 
@@ -629,7 +588,6 @@ namespace UnityEngine
                     Call(b, "Update");
                     b.EngineUpdate();
                 }
-            RunInvocations();
             Resume(false);
             foreach (Behaviour b in active)
                 if (b.started && b.isActiveAndEnabled)
@@ -656,7 +614,6 @@ namespace UnityEngine
             foreach (GameObject go in roots.ToArray())
                 DestroyNow(go);
             coroutines.Clear();
-            invocations.Clear();
             doomed.Clear();
             pendingScene = null;
             loading = 0;
@@ -723,8 +680,5 @@ namespace UnityEngine
         public override bool keepWaiting { get { return predicate(); } }
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
-    }
+    public class AsyncOperation : YieldInstruction { }
 }

@@ -29,8 +29,6 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { listeners.Clear(); }
 
-        public int GetPersistentEventCount() { return persistentCalls.Count; }
-
         /// <summary>Not Unity: what the editor does when a scene wires the event to a component's or object's method.</summary>
         public void AddPersistentListener(Delegate call)
         {
@@ -72,7 +70,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void Invoke() { InvokeAll(new object[0]); }
     }
 
@@ -80,7 +77,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
         public void Invoke(T0 arg0) { InvokeAll(new object[] { arg0 }); }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour, ICanvasElement
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
@@ -99,8 +98,6 @@ namespace UnityEngine.UI
         public OnValidateInput onValidateInput;
         [SerializeField] string m_Text = "";
 
-        public bool isFocused { get; private set; }
-
         public string text
         {
             get { return m_Text; }
@@ -114,7 +111,8 @@ namespace UnityEngine.UI
             }
         }
 
-        public void ActivateInputField() { isFocused = true; }
+        // The keyboard focus; nothing here reads it.
+        public void ActivateInputField() { }
 
         /// <summary>Not Unity: a key typed by the player, passed through onValidateInput as Unity does.</summary>
         public void Type(char c)
@@ -143,12 +141,7 @@ namespace UnityEngine.EventSystems
     public abstract class AbstractEventData { }
     public class BaseEventData : AbstractEventData { }
 
-    public class PointerEventData : BaseEventData
-    {
-        public enum InputButton { Left, Right, Middle }
-        public InputButton button;
-        public Vector2 position;
-    }
+    public class PointerEventData : BaseEventData { }
 
     public class EventTrigger : MonoBehaviour { }
 }
