@@ -50,12 +50,12 @@ namespace Example
         public static Anim WorkerController()
         {
             var c = new Anim();
-            foreach (string s in new[] { "InHome", "RunTo", "Work", "GoBack", "GoBackWithBag", "PanickGoHome", "PauseWait", "Fight", "Dance" })
+            foreach (string s in new[] { "InHome", "RunTo", "Work", "GoBack", "GoBackWithBag", "PanickGoHome", "PauseWait", "Fight", "Dance", "RunToFight" })
                 c.AddState(s, 1f, true);
-            foreach (string s in new[] { "empty", "idle1", "idle", "military_idle", "work" })
+            foreach (string s in new[] { "empty", "idle1", "idle", "military_idle", "work", "captive" })
                 c.AddState(s, 1f, true, 1);
             c.AddTransition(null, "RunTo", -1, Anim.Trigger("GoToWork"));
-            c.AddTransition(null, "GoToFight", -1, Anim.Trigger("GoToFight"));
+            c.AddTransition(null, "RunToFight", -1, Anim.Trigger("GoToFight"));
             c.AddTransition("RunTo", "Work", -1, Anim.Trigger("Arived"));
             c.AddTransition("Work", "GoBack", -1, Anim.Trigger("FinishWork"));
             c.AddTransition(null, "GoBackWithBag", -1, Anim.Trigger("FinishWorkWithBag"));
@@ -84,6 +84,7 @@ namespace Example
             GameObject image = Obj("image", unit);
             Add<SpriteRenderer>(image);
             Add<Animator>(image, "runtimeAnimatorController", WorkerController());
+            Add<SkinnedMeshRenderer>(Obj("body", image), "sharedMaterials", new[] { new Material((Shader)null) { name = "worker_material" } });
             Add<BoxCollider>(Obj("radar_zone", unit), "size", new Vector3(2f, 2f, 10f));
             GameObject sound = Obj("sound", unit);
             Add<AudioSource>(sound, "playOnAwake", false);
@@ -289,7 +290,7 @@ namespace Example
                     lc.level_result.transform.Find("continue_button").GetComponent<Button>().onClick.Invoke();
                     return;
                 }
-                CUniversalObject target = lc.objects_list.FirstOrDefault(o => o.config.getCurrentStage() != null && o.getVMarkerState() == 0
+                CUniversalObject target = lc.objects_list.FirstOrDefault(o => o.config.getCurrentStage() != null && !o.config.getCurrentStage().not_press && o.getVMarkerState() == 0
                     && !o.is_working_now && o.config.getCurrentStage().Workers.All(w => w.workerType != E_PEOPLE_TYPE.E_TIME)
                     && lc.EnoughResources(o.config.getCurrentStage().Need.Resources) && CUnitController.Instance.UnitCanCome(o.place_pos, E_PEOPLE_TYPE.E_WORKER));
                 if (target)

@@ -36,6 +36,21 @@ namespace UnityEngine
 
         public readonly List<State> states = new List<State>();
         public readonly List<Transition> transitions = new List<Transition>();
+        public readonly Dictionary<int, string> layerNames = new Dictionary<int, string>();
+
+        /// <summary>Not Unity: names a layer as the asset does (a state's full path is "layer.state"); unnamed layers
+        /// keep the editor's names, "Base Layer" and "Layer N".</summary>
+        public RuntimeAnimatorController NameLayer(int layer, string layerName)
+        {
+            layerNames[layer] = layerName;
+            return this;
+        }
+
+        internal string LayerName(int layer)
+        {
+            string n;
+            return layerNames.TryGetValue(layer, out n) ? n : Animator.LayerName(layer);
+        }
 
         /// <summary>Not Unity: adds a state of a layer as the asset holds it; a layer's first state is its default.</summary>
         public RuntimeAnimatorController AddState(string stateName, float length = 1f, bool loop = false, int layer = 0)
@@ -67,7 +82,7 @@ namespace UnityEngine
 
         internal State Find(int hash, int layer)
         {
-            return states.Find(s => (layer < 0 || s.layer == layer) && (Animator.StringToHash(s.name) == hash || Animator.StringToHash(Animator.LayerName(s.layer) + "." + s.name) == hash));
+            return states.Find(s => (layer < 0 || s.layer == layer) && (Animator.StringToHash(s.name) == hash || Animator.StringToHash(LayerName(s.layer) + "." + s.name) == hash));
         }
     }
 
@@ -139,7 +154,7 @@ namespace UnityEngine
             return new AnimatorStateInfo
             {
                 nameHash = StringToHash(s.name),
-                pathHash = StringToHash(LayerName(layerIndex) + "." + s.name),
+                pathHash = StringToHash(runtimeAnimatorController.LayerName(layerIndex) + "." + s.name),
                 len = s.length / Math.Max(Math.Abs(speed), 1e-6f),
                 time = normalized[layerIndex]
             };

@@ -18,6 +18,7 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string method;
+            public object argument;
         }
 
         internal List<PersistentCall> persistentCalls = new List<PersistentCall>();
@@ -33,12 +34,20 @@ namespace UnityEngine.Events
             persistentCalls.Add(new PersistentCall { target = call.Target as Object, method = call.Method.Name });
         }
 
+        /// <summary>Not Unity: the same with an argument set in the scene (a static parameter), passed instead of the event's.</summary>
+        public void AddPersistentListener(Delegate call, object argument)
+        {
+            persistentCalls.Add(new PersistentCall { target = call.Target as Object, method = call.Method.Name, argument = argument });
+        }
+
         protected void InvokeAll(object[] args)
         {
+            object[] eventArgs = args;
             foreach (PersistentCall p in persistentCalls.ToArray())
             {
                 if (!p.target)
                     continue;
+                args = p.argument != null ? new[] { p.argument } : eventArgs;
                 MethodInfo m = p.target.GetType().GetMethod(p.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
                     null, Array.ConvertAll(args, a => a.GetType()), null) ?? p.target.GetType().GetMethod(p.method, Type.EmptyTypes);
                 try
@@ -51,7 +60,7 @@ namespace UnityEngine.Events
                 }
             }
             foreach (Delegate d in listeners.ToArray())
-                d.DynamicInvoke(args);
+                d.DynamicInvoke(eventArgs);
         }
     }
 

@@ -383,7 +383,7 @@ namespace game
             return t == E_PEOPLE_TYPE.E_DOG || t == E_PEOPLE_TYPE.E_HERO || t == E_PEOPLE_TYPE.E_WIFE;
         }
 
-        public List<CWorker> getWorkersInZone(Bounds zone, bool only_workers = true)
+        public List<CWorker> getWorkersInZone(Bounds zone, bool only_workers = false)
         {
             List<CWorker> result = new List<CWorker>();
             foreach (CWorker w in workers)

@@ -361,7 +361,7 @@ namespace game
 
             if (damage >= 0)
             {
-                if (immune_type == IMMUNE_TYPE.NONE)
+                if (immune_type != IMMUNE_TYPE.NONE)
                 {
                     return;
                 }

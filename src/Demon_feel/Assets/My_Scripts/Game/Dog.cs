@@ -48,7 +48,7 @@ namespace game
                     cursor_over_protect = false;
                 });
                 
-                canvas_marker.GetComponentInChildren<Canvas>().worldCamera = GameObject.Find("Main Camera").GetComponent<Camera>();
+                canvas_marker.GetComponentInChildren<Canvas>(true).worldCamera = GameObject.Find("Main Camera").GetComponent<Camera>();
             }
 
             weapon = GetComponent<FightingWeapon>();

@@ -1,0 +1,352 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using game;
+using UnityEngine;
+using UnityEngine.UI;
+using Anim = UnityEngine.RuntimeAnimatorController;
+
+namespace Example
+{
+    // What a level holds for its enemies, as the scene and the prefab assets hold it: the enemy controller with its bases and
+    // their paths (Graf components named by path_name), enemy prefabs with the children and animator states their scripts
+    // look up, the warriors that fight them (hero, wife, mercenaries, the dog from its kennel) and the objects they spoil.
+    public static partial class Scenes
+    {
+        /// <summary>An enemy's animator controller: layer "Base" walks, fights, works and dies; layer 1 plays the extra moves.</summary>
+        public static Anim EnemyAnimator()
+        {
+            var c = new Anim().NameLayer(0, "Base");
+            foreach (string s in new[] { "Idle", "Move", "Attack", "Work", "MoveWithBag" })
+                c.AddState(s, 1f, true);
+            c.AddState("Die", 1f);
+            c.AddState("empty", 1f, true, 1).AddState("kick", 0.5f, false, 1).AddState("birth", 1f, false, 1);
+            c.AddTransition(null, "Move", -1, Anim.Trigger("Move"));
+            c.AddTransition(null, "Idle", -1, Anim.Trigger("Stop"));
+            c.AddTransition(null, "Attack", -1, Anim.Trigger("Attack"));
+            c.AddTransition(null, "Work", -1, Anim.Trigger("Work"));
+            c.AddTransition(null, "MoveWithBag", -1, Anim.Trigger("MoveWithBag"));
+            c.AddTransition(null, "Die", -1, Anim.Trigger("LosingFight"));
+            c.AddTransition(null, "empty", -1, Anim.Trigger("ResetWorkingLayer"));
+            return c;
+        }
+
+        /// <summary>An enemy prefab: the enemy script on the root with its sprite (the enemy's counter) and click zone, the
+        /// animated "image", the "radar_zone", a marker shown while a warrior is sent; more children by the caller.</summary>
+        public static T EnemyPrefab<T>(string name, float hp, float speed, Action<GameObject> children, params object[] fields) where T : CEnemy
+        {
+            GameObject go = Obj(name);
+            Add<SpriteRenderer>(go, "sprite", Art(name));
+            Add<BoxCollider>(go, "size", new Vector3(1.5f, 1.5f, 1f));
+            GameObject image = Obj("image", go);
+            Add<SpriteRenderer>(image);
+            Add<Animator>(image, "runtimeAnimatorController", EnemyAnimator());
+            Add<BoxCollider>(Obj("radar_zone", go), "size", new Vector3(2.5f, 2.5f, 1f));
+            GameObject marker = Obj("marker_" + name);
+            Add<SpriteRenderer>(marker, "sprite", Art("enemy_marker"));
+            Obj("bubble_pos", marker).transform.localPosition = new Vector3(0f, 1.5f, 0f);
+            Host.Prefab(marker);
+            if (children != null)
+                children(go);
+            T enemy = Add<T>(go, "max_HP", hp, "speed", speed, "marker", marker);
+            for (int i = 0; i + 1 < fields.Length; i += 2)
+                Set(enemy, (string)fields[i], fields[i + 1]);
+            return Host.Prefab(enemy);
+        }
+
+        /// <summary>A body that fades out (its own material), as the skinned meshes of the undead have.</summary>
+        static void Body(GameObject parent, string name)
+        {
+            Add<SkinnedMeshRenderer>(Obj(name, parent), "sharedMaterials", new[] { new Material((Shader)null) { name = name } });
+        }
+
+        /// <summary>An enemy base as the controller's list holds it (private fields are serialized and set by the scene).</summary>
+        public static EnemyBase Base(string path, CEnemy prefab, float startTimer, float timer, bool day = true, CUniversalObject block = null)
+        {
+            var b = new EnemyBase { path_name = path, enemyPrefrab = prefab, Timer = timer, block_object = block, block_some_objects = new List<CUniversalObject>() };
+            Set(b, "StartTimer", startTimer);
+            Set(b, "day_or_night", day);
+            return b;
+        }
+
+        /// <summary>The level's enemy controller with its bases and one Graf per path (points in the level's coordinates).</summary>
+        public static CEnemyController EnemyController(Dictionary<string, Vector3[]> paths, params EnemyBase[] bases)
+        {
+            GameObject go = Obj("EnemyController");
+            foreach (var p in paths)
+                Add<Graf>(go, "graph_name", p.Key, "points", new List<Vector3>(p.Value));
+            return Add<CEnemyController>(go, "enemies_base", new List<EnemyBase>(bases));
+        }
+
+        /// <summary>A warrior placed in the scene (hero, wife, mercenary): a unit with its weapon.</summary>
+        public static CHero Warrior(string name, E_PEOPLE_TYPE type, Vector3 position, float damage, float attackSpeed = 1f)
+        {
+            CHero unit = Unit<CHero>(name, type, Art(name));
+            unit.transform.position = position;
+            Add<FightingWeapon>(unit.gameObject, "damage", damage, "attack_speed", attackSpeed);
+            return unit;
+        }
+
+        /// <summary>Calls a method of a scene object with an argument set in the scene when the event fires.</summary>
+        static void Wire(UnityEngine.Events.UnityEventBase e, UnityEngine.Object target, string method, object argument = null)
+        {
+            Type arg = argument == null ? null : argument.GetType();
+            Type type = arg == null ? typeof(Action) : typeof(Action<>).MakeGenericType(arg);
+            Delegate call = Delegate.CreateDelegate(type, target, method);
+            if (argument == null)
+                e.AddPersistentListener(call);
+            else
+                e.AddPersistentListener(call, argument);
+        }
+
+        /// <summary>After this stage the object goes on to the given stage (its end event sets NextStage, as the scene wires it).</summary>
+        static Stage Then(Stage s, CUniversalObject o, int nextStage)
+        {
+            Wire(s.interaction.EndInteraction, o, "set_NextStage", nextStage);
+            return s;
+        }
+
+        static CUniversalObject Loop(CUniversalObject o, params int[] next)
+        {
+            for (int i = 0; i < next.Length; i++)
+                if (next[i] > 0)
+                    Then(o.config.arr_stage[i], o, next[i]);
+            return o;
+        }
+
+        /// <summary>A food field: harvested ("active"), then it grows again ("cooldown"); spoiled ("reset") it lies in "dust"
+        /// until a worker clears it.</summary>
+        public static CUniversalObject FoodField(Vector3 position)
+        {
+            CUniversalObject field = Uni("food_field", "food_field_title", position,
+                NewStage("active", Res(), Res(Food, 10), true, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("cooldown", Res(), Res(), false, 8f, E_PEOPLE_TYPE.E_TIME),
+                NewStage("reset", Res(), Res(), false, 0f),
+                NewStage("dust", Res(Wood, 5), Res(), false, 2f, E_PEOPLE_TYPE.E_WORKER));
+            return Loop(field, 0, 1, 4, 2);
+        }
+
+        /// <summary>The ice a worker is frozen in: a worker breaks it for mana before the time runs out.</summary>
+        static CUniversalObject IcePrefab()
+        {
+            CUniversalObject ice = Uni("ice", "ice_title", Vector3.zero, NewStage("press_stage", Res(Mana, 5), Res(), true, 1f, E_PEOPLE_TYPE.E_WORKER));
+            Add<Slider>(UI("freeze_timing", ice.gameObject));
+            return Host.Prefab(ice);
+        }
+
+        static Vector3 P(float x, float y) { return new Vector3(x, y, 0f); }
+
+        static string At(Component c) { return string.Format("({0:0.0}, {1:0.0})", c.transform.position.x, c.transform.position.y); }
+
+        // Prints what the player sees of the fight: enemies coming and going, hits, workers panicking, caught or frozen,
+        // warriors sent. With AutoPlay, every two seconds it clicks an enemy that no warrior is after.
+        static void WatchEnemies()
+        {
+            var seen = new Dictionary<CPeople, string>();
+            var clicked = new Dictionary<CEnemy, float>();
+            float next = 0f;
+            OnFrame(() =>
+            {
+                if (!CEnemyController.Instance || !CUnitController.Instance)
+                    return;
+                var people = new List<CPeople>(CEnemyController.Instance.getAllEnemies(true).Cast<CPeople>());
+                people.AddRange(CUnitController.Instance.getWorkers().Cast<CPeople>());
+                people = people.Distinct().Where(p => p && p.gameObject.activeInHierarchy && Get<List<Renderer>>(p, "AllRenderer").Count > 0).ToList();
+                foreach (CPeople p in people)
+                {
+                    string now = Describe(p), was;
+                    if (seen.TryGetValue(p, out was) && was != now && now != null)
+                        Console.WriteLine("  " + p.name.Replace("(Clone)", "") + " " + At(p) + ": " + now);
+                    seen[p] = now;
+                }
+                if (!AutoPlay || Time.time < next)
+                    return;
+                next = Time.time + 2f;
+                float last;
+                CEnemy target = people.OfType<CEnemy>().FirstOrDefault(e => e.isVisible() && !e.target_setted && e.isFreedom()
+                    && (!clicked.TryGetValue(e, out last) || Time.time > last + 15f));
+                if (target)
+                {
+                    clicked[target] = Time.time;
+                    Console.WriteLine("  click: " + target.name.Replace("(Clone)", ""));
+                    target.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+                    target.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+                }
+            });
+        }
+
+        static string Describe(CPeople p)
+        {
+            var e = p as CEnemy;
+            if (e)
+                return !e.isVisible() ? "gone" : !e.isAlive() ? "dies" : e.fight_enable ? "fights" : e.target_setted ? "is targeted" : "walks";
+            var w = (CWorker)p;
+            var weapon = w.GetComponent<FightingWeapon>();
+            if (weapon && weapon.target_enemy)
+                return (weapon.active ? "fights " : "goes for ") + weapon.target_enemy.name.Replace("(Clone)", "");
+            if (w.GetComponent<WorkerIceBlock>())
+                return "frozen";
+            if (w.getCurrentStateInfo().IsName("PanickGoHome"))
+                return "panics";
+            if (w.getCurrentStateInfo().IsName("PauseWait"))
+                return "is held";
+            return null;
+        }
+
+        /// <summary>The dog's prefab: a unit with its weapon and the command marker (sit / guard) its script instantiates.</summary>
+        static Dog DogPrefab()
+        {
+            Dog dog = Unit<Dog>("dog", E_PEOPLE_TYPE.E_DOG, Art("dog"));
+            Add<FightingWeapon>(dog.gameObject, "damage", 1f);
+            GameObject marker = Obj("dog_marker");
+            GameObject canvas = UI("canvas", marker);
+            Add<Canvas>(canvas);
+            foreach (string b in new[] { "free_button", "protect_button" })
+            {
+                GameObject button = UI(b, canvas);
+                Add<Image>(button);
+                Add<SimpleButton>(button);
+            }
+            dog.canvas_marker = Host.Prefab(marker);
+            return Host.Prefab(dog);
+        }
+
+        static void Add(GameObject parent, string child, bool active = true)
+        {
+            Add<SpriteRenderer>(Obj(child, parent, active), "sprite", Art(child), "sharedMaterial", new Material((Shader)null));
+        }
+
+        // Level 3: the simple enemies. The castle at the bottom with the dog's kennel. Skeletons walk the west road by the tree,
+        // the witch walks the south-west by night by the spring, boars come to the field in the east, a goblin woodcutter takes the
+        // sawmill in the south-east, mushrooms grow on the north-west road to the well, goblins walk by their base on the north-east
+        // road to the gold mine, the succubus loops round the orchard in the far north-west, scorpions come over the bridge in the
+        // far north-east once it is built, and the unicorn grazes in the north by its food.
+        [Scene("Level_3")]
+        static void Level_3()
+        {
+            Vector3[] points =
+            {
+                P(0, -6), P(1.5f, -6), P(-1.5f, -6), P(0, -7.5f), P(0, -3),
+                P(-4, -3), P(-8, -3), P(-12, -3),
+                P(4, -3), P(8, -3), P(12, -3),
+                P(0, 1), P(-4, 1), P(-8, 1), P(-12, 1),
+                P(4, 1), P(8, 1), P(12, 1),
+                P(0, 5), P(-6, 5), P(6, 5), P(-12, 5), P(12, 5), P(15, 5),
+                P(-5, -7), P(-10, -7), P(5, -7), P(10, -7), P(14, -7),
+                P(0, 7.5f), P(4, 7.5f), P(-4, 7.5f)
+            };
+            int[] edges = { 0, 1, 0, 2, 0, 3, 0, 4, 4, 5, 5, 6, 6, 7, 4, 8, 8, 9, 9, 10, 4, 11, 11, 12, 12, 13, 13, 14,
+                11, 15, 15, 16, 16, 17, 11, 18, 18, 19, 19, 21, 18, 20, 20, 22, 22, 23, 2, 24, 24, 25, 1, 26, 26, 27, 27, 28, 18, 29, 29, 30, 29, 31 };
+            Func<int, Vector3> at = i => points[i];
+            var skeletons = new CObective { inventory_name = Art("skeleton"), need_count = 2, dict_text = "objective_skeletons" };
+            Level level = LevelBase(points, edges, points[0], 3, Res(Food, 30, Wood, 30, Gold, 20, Mana, 20),
+                skeletons, new CObective { object_name = "orchard", object_stage = -1, need_count = 1, dict_text = "objective_orchard" });
+            level.config.weather = E_WEATHER_TYPE.NIGHT;
+            level.config.day_time = 45f;
+            level.config.weather_time = 25f;
+
+            Uni("tree", "tree_title", P(-8, -4.2f),
+                NewStage("stage1", Res(), Res(Wood, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("stage2", Res(), Res(Wood, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
+            Uni("spring", "spring_title", P(-10, -5.8f), NewStage("stage1", Res(), Res(Mana, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
+            FoodField(P(8, -4.2f));
+            CUniversalObject sawmill = Loop(Uni("sawmill", "sawmill_title", P(10, -5.8f),
+                NewStage("ready", Res(), Res(Wood, 10), true, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("inactive", Res(), Res(), false, 10f, E_PEOPLE_TYPE.E_TIME)), 0, 1);
+            Add(sawmill.gameObject, "enemy_marker");
+            Add(sawmill.gameObject, "marker_red", false);
+            Uni("well", "well_title", P(-8, 2.2f), NewStage("stage1", Res(), Res(Mana, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
+            Uni("gold_mine", "gold_mine_title", P(8, 2.2f), NewStage("stage1", Res(), Res(Gold, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("stage2", Res(), Res(Gold, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
+            Uni("orchard", "orchard_title", P(-12, 6.2f), NewStage("stage1", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("stage2", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER), NewStage("stage3", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
+            Stage broken = NewStage("stage1", Res(Wood, 10), Res(), true, 2f, E_PEOPLE_TYPE.E_WORKER);
+            broken.danger = true;
+            CUniversalObject bridge = Uni("bridge", "bridge_title", at(22), broken);
+
+            // the goblins' base: a kicked worker is held there until the hero buys them free
+            Stage captive = NewStage("captive", Res(), Res(), false, 1f, E_PEOPLE_TYPE.E_HERO);
+            captive.not_press = true;
+            CUniversalObject goblinBase = Uni("goblin_base", "goblin_base_title", P(13, 1.8f), captive);
+            var icon = Add<SpriteRenderer>(Obj("worker_icon", goblinBase.gameObject), "sprite", Art("worker"), "enabled", false);
+            GoblinBaseController holder = Add<GoblinBaseController>(goblinBase.gameObject, "freedom_sprite", Gold, "worker_icon", icon,
+                "freedom_price", 10f, "captive_res", Art("captive"));
+            Wire(captive.interaction.EndInteraction, holder, "freeWorkers");
+            Then(captive, goblinBase, 1);
+
+            // the kennel: built, the dog comes out
+            CUniversalObject kennel = Uni("kennel", "kennel_title", P(-2.5f, -7.2f), NewStage("build", Res(Wood, 5), Res(), true, 1f, E_PEOPLE_TYPE.E_WORKER));
+            Obj("offset_point", kennel.gameObject);
+            AddWorker addDog = Add<AddWorker>(kennel.gameObject, "WorkerPrefrab", DogPrefab(), "anim_name", "idle", "dance_timer", 1f);
+            Wire(kennel.config.arr_stage[0].interaction.EndInteraction, addDog, "add");
+
+            // the unicorn's food: a worker sows it, then it is ready for the unicorn, who eats it and it must be sown again
+            Stage ready = NewStage("ready_stage", Res(), Res(), false, 0f);
+            ready.not_press = true;
+            CUniversalObject food = Uni("unicorn_food", "unicorn_food_title", P(4, 8.3f),
+                NewStage("sow", Res(Food, 5), Res(), true, 1f, E_PEOPLE_TYPE.E_WORKER), ready);
+            Then(ready, food, 1);
+            GameObject plate = food.transform.Find("main_image").gameObject;
+            for (int i = 2; i <= 4; i++)
+                Add<SpriteRenderer>(Obj(i.ToString(), plate), "sprite", Art("unicorn_food" + i), "enabled", i == 4, "sharedMaterial", new Material((Shader)null));
+            Unicorn unicorn = Unit<Unicorn>("unicorn", E_PEOPLE_TYPE.E_UNICORN, Art("unicorn"));
+            unicorn.transform.position = at(29);
+            Set(unicorn, "eat_timer", 6f);
+            Set(unicorn, "invisible_wait_state", false);
+            ((Anim)unicorn.GetComponentInChildren<Animator>().runtimeAnimatorController).AddState("eating", 1f, true, 1).AddState("micro_attack", 1f, false, 1);
+            Add<FightingWeapon>(unicorn.gameObject, "damage", 1f, "enabled", false);
+
+            CUniversalObject ice = IcePrefab();
+            CEnemy skeleton = EnemyPrefab<EnemySkeleton>("skeleton", 3f, 1.5f, go =>
+            {
+                GameObject death = Obj("image_death", go, false);
+                Body(death, "body");
+                Body(death, "Cloth");
+            }, "enemy_type", E_ENEMY_TYPES.ENEMY_SKELETON);
+            CEnemy witch = EnemyPrefab<EnemyWitch>("witch", 3f, 1.5f, go => Body(go.transform.Find("image").gameObject, "body"),
+                "enemy_type", E_ENEMY_TYPES.ENEMY_WITCH, "iceblock_prefab", ice);
+            CEnemy boar = EnemyPrefab<EnemyBoar>("boar", 3f, 2f, null, "enemy_type", E_ENEMY_TYPES.ENEMY_BOAR, "work_timer", 3f);
+            CEnemy woodcutter = EnemyPrefab<EnemyGoblinWoodcutter>("goblin_woodcutter", 3f, 2f, null, "enemy_type", E_ENEMY_TYPES.ENEMY_GOBLIN,
+                "all_targets", new List<CUniversalObject> { sawmill }, "dog_scary_need", Res(Food, 5));
+            CEnemy shroom = EnemyPrefab<EnemyShroom>("shroom", 3f, 1.5f, go =>
+            {
+                Body(go, "cap");
+                Add<BoxCollider>(Obj("dust_zone", go), "size", new Vector3(6f, 6f, 1f), "enabled", false);
+                Add<ParticleSystem>(Obj("dust", go));
+            }, "enemy_type", E_ENEMY_TYPES.ENEMY_SHROOM);
+            Set(shroom, "DustZone", shroom.transform.Find("dust_zone").GetComponent<Collider>());
+            Set(shroom, "Dust", shroom.transform.Find("dust").GetComponent<ParticleSystem>());
+            CEnemy goblin = EnemyPrefab<EnemyGoblin>("goblin", 3f, 1.5f,
+                go => Add<BoxCollider>(Obj("kick_zone", go), "size", new Vector3(1.5f, 1.5f, 1f)),
+                "enemy_type", E_ENEMY_TYPES.ENEMY_GOBLIN, "dog_scary_need", Res(Food, 5));
+            Set(goblin, "kick_zone", goblin.transform.Find("kick_zone").GetComponent<Collider>());
+            CEnemy succubus = EnemyPrefab<EnemySuccubus>("succubus", 3f, 1.5f, null, "enemy_type", E_ENEMY_TYPES.ENEMY_SUCCUB);
+            CEnemy scorpion = EnemyPrefab<EnemyScorpion>("scorpion", 3f, 1.5f, null, "enemy_type", E_ENEMY_TYPES.ENEMY_SCORPION, "iceblock_prefab", ice);
+
+            EnemyController(new Dictionary<string, Vector3[]>
+                {
+                    { "skeleton_path", new[] { at(7), at(6), at(5) } },
+                    { "witch_path", new[] { at(25), at(24), at(25) } },
+                    { "boar_path", new[] { at(10), at(9) } },
+                    { "woodcutter_path", new[] { at(28), at(27) } },
+                    { "shroom_path", new[] { at(14), at(13), at(12) } },
+                    { "goblin_path", new[] { at(17), at(16), at(15) } },
+                    { "succubus_path", new[] { at(19), at(21), at(19) } },
+                    { "scorpion_path", new[] { at(23), at(22), at(20) } },
+                    { "unicorn", new[] { at(29), at(31) } },
+                },
+                Base("skeleton_path", skeleton, 3f, 5f),
+                Base("witch_path", witch, 1f, 20f, false),
+                Base("boar_path", boar, 4f, 20f),
+                Base("woodcutter_path", woodcutter, 6f, 20f),
+                Base("shroom_path", shroom, 2f, 20f),
+                Base("goblin_path", goblin, 3f, 15f),
+                Base("succubus_path", succubus, 5f, 20f),
+                Base("scorpion_path", scorpion, 2f, 20f, true, bridge));
+
+            Warrior("hero", E_PEOPLE_TYPE.E_HERO, points[0], 1f);
+            PlayLevel(level);
+            WatchEnemies();
+        }
+    }
+}
