@@ -19,13 +19,32 @@ namespace Tests
         static CWorker Worker(CUniversalObject target) { return CUnitController.Instance.getWorkers().FirstOrDefault(w => w.getTarget() == target); }
         static EnemyBase Base(string path) { return CEnemyController.Instance.enemies_base.First(b => b.path_name == path); }
         static T Enemy<T>() where T : CEnemy { return CEnemyController.Instance.getAllEnemies(true).OfType<T>().First(); }
-        static bool Shown(CEnemy e) { return e.isVisible() && e.isAlive(); }
+        static bool Shown(CEnemy e) { return e.isAlive() && e.isVisible(); }
 
         static Play StartLevel(string scene = "Level_3")
         {
             var play = new Play(scene);
             play.Run(0.5f);
             return play;
+        }
+
+        /// <summary>Runs frames of dt seconds until the condition holds; fails after the given seconds of game time.</summary>
+        static void Wait(System.Func<bool> condition, float seconds = 60f, float dt = 0.05f)
+        {
+            float end = Time.time + seconds;
+            while (!condition())
+            {
+                Assert.True(Time.time < end, "timed out");
+                Host.Frame(dt);
+            }
+        }
+
+        static int Award(string name)
+        {
+            foreach (object a in Get<System.Collections.IList>(CInGameAwards.Instance, "awards"))
+                if (Get<string>(a, "name") == name)
+                    return Get<int>(a, "count");
+            return -1;
         }
 
         static CWorker Send(Play play, CUniversalObject target)
@@ -36,13 +55,30 @@ namespace Tests
             return worker;
         }
 
-        static void Kill(Play play, CEnemy enemy)
+        static T Appears<T>() where T : CEnemy
         {
-            play.Until(() => Shown(enemy));
-            Play.Click(enemy);
-            play.Until(() => !enemy.isAlive());
+            T enemy = null;
+            Wait(() => CEnemyController.Instance.getAllEnemies(true).OfType<T>().Any(e => Shown(enemy = e)));
+            return enemy;
         }
 
+        static void Kill(CEnemy enemy)
+        {
+            Wait(() => Shown(enemy));
+            Play.Click(enemy);
+            Wait(() => !enemy.isAlive());
+        }
+
+        static CWorker BuildKennel(Play play)
+        {
+            Send(play, Uni("kennel"));
+            CWorker dog = null;
+            Wait(() => (dog = Unit(E_PEOPLE_TYPE.E_DOG)) != null && dog.isFreeState());
+            return dog;
+        }
+
+        static bool Panics(CWorker w) { return w.getCurrentStateInfo().IsName("PanickGoHome"); }
+        static bool Held(CWorker w) { return w.getCurrentStateInfo().IsName("PauseWait"); }
         [Fact]
         public void EnemiesComeOnTheirTimerWalkTheirPathAndComeBackAfterDeathTillTheObjectiveIsMet()
         {
@@ -59,7 +95,7 @@ namespace Tests
                 play.Until(() => skeleton.transform.position.x > -4.1f);
                 play.Until(() => (west = Mathf.Min(west, skeleton.transform.position.x)) < -6f);
 
-                Kill(play, skeleton);
+                Kill(skeleton);
                 Assert.Equal(1, Stock(Art("skeleton")));
                 play.Until(() => !skeleton.isVisible());
                 Assert.Equal(0, Base("skeleton_path").currentCount);
@@ -67,7 +103,7 @@ namespace Tests
                 Assert.False(skeleton.isVisible());
                 play.Until(() => skeleton.isVisible(), 2f);
 
-                Kill(play, skeleton);
+                Kill(skeleton);
                 Assert.True(Level.objectivesController.isObjectiveComplete(Art("skeleton")));
                 play.Run(10f, 0.05f);
                 Assert.False(skeleton.isVisible());
@@ -81,6 +117,82 @@ namespace Tests
                 Assert.True(Base("scorpion_path").Enable);
                 Assert.True(Enemy<EnemyScorpion>().isVisible());
                 Play.Clean();
+            }
+        }
+
+        [Fact]
+        public void AWorkerNearAnEnemyPanicsHomeAndAKickedOneIsHeldByTheGoblinsTillBoughtFree()
+        {
+            using (var play = StartLevel())
+            {
+                CUniversalObject tree = Uni("tree"), goblinBase = Uni("goblin_base");
+                Appears<EnemySkeleton>();
+                CWorker worker = Send(play, tree);
+                Wait(() => Panics(worker));
+                Assert.Null(worker.getTarget());
+                Assert.Equal(1, tree.config.current_stage);
+
+                worker = Send(play, Uni("gold_mine"));
+                Wait(() => !worker.isVisible());
+                Assert.Equal(goblinBase.transform.position.x, worker.transform.position.x, 1);
+                Assert.True(Held(worker));
+                Assert.Equal(2, Stock(Art("worker")));
+                Assert.Equal(1, Stock(Art("captive")));
+                Assert.Equal(10, goblinBase.config.getCurrentStage().Need.Resources[Gold]);
+                Send(play, goblinBase);
+                Wait(() => worker.isVisible());
+                Assert.Equal(10, Stock(Gold));
+                Assert.Equal(3, Stock(Art("worker")));
+                Wait(() => !worker.isWorkerScary(), 5f);
+                Assert.True(goblinBase.config.getCurrentStage().not_press);
+                Play.Clean();
+            }
+        }
+
+        [Fact]
+        public void TheSuccubusLeadsHerCatchHomeThenVanishesAndLetsThemGo()
+        {
+            using (var play = StartLevel())
+            {
+                EnemySuccubus succubus = Appears<EnemySuccubus>();
+                CWorker worker = Send(play, Uni("orchard"));
+                Wait(() => Held(worker));
+                Vector3 caught = worker.transform.position;
+                play.Run(2.5f);
+                Assert.Equal(caught, worker.transform.position);
+                Wait(() => !succubus.isAlive(), 5f);
+                Assert.Equal(-6f, succubus.transform.position.x, 1);
+                Assert.NotEqual(caught.x, worker.transform.position.x, 1);
+                Wait(() => !worker.isWorkerScary(), 3f);
+                Wait(() => !succubus.isVisible(), 5f);
+                Assert.Equal(0, Base("succubus_path").currentCount);
+            }
+        }
+
+        [Fact]
+        public void ScorpionAndWitchFreezeAWorkerInIceForTheirTimeAndTheWitchDiesInTheMorning()
+        {
+            using (var play = StartLevel())
+            {
+                Send(play, Uni("bridge"));
+                EnemyScorpion scorpion = Appears<EnemyScorpion>();
+                Wait(() => scorpion.transform.position.x < 9f);
+                CWorker worker = Send(play, Uni("berry_bush"));
+                Wait(() => worker.GetComponent<WorkerIceBlock>());
+                Assert.Null(worker.getTarget());
+                Assert.Equal(15f, Get<float>(worker.GetComponent<WorkerIceBlock>(), "freeze_timer"));
+                Assert.Contains(Object.FindObjectsOfType<CUniversalObject>(), o => o.Name == "ice");
+                Wait(() => !worker.GetComponent<WorkerIceBlock>(), 16f);
+                Wait(() => !worker.isWorkerScary(), 3f);
+
+                EnemyWitch witch = Appears<EnemyWitch>();
+                Assert.False(CLevelTiming.Instance.DayOrNight);
+                worker = Send(play, Uni("spring"));
+                Wait(() => worker.GetComponent<WorkerIceBlock>());
+                Assert.Equal(25f, Get<float>(worker.GetComponent<WorkerIceBlock>(), "freeze_timer"));
+                Wait(() => CLevelTiming.Instance.DayOrNight);
+                Wait(() => !witch.isVisible(), 10f);
+                Assert.Equal(-10f, witch.transform.position.x, 1);
             }
         }
     }

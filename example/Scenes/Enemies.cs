@@ -197,6 +197,7 @@ namespace Example
         static Dog DogPrefab()
         {
             Dog dog = Unit<Dog>("dog", E_PEOPLE_TYPE.E_DOG, Art("dog"));
+            dog.invisible_wait_state = false;
             Add<FightingWeapon>(dog.gameObject, "damage", 1f);
             GameObject marker = Obj("dog_marker");
             GameObject canvas = UI("canvas", marker);
@@ -260,6 +261,8 @@ namespace Example
                 NewStage("stage2", Res(), Res(Gold, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
             Uni("orchard", "orchard_title", P(-12, 6.2f), NewStage("stage1", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("stage2", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER), NewStage("stage3", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
+            Uni("berry_bush", "berry_bush_title", P(8, 6), NewStage("stage1", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("stage2", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
             Stage broken = NewStage("stage1", Res(Wood, 10), Res(), true, 2f, E_PEOPLE_TYPE.E_WORKER);
             broken.danger = true;
             CUniversalObject bridge = Uni("bridge", "bridge_title", at(22), broken);
@@ -317,7 +320,7 @@ namespace Example
             Set(shroom, "DustZone", shroom.transform.Find("dust_zone").GetComponent<Collider>());
             Set(shroom, "Dust", shroom.transform.Find("dust").GetComponent<ParticleSystem>());
             CEnemy goblin = EnemyPrefab<EnemyGoblin>("goblin", 3f, 1.5f,
-                go => Add<BoxCollider>(Obj("kick_zone", go), "size", new Vector3(1.5f, 1.5f, 1f)),
+                go => Add<BoxCollider>(Obj("kick_zone", go), "size", new Vector3(2.5f, 2.5f, 1f)),
                 "enemy_type", E_ENEMY_TYPES.ENEMY_GOBLIN, "dog_scary_need", Res(Food, 5));
             Set(goblin, "kick_zone", goblin.transform.Find("kick_zone").GetComponent<Collider>());
             CEnemy succubus = EnemyPrefab<EnemySuccubus>("succubus", 3f, 1.5f, null, "enemy_type", E_ENEMY_TYPES.ENEMY_SUCCUB);
