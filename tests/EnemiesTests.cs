@@ -126,13 +126,7 @@ namespace Tests
             using (var play = StartLevel())
             {
                 CUniversalObject tree = Uni("tree"), goblinBase = Uni("goblin_base");
-                Appears<EnemySkeleton>();
-                CWorker worker = Send(play, tree);
-                Wait(() => Panics(worker));
-                Assert.Null(worker.getTarget());
-                Assert.Equal(1, tree.config.current_stage);
-
-                worker = Send(play, Uni("gold_mine"));
+                CWorker worker = Send(play, Uni("gold_mine"));
                 Wait(() => !worker.isVisible());
                 Assert.Equal(goblinBase.transform.position.x, worker.transform.position.x, 1);
                 Assert.True(Held(worker));
@@ -145,6 +139,12 @@ namespace Tests
                 Assert.Equal(3, Stock(Art("worker")));
                 Wait(() => !worker.isWorkerScary(), 5f);
                 Assert.True(goblinBase.config.getCurrentStage().not_press);
+
+                Appears<EnemySkeleton>();
+                worker = Send(play, tree);
+                Wait(() => Panics(worker));
+                Assert.Null(worker.getTarget());
+                Assert.Equal(1, tree.config.current_stage);
                 Play.Clean();
             }
         }
@@ -193,6 +193,109 @@ namespace Tests
                 Wait(() => CLevelTiming.Instance.DayOrNight);
                 Wait(() => !witch.isVisible(), 10f);
                 Assert.Equal(-10f, witch.transform.position.x, 1);
+            }
+        }
+
+        [Fact]
+        public void AClickSendsTheWarriorTheEnemyCallsForWhoKillsItTheKillIsCountedAndTheRoadIsFree()
+        {
+            using (var play = StartLevel())
+            {
+                CWorker dog = BuildKennel(play), hero = Unit(E_PEOPLE_TYPE.E_HERO);
+                FightingWeapon fangs = dog.GetComponent<FightingWeapon>();
+                EnemyGoblin goblin = Appears<EnemyGoblin>();
+                int food = Stock(Food);
+                Play.Click(goblin);
+                Assert.Equal(food - 5, Stock(Food));
+                Assert.Same(goblin, fangs.target_enemy);
+                Assert.Null(hero.GetComponent<FightingWeapon>().target_enemy);
+                Wait(() => fangs.active);
+                Wait(() => !goblin.isAlive());
+                Wait(() => !goblin.isVisible());
+                Assert.Null(fangs.target_enemy);
+                CUniversalObject mine = Uni("gold_mine");
+                Send(play, mine);
+                Wait(() => mine.config.current_stage == 2);
+
+                EnemyShroom shroom = Appears<EnemyShroom>();
+                Play.Click(shroom);
+                Assert.Same(shroom, hero.GetComponent<FightingWeapon>().target_enemy);
+                Wait(() => !shroom.isAlive());
+                Assert.Equal(1, Stock(Art("shroom")));
+                Wait(() => Award("shroom") == 1, 2f);
+                Play.Clean();
+            }
+        }
+
+        [Fact]
+        public void EnemiesSpoilWhatIsAtTheEndOfTheirPath()
+        {
+            using (var play = StartLevel())
+            {
+                CUniversalObject field = Uni("food_field"), sawmill = Uni("sawmill");
+                Appears<EnemyBoar>();
+                Wait(() => field.config.current_stage != 1);
+                Assert.Equal("dust", field.config.getCurrentStage().StageName);
+                Send(play, field);
+                Wait(() => field.config.getCurrentStage().StageName == "cooldown");
+
+                Appears<EnemyGoblinWoodcutter>();
+                GameObject red = sawmill.transform.Find("marker_red").gameObject;
+                Wait(() => red.activeSelf);
+                Assert.False(sawmill.GetComponent<Collider2D>().enabled);
+                Assert.Equal(1, sawmill.config.current_stage);
+                Wait(() => sawmill.config.current_stage == 2, 11f);
+                Assert.False(red.activeSelf);
+                Assert.Equal(0, sawmill.finished_stage_count - 1);
+
+                Appears<EnemyShroom>();
+                play.Run(1f);
+                CWorker worker = Send(play, Uni("gold_mine"));
+                Wait(() => worker.speed < 4f, 10f);
+                Assert.Equal(2f, worker.speed);
+                Play.Clean();
+            }
+        }
+
+        [Fact]
+        public void TheDogSitsGuardsWhereSentAndFightsWhatComesByTheUnicornScaresTillFedThrice()
+        {
+            using (var play = StartLevel())
+            {
+                var dog = (Dog)BuildKennel(play);
+                Play.Click(dog);
+                dog.SendMessage("OnMouseExit");
+                Assert.Equal(Dog.DOG_COMMAND.SIT_DOWN, dog.current_command);
+                Assert.True(dog.canvas_marker.activeSelf);
+                dog.canvas_marker.GetComponentsInChildren<SimpleButton>().First(b => b.name == "protect_button").OnPointerDown(null);
+                Host.MousePosition(Camera.main.WorldToScreenPoint(new Vector3(6f, 5f)));
+                Host.MouseButton(0, true);
+                Host.Frame();
+                Host.MouseButton(0, false);
+                Wait(() => dog.current_command == Dog.DOG_COMMAND.PROTECT);
+                Assert.Equal(new Vector2(6f, 5f), (Vector2)dog.transform.position);
+
+                Send(play, Uni("bridge"));
+                EnemyScorpion scorpion = Appears<EnemyScorpion>();
+                Wait(() => !scorpion.isAlive());
+                Assert.Equal(1, Stock(Art("scorpion")));
+                Assert.Equal(Dog.DOG_COMMAND.NONE, dog.current_command);
+                Wait(() => dog.isInHome());
+
+                CUniversalObject food = Uni("unicorn_food"), herbs = Uni("herb_patch");
+                CWorker worker = Send(play, herbs);
+                Wait(() => Panics(worker));
+                for (int meal = 1; meal <= 3; meal++)
+                {
+                    Send(play, food);
+                    Wait(() => food.config.getCurrentStage().StageName == "ready_stage");
+                    Wait(() => food.config.current_stage == 1, 20f);
+                }
+                Assert.True(Unit(E_PEOPLE_TYPE.E_UNICORN).GetComponent<FightingWeapon>().enabled);
+                Assert.False(food.GetComponent<Collider2D>().enabled);
+                worker = Send(play, herbs);
+                Wait(() => herbs.config.current_stage == 2);
+                Play.Clean();
             }
         }
     }

@@ -263,6 +263,8 @@ namespace Example
                 NewStage("stage2", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER), NewStage("stage3", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
             Uni("berry_bush", "berry_bush_title", P(8, 6), NewStage("stage1", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("stage2", Res(), Res(Food, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
+            Uni("herb_patch", "herb_patch_title", P(-4, 8.3f), NewStage("stage1", Res(), Res(Mana, 10), false, 1f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("stage2", Res(), Res(Mana, 10), false, 1f, E_PEOPLE_TYPE.E_WORKER), NewStage("stage3", Res(), Res(Mana, 10), false, 1f, E_PEOPLE_TYPE.E_WORKER));
             Stage broken = NewStage("stage1", Res(Wood, 10), Res(), true, 2f, E_PEOPLE_TYPE.E_WORKER);
             broken.danger = true;
             CUniversalObject bridge = Uni("bridge", "bridge_title", at(22), broken);
@@ -314,7 +316,7 @@ namespace Example
             CEnemy shroom = EnemyPrefab<EnemyShroom>("shroom", 3f, 1.5f, go =>
             {
                 Body(go, "cap");
-                Add<BoxCollider>(Obj("dust_zone", go), "size", new Vector3(6f, 6f, 1f), "enabled", false);
+                Add<BoxCollider>(Obj("dust_zone", go), "size", new Vector3(9f, 9f, 1f), "enabled", false);
                 Add<ParticleSystem>(Obj("dust", go));
             }, "enemy_type", E_ENEMY_TYPES.ENEMY_SHROOM);
             Set(shroom, "DustZone", shroom.transform.Find("dust_zone").GetComponent<Collider>());

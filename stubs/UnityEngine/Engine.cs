@@ -586,7 +586,13 @@ namespace UnityEngine
                 object copy = Activator.CreateInstance(type, true);
                 if (!type.IsValueType)
                     map[value] = copy;
+                // Like Unity, an object that keeps its data in its own way is told before it is written and after it is read.
+                var receiver = value as ISerializationCallbackReceiver;
+                if (receiver != null)
+                    receiver.OnBeforeSerialize();
                 CopyFields(value, copy, map);
+                if (receiver != null)
+                    ((ISerializationCallbackReceiver)copy).OnAfterDeserialize();
                 return copy;
             }
             return engineType ? value : Skip;

@@ -62,7 +62,7 @@ namespace game
             base.Update();
             canvas_marker.transform.position = new Vector3(transform.position.x, transform.position.y, -7.5f);
 
-            if ((current_command == DOG_COMMAND.NONE || current_command == DOG_COMMAND.PROTECT)) // the dog is free in the room
+            if ((current_command == DOG_COMMAND.SIT_DOWN || current_command == DOG_COMMAND.PROTECT)) // the dog is free in the room
             {
                 if (Input.GetMouseButtonUp(0) && !cursor_over_dog && !cursor_over_protect)
                 {
