@@ -1,6 +1,7 @@
 using System.Linq;
 using game;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Example.Scenes;
 
@@ -296,6 +297,187 @@ namespace Tests
                 worker = Send(play, herbs);
                 Wait(() => herbs.config.current_stage == 2);
                 Play.Clean();
+            }
+        }
+
+        [Fact]
+        public void AnImmuneEnemyIgnoresHitsAndWarriorsAndOnlyTheAltarKillsWhatItMay()
+        {
+            using (var play = StartLevel())
+            {
+                EnemySkeleton skeleton = Appears<EnemySkeleton>();
+                skeleton.HitEnemy(1f);
+                Assert.Equal(2f, skeleton.current_HP);
+                skeleton.immune_type = IMMUNE_TYPE.ABSOLUTE;
+                skeleton.HitEnemy(1f);
+                Assert.Equal(2f, skeleton.current_HP);
+                Play.Click(skeleton);
+                Assert.Null(Unit(E_PEOPLE_TYPE.E_HERO).GetComponent<FightingWeapon>().target_enemy);
+                CEnemyController.Instance.killAll();
+                Assert.True(skeleton.isAlive());
+                skeleton.immune_type = IMMUNE_TYPE.ONLY_ALTAR_SPELL;
+                CEnemyController.Instance.killAll();
+                Assert.False(skeleton.isAlive());
+            }
+        }
+
+        // Level_4: the knights on four roads round the castle (Gold west by the fields, Red east by the fire places, Green
+        // north-west by the mill, Black north-east by the lumber camp and the tree), a mummy on the far north road to the house;
+        // two mercenaries, the hero and his wife. It opens with a dialog.
+        static Play StartKnights()
+        {
+            var play = new Play("Level_4");
+            Host.Frame();
+            GameObject panel = Level.GetComponent<CDialog>().dialog_panel;
+            Assert.True(panel.activeSelf);
+            Assert.Equal(0f, Time.timeScale);
+            Talk(panel);
+            return play;
+        }
+
+        static void Talk(GameObject panel)
+        {
+            for (int i = 0; i < 10 && panel.activeSelf; i++)
+            {
+                Host.MouseButton(0, true);
+                Host.Frame();
+                Host.MouseButton(0, false);
+                Host.Frame();
+            }
+            Assert.False(panel.activeSelf);
+        }
+
+        static int Stage(EnemyBoss boss) { return Get<int>(boss, "current_stage"); }
+        static FightingWeapon Weapon(CWorker w) { return w.GetComponent<FightingWeapon>(); }
+
+        static void PayWithMercenaries(EnemyBoss boss, int mercenaries = 2)
+        {
+            for (int i = 0; i < mercenaries; i++)
+                Play.Click(boss);
+            Wait(() => Stage(boss) == 2);
+            Assert.All(CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_MERCENARY), m => Assert.Null(Weapon(m).target_enemy));
+        }
+
+        static void Strike(EnemyBoss boss, CWorker fighter)
+        {
+            Wait(() => fighter.isFreeState() && boss.isMoving);
+            Play.Click(boss);
+            Assert.Same(boss, Weapon(fighter).target_enemy);
+            Wait(() => Weapon(fighter).active);
+            Wait(() => !Weapon(fighter).active, 8f);
+        }
+
+        [Fact]
+        public void AKnightIsPaidOffByMercenariesThenStruckByTheHeroOrTheWifeAndTheRedKnightsFallEndsTheTale()
+        {
+            using (StartKnights())
+            {
+                EnemyGoldKnight gold = Appears<EnemyGoldKnight>();
+                Play.Click(gold);
+                Assert.Single(CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_MERCENARY), m => Weapon(m).target_enemy == gold);
+                PayWithMercenaries(gold);
+                Assert.Equal(40 - 8, Stock(Gold));
+                CWorker hero = Unit(E_PEOPLE_TYPE.E_HERO);
+                Strike(gold, hero);
+                Assert.Equal(2, Stock(Art("sword")));
+                Assert.Equal(0, Stock(Art("gold_knight")));
+                Strike(gold, hero);
+                Assert.Equal(1, Stock(Art("sword")));
+                Assert.True(Level.objectivesController.isObjectiveComplete(Art("gold_knight")));
+                Wait(() => !gold.gameObject.activeSelf, 10f);
+
+                EnemyRedKnight red = Appears<EnemyRedKnight>();
+                PayWithMercenaries(red);
+                Strike(red, Unit(E_PEOPLE_TYPE.E_WIFE));
+                Assert.Equal(0, Stock(Art("holy_water")));
+                Assert.Equal(1, Stock(Art("red_knight")));
+                GameObject panel = Level.GetComponent<CDialog>().dialog_panel;
+                Wait(() => panel.activeSelf, 6f);
+                Assert.Contains(panel.GetComponentsInChildren<Text>(), t => t.text == TextReplaceController.getTextByKey("knights_end_1"));
+                Talk(panel);
+                Assert.Equal(1f, Time.timeScale);
+                Play.Clean();
+            }
+        }
+
+        static UpgradeBuilding Upgrader(string name) { return Uni(name).GetComponent<UpgradeBuilding>(); }
+
+        [Fact]
+        public void KnightsAndTheMummySpoilWhatIsAtTheEndOfTheirRoad()
+        {
+            using (var play = StartKnights())
+            {
+                var fields = Level.getUniObjects("food_field");
+                var fires = Level.getUniObjects("firerain");
+                Wait(() => fields.Any(f => f.config.getCurrentStage().StageName == "dust"));
+                Wait(() => fires.Any(f => f.config.getCurrentStage().StageName == "fire"));
+
+                EnemyMummy mummy = Appears<EnemyMummy>();
+                CUniversalObject taken = null;
+                Wait(() => (taken = Level.objects_list.FirstOrDefault(o => o.config.getCurrentStage() != null && o.config.getCurrentStage().StageName == "occupy")) != null);
+                Assert.Equal(1000f, mummy.transform.position.z);
+                Assert.False(mummy.isFreedom());
+                Assert.Equal("captured_by_mummy", taken.NameTitle);
+                Send(play, taken);
+                Wait(() => taken.config.getCurrentStage().StageName == "build");
+                Assert.Equal(1, Stock(Art("mummy")));
+
+                Appears<EnemyGreenKnight>();
+                Wait(() => Upgrader("mill").Upgrade == -1);
+                Appears<EnemyBlackKnight>();
+                Wait(() => Upgrader("lumbercamp").Upgrade == -1 || Upgrader("house").Upgrade == -1 || Uni("tree").config.current_stage == 2);
+                Play.Clean();
+            }
+        }
+
+        [Fact]
+        public void ABossStageNeedsItsPriceAndWhatWasPaidStays()
+        {
+            using (var play = StartKnights())
+            {
+                EnemyGoldKnight gold = Appears<EnemyGoldKnight>();
+                Level.EnoughAndConsiderPrice(Res(Gold, 35));
+                Play.Click(gold);
+                Play.Click(gold);
+                Wait(() => Stock(Gold) == 0);
+                Wait(() => gold.isMoving);
+                Assert.Equal(1, Stage(gold));
+                Assert.Equal(5f, gold.GetComponent<NeedStepByStep>().current_count);
+                Assert.All(CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_MERCENARY), m => Assert.Null(Weapon(m).target_enemy));
+                Play.Click(gold);
+                Assert.All(CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_MERCENARY), m => Assert.Null(Weapon(m).target_enemy));
+
+                Level.AddResource(Res(Gold, 10));
+                PayWithMercenaries(gold);
+                Assert.Equal(7, Stock(Gold));
+                Level.EnoughAndConsiderPrice(Res(Art("sword"), 3));
+                Wait(() => Unit(E_PEOPLE_TYPE.E_HERO).isFreeState() && gold.isMoving);
+                Play.Click(gold);
+                Assert.Null(Weapon(Unit(E_PEOPLE_TYPE.E_HERO)).target_enemy);
+            }
+        }
+
+        [Fact]
+        public void TheGreenKnightFallsAfterItsFirstStageTheBlackOneTurnsImmuneAfterItsSecond()
+        {
+            using (var play = StartKnights())
+            {
+                EnemyGreenKnight green = Appears<EnemyGreenKnight>();
+                PayWithMercenaries(green, 1);
+                Assert.Equal(1, Stock(Art("green_knight")));
+                Wait(() => !green.gameObject.activeSelf, 10f);
+
+                EnemyBlackKnight black = Appears<EnemyBlackKnight>();
+                PayWithMercenaries(black, 1);
+                Strike(black, Unit(E_PEOPLE_TYPE.E_HERO));
+                Assert.Equal(3, Stage(black));
+                Assert.Equal(IMMUNE_TYPE.ONLY_ALTAR_SPELL, black.immune_type);
+                Assert.True(black.isTargetSetted());
+                Wait(() => Unit(E_PEOPLE_TYPE.E_HERO).isFreeState());
+                Play.Click(black);
+                Assert.Null(Weapon(Unit(E_PEOPLE_TYPE.E_HERO)).target_enemy);
+                CEnemyController.Instance.killAll();
+                Assert.Equal(1, Stock(Art("black_knight")));
             }
         }
     }

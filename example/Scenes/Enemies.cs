@@ -134,6 +134,16 @@ namespace Example
             return Host.Prefab(ice);
         }
 
+        /// <summary>A component as a loaded scene holds it: its serialized events exist, even with no call wired.</summary>
+        static T Loaded<T>(T c) where T : Component
+        {
+            for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null)
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
+            return c;
+        }
+
         static Vector3 P(float x, float y) { return new Vector3(x, y, 0f); }
 
         static string At(Component c) { return string.Format("({0:0.0}, {1:0.0})", c.transform.position.x, c.transform.position.y); }
@@ -159,7 +169,17 @@ namespace Example
                         Console.WriteLine("  " + p.name.Replace("(Clone)", "") + " " + At(p) + ": " + now);
                     seen[p] = now;
                 }
-                if (!AutoPlay || Time.time < next)
+                if (!AutoPlay)
+                    return;
+                CDialog dialog = CLevelController.Instance ? CLevelController.Instance.GetComponent<CDialog>() : null;
+                if (dialog && dialog.dialog_panel.activeSelf)
+                {
+                    Console.WriteLine("  dialog: " + string.Join(" / ", dialog.dialog_panel.GetComponentsInChildren<Text>().Select(t => t.text)));
+                    Host.MouseButton(0, true);
+                    Host.MouseButton(0, false);
+                    return;
+                }
+                if (Time.time < next)
                     return;
                 next = Time.time + 2f;
                 float last;
@@ -350,6 +370,168 @@ namespace Example
                 Base("scorpion_path", scorpion, 2f, 20f, true, bridge));
 
             Warrior("hero", E_PEOPLE_TYPE.E_HERO, points[0], 1f);
+            PlayLevel(level);
+            WatchEnemies();
+        }
+
+        /// <summary>A building whose workers stay inside (YankeeBuilding) and that goes up a level (UpgradeBuilding): its "build"
+        /// stage raises it, an "occupy" stage is a mummy inside that mercenaries drive out. Upgraded once as the scene saves it.</summary>
+        static CUniversalObject Building(string name, Vector3 position)
+        {
+            Stage build = NewStage("build", Res(Wood, 10), Res(), true, 2f, E_PEOPLE_TYPE.E_WORKER);
+            Stage occupy = NewStage("occupy", Res(), Res(), true, 3f, E_PEOPLE_TYPE.E_MERCENARY);
+            CUniversalObject b = Uni(name, name + "_title", position, build, occupy);
+            GameObject go = b.gameObject;
+            Add<Slider>(UI("queue_timing", go));
+            GameObject indicator = Obj("indicator", go);
+            Add<SpriteRenderer>(Obj("up_image", indicator));
+            Add<SpriteRenderer>(Obj("build_image", indicator));
+            Add<Canvas>(UI("build_canvas", go), "enabled", false);
+            GameObject canvas = UI("canvas", go);
+            Add<Canvas>(canvas);
+            Obj("mummy_danger", go, false);
+            CUniversalObject place = Uni(name + "_place", "workplace_title", position + new Vector3(0.5f, 0f, 0f),
+                NewStage("work", Res(), Res(), false, 1000f, E_PEOPLE_TYPE.E_WORKER));
+            GameObject button = UI("worker_button", canvas);
+            Loaded(Add<ButtonBubble>(button, "title", "add_worker"));
+            var workplace = new WorkerPlaceInBuilding { uni_object = place, button = Add<Button>(button), button_image = Add<Image>(button),
+                button_marker = Add<Image>(UI("marker", button), "enabled", false) };
+            Loaded(Add<Exclamation>(go));
+            UpgradeBuilding upgrader = Add<UpgradeBuilding>(go, "upgrades", new List<UpgradeConfig> { new UpgradeConfig { price = Res(Wood, 20), new_work_time = 2f } },
+                "objective_images", new List<Sprite> { Art(name + "_1"), Art(name + "_2") }, "buildplace_objective", Art(name + "_place"),
+                "max_upgr_objective", Art(name + "_max"), "current_upgrade", 0);
+            Add<YankeeBuilding>(go, "resource", Wood, "workplaces", new List<WorkerPlaceInBuilding> { workplace }, "work_animations", new List<GameObject>());
+            Wire(build.interaction.EndInteraction, upgrader, "incUpgrade");
+            Then(build, b, 1);
+            Wire(occupy.interaction.EndInteraction, go.GetComponent<YankeeBuilding>(), "deoccupyBuilding");
+            Then(occupy, b, 1);
+            return b;
+        }
+
+        /// <summary>A knight's prefab: a boss paid off step by step by mercenaries (NeedStepByStep), with the marker that shows the
+        /// mercenaries' places, the price's progress, its stages and swords, and the root animator that plays its death.</summary>
+        static T KnightPrefab<T>(string name, int swords, Sprite weapon) where T : EnemyBoss
+        {
+            GameObject marker = Obj("multi_marker_" + name);
+            GameObject places = Obj("markers", marker);
+            for (int i = 0; i < 2; i++)
+                Add<SpriteRenderer>(Obj("m" + i, places, false), "sprite", Art("mercenary_marker"));
+            Add<Slider>(UI("timing", marker));
+            Obj("bubble_pos", marker).transform.localPosition = new Vector3(0f, 2f, 0f);
+            for (int i = 1; i <= 3; i++)
+            {
+                GameObject icons = Obj("stage" + i + "_icons", marker, i == 1);
+                for (int k = 0; k < 2; k++)
+                    Add<SpriteRenderer>(Obj("mid", icons), "sprite", Art("mercenary_icon"));
+            }
+            Add<Text>(UI("stage1_text", marker));
+            for (int i = 1; i <= swords; i++)
+                Add<SpriteRenderer>(Obj("sword" + i, marker), "sprite", Art("sword_icon"));
+            Obj("rain", marker, false);
+            Host.Prefab(marker);
+
+            T knight = EnemyPrefab<T>(name, 10f, 1.2f, go =>
+            {
+                Add<Animator>(go, "runtimeAnimatorController", new Anim().AddState("idle").AddState("death", 2f), "enabled", false);
+                Obj("regular_smog", go);
+                Obj("offset1", go).transform.localPosition = new Vector3(1f, 0f, 0f);
+                Add<NeedStepByStep>(go, "resource", Gold, "price", 8f, "icons", new List<SpriteRenderer>(), "update_price_timer", 0.25f);
+            }, "enemy_type", E_ENEMY_TYPES.ENEMY_BOSS, "boss_name", name, "multi_marker", marker, "max_warrior_count", 2,
+                "need_res_type", weapon, "need_res_count", swords);
+            knight.offset_points = new[] { knight.transform.Find("offset1").gameObject };
+            return knight;
+        }
+
+        /// <summary>A place where fire rains: quiet ("disable"), set burning by an enemy ("fire") until a worker puts it out.</summary>
+        static CUniversalObject Firerain(Vector3 position)
+        {
+            Stage quiet = NewStage("disable", Res(), Res(), false, 0f);
+            quiet.not_press = true;
+            CUniversalObject fire = Uni("firerain", "firerain_title", position, quiet, NewStage("fire", Res(Mana, 5), Res(), true, 1f, E_PEOPLE_TYPE.E_WORKER));
+            return Loop(fire, 2, 1);
+        }
+
+        /// <summary>The dialog the level opens with and the Red Knight's end dialog, on the level controller as the scene holds it.</summary>
+        static void Dialog(Level level, string start, string end)
+        {
+            level.config.DialogSprites = new[] { Art("d_king"), Art("d_red_knight"), Art("d_king"), Art("d_red_knight") };
+            level.config.dialog_key = start;
+            level.config.end_dialog_key = end;
+            GameObject panel = UI("dialog_panel", level.canvas, false);
+            Obj("circle_right", panel);
+            GameObject left = UI("bubble_left", panel), right = UI("bubble_right", panel);
+            Add<Text>(UI("text", left));
+            Add<Text>(UI("text", right));
+            Loaded(Add<CDialog>(level.controller.gameObject, "dialog_panel", panel, "pers_left", Add<Image>(UI("pers_left", panel)),
+                "pers_right", Add<Image>(UI("pers_right", panel)), "bubble_left", left, "bubble_right", right));
+        }
+
+        // Level 4: the knights. Behind the castle four roads: the Gold Knight spoils the fields in the west, the Red Knight sets the
+        // fire places burning in the east, the Green Knight breaks the mill in the north-west, the Black Knight the lumber camp
+        // or the tree in the north-east; a mummy comes along the far north road to the house. Two mercenaries, the hero and his
+        // wife wait at the castle. The level opens with a dialog, and the Red Knight's fall brings the end dialog.
+        [Scene("Level_4")]
+        static void Level_4()
+        {
+            Vector3[] points =
+            {
+                P(0, -6), P(1.5f, -6), P(-1.5f, -6), P(0, -7.5f), P(0, -3),
+                P(-4, -3), P(-8, -3), P(-12, -3),
+                P(4, -3), P(8, -3), P(12, -3),
+                P(0, 1), P(-4, 1), P(-8, 1), P(-12, 1),
+                P(4, 1), P(8, 1), P(12, 1),
+                P(0, 5), P(-6, 5), P(6, 5), P(10, 5)
+            };
+            int[] edges = { 0, 1, 0, 2, 0, 3, 0, 4, 4, 5, 5, 6, 6, 7, 4, 8, 8, 9, 9, 10, 4, 11, 11, 12, 12, 13, 13, 14,
+                11, 15, 15, 16, 16, 17, 11, 18, 18, 19, 18, 20, 20, 21 };
+            Func<int, Vector3> at = i => points[i];
+            Level level = LevelBase(points, edges, points[0], 2, Res(Food, 30, Wood, 50, Gold, 40, Mana, 20, Art("sword"), 3, Art("holy_water"), 2),
+                new CObective { inventory_name = Art("gold_knight"), need_count = 1, dict_text = "objective_gold_knight" },
+                new CObective { inventory_name = Art("red_knight"), need_count = 1, dict_text = "objective_red_knight" },
+                new CObective { object_name = "chapel", object_stage = -1, need_count = 1, dict_text = "objective_chapel" });
+            level.config.weather = E_WEATHER_TYPE.NIGHT;
+            level.config.day_time = 600f;
+            level.config.weather_time = 60f;
+            level.config.food_upgrade_count = level.config.wood_upgrade_count = level.config.house_upgrade_count = 2;
+            Dialog(level, "knights_start_", "knights_end_");
+
+            FoodField(P(-8, -4.2f));
+            FoodField(P(-12, -4.2f));
+            Firerain(P(8, -4.2f));
+            Firerain(P(12, -4.2f));
+            Building("mill", P(-8, 2.2f));
+            Building("lumbercamp", P(8, 2.2f));
+            Building("house", P(10, 6.2f));
+            Loop(Uni("tree", "tree_title", P(12, 2.2f), NewStage("active", Res(), Res(Wood, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("stump", Res(), Res(), false, 20f, E_PEOPLE_TYPE.E_TIME)), 0, 1);
+            Uni("chapel", "chapel_title", P(-6, 6.2f), NewStage("stage1", Res(Gold, 50), Res(), true, 3f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("stage2", Res(Gold, 50), Res(), true, 3f, E_PEOPLE_TYPE.E_WORKER));
+
+            CEnemy gold = KnightPrefab<EnemyGoldKnight>("gold_knight", 2, Art("sword"));
+            CEnemy red = KnightPrefab<EnemyRedKnight>("red_knight", 1, Art("holy_water"));
+            CEnemy green = KnightPrefab<EnemyGreenKnight>("green_knight", 0, null);
+            CEnemy black = KnightPrefab<EnemyBlackKnight>("black_knight", 1, Art("sword"));
+            CEnemy mummy = EnemyPrefab<EnemyMummy>("mummy", 3f, 1.5f, go => Body(go, "bandages"), "enemy_type", E_ENEMY_TYPES.ENEMY_MUMMY,
+                "first_mummy", Art("first_mummy"));
+
+            EnemyController(new Dictionary<string, Vector3[]>
+                {
+                    { "gold_path", new[] { at(7), at(6) } },
+                    { "red_path", new[] { at(10), at(9) } },
+                    { "green_path", new[] { at(14), at(13) } },
+                    { "black_path", new[] { at(17), at(16) } },
+                    { "mummy_path", new[] { at(19), at(18) } },
+                },
+                Base("gold_path", gold, 2f, 60f),
+                Base("red_path", red, 2f, 60f),
+                Base("green_path", green, 20f, 60f),
+                Base("black_path", black, 20f, 60f),
+                Base("mummy_path", mummy, 3f, 30f));
+
+            Warrior("hero", E_PEOPLE_TYPE.E_HERO, points[0], 1f);
+            Unit<CHero>("wife", E_PEOPLE_TYPE.E_WIFE, Art("wife")).transform.position = points[0];
+            Warrior("mercenary", E_PEOPLE_TYPE.E_MERCENARY, points[1], 1f);
+            Warrior("mercenary", E_PEOPLE_TYPE.E_MERCENARY, points[2], 1f);
             PlayLevel(level);
             WatchEnemies();
         }

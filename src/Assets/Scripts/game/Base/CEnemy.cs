@@ -459,7 +459,7 @@ namespace game
             }
         }
 
-        public virtual void setTarget(bool b = false, CWorker warrior = null)
+        public virtual void setTarget(bool b = true, CWorker warrior = null)
         {
             target_setted = b;
 
