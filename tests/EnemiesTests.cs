@@ -376,7 +376,7 @@ namespace Tests
                 Play.Click(gold);
                 Assert.Single(CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_MERCENARY), m => Weapon(m).target_enemy == gold);
                 PayWithMercenaries(gold);
-                Assert.Equal(40 - 8, Stock(Gold));
+                Assert.Equal(60 - 8, Stock(Gold));
                 CWorker hero = Unit(E_PEOPLE_TYPE.E_HERO);
                 Strike(gold, hero);
                 Assert.Equal(2, Stock(Art("sword")));
@@ -436,7 +436,7 @@ namespace Tests
             using (var play = StartKnights())
             {
                 EnemyGoldKnight gold = Appears<EnemyGoldKnight>();
-                Level.EnoughAndConsiderPrice(Res(Gold, 35));
+                Level.EnoughAndConsiderPrice(Res(Gold, 55));
                 Play.Click(gold);
                 Play.Click(gold);
                 Wait(() => Stock(Gold) == 0);

@@ -149,7 +149,8 @@ namespace Example
         static string At(Component c) { return string.Format("({0:0.0}, {1:0.0})", c.transform.position.x, c.transform.position.y); }
 
         // Prints what the player sees of the fight: enemies coming and going, hits, workers panicking, caught or frozen,
-        // warriors sent. With AutoPlay, every two seconds it clicks an enemy that no warrior is after.
+        // warriors sent. With AutoPlay it clicks through dialogs and, every two seconds, clicks an enemy that no warrior is
+        // after (a boss while it walks).
         static void WatchEnemies()
         {
             var seen = new Dictionary<CPeople, string>();
@@ -165,6 +166,8 @@ namespace Example
                 foreach (CPeople p in people)
                 {
                     string now = Describe(p), was;
+                    if (seen.TryGetValue(p, out was) && was == "gone" && now == "dies")
+                        now = "rises";
                     if (seen.TryGetValue(p, out was) && was != now && now != null)
                         Console.WriteLine("  " + p.name.Replace("(Clone)", "") + " " + At(p) + ": " + now);
                     seen[p] = now;
@@ -183,8 +186,8 @@ namespace Example
                     return;
                 next = Time.time + 2f;
                 float last;
-                CEnemy target = people.OfType<CEnemy>().FirstOrDefault(e => e.isVisible() && !e.target_setted && e.isFreedom()
-                    && (!clicked.TryGetValue(e, out last) || Time.time > last + 15f));
+                CEnemy target = people.OfType<CEnemy>().FirstOrDefault(e => e.isVisible() && e.isFreedom() && (e is EnemyBoss ? e.isMoving : !e.target_setted)
+                    && (!clicked.TryGetValue(e, out last) || Time.time > last + 10f));
                 if (target)
                 {
                     clicked[target] = Time.time;
@@ -198,8 +201,9 @@ namespace Example
         static string Describe(CPeople p)
         {
             var e = p as CEnemy;
+            Animator death = e ? e.GetComponent<Animator>() : null;
             if (e)
-                return !e.isVisible() ? "gone" : !e.isAlive() ? "dies" : e.fight_enable ? "fights" : e.target_setted ? "is targeted" : "walks";
+                return !e.isVisible() ? "gone" : !e.isAlive() || (death && death.enabled) ? "dies" : e.fight_enable ? "fights" : e.target_setted ? "is targeted" : "walks";
             var w = (CWorker)p;
             var weapon = w.GetComponent<FightingWeapon>();
             if (weapon && weapon.target_enemy)
@@ -390,8 +394,8 @@ namespace Example
             GameObject canvas = UI("canvas", go);
             Add<Canvas>(canvas);
             Obj("mummy_danger", go, false);
-            CUniversalObject place = Uni(name + "_place", "workplace_title", position + new Vector3(0.5f, 0f, 0f),
-                NewStage("work", Res(), Res(), false, 1000f, E_PEOPLE_TYPE.E_WORKER));
+            CUniversalObject place = Loop(Uni(name + "_place", "workplace_title", position + new Vector3(0.5f, 0f, 0f),
+                NewStage("work", Res(), Res(), false, 1000f, E_PEOPLE_TYPE.E_WORKER)), 1);
             GameObject button = UI("worker_button", canvas);
             Loaded(Add<ButtonBubble>(button, "title", "add_worker"));
             var workplace = new WorkerPlaceInBuilding { uni_object = place, button = Add<Button>(button), button_image = Add<Image>(button),
@@ -485,7 +489,7 @@ namespace Example
             int[] edges = { 0, 1, 0, 2, 0, 3, 0, 4, 4, 5, 5, 6, 6, 7, 4, 8, 8, 9, 9, 10, 4, 11, 11, 12, 12, 13, 13, 14,
                 11, 15, 15, 16, 16, 17, 11, 18, 18, 19, 18, 20, 20, 21 };
             Func<int, Vector3> at = i => points[i];
-            Level level = LevelBase(points, edges, points[0], 2, Res(Food, 30, Wood, 50, Gold, 40, Mana, 20, Art("sword"), 3, Art("holy_water"), 2),
+            Level level = LevelBase(points, edges, points[0], 2, Res(Food, 30, Wood, 50, Gold, 60, Mana, 20, Art("sword"), 3, Art("holy_water"), 2),
                 new CObective { inventory_name = Art("gold_knight"), need_count = 1, dict_text = "objective_gold_knight" },
                 new CObective { inventory_name = Art("red_knight"), need_count = 1, dict_text = "objective_red_knight" },
                 new CObective { object_name = "chapel", object_stage = -1, need_count = 1, dict_text = "objective_chapel" });
@@ -504,12 +508,12 @@ namespace Example
             Building("house", P(10, 6.2f));
             Loop(Uni("tree", "tree_title", P(12, 2.2f), NewStage("active", Res(), Res(Wood, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("stump", Res(), Res(), false, 20f, E_PEOPLE_TYPE.E_TIME)), 0, 1);
-            Uni("chapel", "chapel_title", P(-6, 6.2f), NewStage("stage1", Res(Gold, 50), Res(), true, 3f, E_PEOPLE_TYPE.E_WORKER),
-                NewStage("stage2", Res(Gold, 50), Res(), true, 3f, E_PEOPLE_TYPE.E_WORKER));
+            Uni("chapel", "chapel_title", P(-6, 6.2f), NewStage("stage1", Res(Gold, 100), Res(), true, 3f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("stage2", Res(Gold, 100), Res(), true, 3f, E_PEOPLE_TYPE.E_WORKER));
 
             CEnemy gold = KnightPrefab<EnemyGoldKnight>("gold_knight", 2, Art("sword"));
             CEnemy red = KnightPrefab<EnemyRedKnight>("red_knight", 1, Art("holy_water"));
-            CEnemy green = KnightPrefab<EnemyGreenKnight>("green_knight", 0, null);
+            CEnemy green = KnightPrefab<EnemyGreenKnight>("green_knight", 0, Art("sword"));
             CEnemy black = KnightPrefab<EnemyBlackKnight>("black_knight", 1, Art("sword"));
             CEnemy mummy = EnemyPrefab<EnemyMummy>("mummy", 3f, 1.5f, go => Body(go, "bandages"), "enemy_type", E_ENEMY_TYPES.ENEMY_MUMMY,
                 "first_mummy", Art("first_mummy"));
