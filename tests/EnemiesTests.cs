@@ -22,9 +22,9 @@ namespace Tests
         static T Enemy<T>() where T : CEnemy { return CEnemyController.Instance.getAllEnemies(true).OfType<T>().First(); }
         static bool Shown(CEnemy e) { return e.isAlive() && e.isVisible(); }
 
-        static Play StartLevel(string scene = "Level_3")
+        static Play StartLevel()
         {
-            var play = new Play(scene);
+            var play = new Play("Level_3");
             play.Run(0.5f);
             return play;
         }
@@ -80,6 +80,7 @@ namespace Tests
 
         static bool Panics(CWorker w) { return w.getCurrentStateInfo().IsName("PanickGoHome"); }
         static bool Held(CWorker w) { return w.getCurrentStateInfo().IsName("PauseWait"); }
+
         [Fact]
         public void EnemiesComeOnTheirTimerWalkTheirPathAndComeBackAfterDeathTillTheObjectiveIsMet()
         {
@@ -92,9 +93,8 @@ namespace Tests
                 Assert.False(skeleton.isVisible());
                 play.Until(() => skeleton.isVisible());
                 Assert.Equal(new Vector2(-12f, -3f), (Vector2)skeleton.transform.position);
-                float west = -12f;
                 play.Until(() => skeleton.transform.position.x > -4.1f);
-                play.Until(() => (west = Mathf.Min(west, skeleton.transform.position.x)) < -6f);
+                play.Until(() => skeleton.transform.position.x < -6f);
 
                 Kill(skeleton);
                 Assert.Equal(1, Stock(Art("skeleton")));
@@ -247,7 +247,7 @@ namespace Tests
                 Assert.Equal(1, sawmill.config.current_stage);
                 Wait(() => sawmill.config.current_stage == 2, 11f);
                 Assert.False(red.activeSelf);
-                Assert.Equal(0, sawmill.finished_stage_count - 1);
+                Assert.Equal(1, sawmill.finished_stage_count);
 
                 Appears<EnemyShroom>();
                 play.Run(1f);

@@ -42,17 +42,16 @@ namespace UnityEngine.Events
 
         protected void InvokeAll(object[] args)
         {
-            object[] eventArgs = args;
             foreach (PersistentCall p in persistentCalls.ToArray())
             {
                 if (!p.target)
                     continue;
-                args = p.argument != null ? new[] { p.argument } : eventArgs;
+                object[] callArgs = p.argument != null ? new[] { p.argument } : args;
                 MethodInfo m = p.target.GetType().GetMethod(p.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
-                    null, Array.ConvertAll(args, a => a.GetType()), null) ?? p.target.GetType().GetMethod(p.method, Type.EmptyTypes);
+                    null, Array.ConvertAll(callArgs, a => a.GetType()), null) ?? p.target.GetType().GetMethod(p.method, Type.EmptyTypes);
                 try
                 {
-                    m.Invoke(p.target, m.GetParameters().Length == 0 ? null : args);
+                    m.Invoke(p.target, m.GetParameters().Length == 0 ? null : callArgs);
                 }
                 catch (TargetInvocationException e)
                 {
@@ -60,7 +59,7 @@ namespace UnityEngine.Events
                 }
             }
             foreach (Delegate d in listeners.ToArray())
-                d.DynamicInvoke(eventArgs);
+                d.DynamicInvoke(args);
         }
     }
 
