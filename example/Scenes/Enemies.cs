@@ -245,7 +245,7 @@ namespace Example
         // the witch walks the south-west by night by the spring, boars come to the field in the east, a goblin woodcutter takes the
         // sawmill in the south-east, mushrooms grow on the north-west road to the well, goblins walk by their base on the north-east
         // road to the gold mine, the succubus loops round the orchard in the far north-west, scorpions come over the bridge in the
-        // far north-east once it is built, and the unicorn grazes in the north by its food.
+        // far north-east once it is built, and the unicorn grazes at the top by its food.
         [Scene("Level_3")]
         static void Level_3()
         {
@@ -455,7 +455,8 @@ namespace Example
             return Loop(fire, 2, 1);
         }
 
-        /// <summary>The dialog the level opens with and the Red Knight's end dialog, on the level controller as the scene holds it.</summary>
+        /// <summary>The dialog the level opens with and the Red Knight's end dialog, on the level controller as the scene holds it;
+        /// the level's portraits run one per line through both dialogs.</summary>
         static void Dialog(Level level, string start, string end)
         {
             level.config.DialogSprites = new[] { Art("d_king"), Art("d_red_knight"), Art("d_king"), Art("d_red_knight") };
@@ -471,8 +472,8 @@ namespace Example
         }
 
         // Level 4: the knights. Behind the castle four roads: the Gold Knight spoils the fields in the west, the Red Knight sets the
-        // fire places burning in the east, the Green Knight breaks the mill in the north-west, the Black Knight the lumber camp
-        // or the tree in the north-east; a mummy comes along the far north road to the house. Two mercenaries, the hero and his
+        // fire places burning in the east, the Green Knight breaks the mill in the north-west, the Black Knight a building or
+        // the tree in the north-east; a mummy comes along the far north road to the house. Two mercenaries, the hero and his
         // wife wait at the castle. The level opens with a dialog, and the Red Knight's fall brings the end dialog.
         [Scene("Level_4")]
         static void Level_4()
