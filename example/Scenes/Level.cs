@@ -50,12 +50,12 @@ namespace Example
         public static Anim WorkerController()
         {
             var c = new Anim();
-            foreach (string s in new[] { "InHome", "RunTo", "Work", "GoBack", "GoBackWithBag", "PanickGoHome", "PauseWait", "Fight", "Dance" })
+            foreach (string s in new[] { "InHome", "RunTo", "Work", "GoBack", "GoBackWithBag", "PanickGoHome", "PauseWait", "Fight", "Dance", "RunToFight" })
                 c.AddState(s, 1f, true);
-            foreach (string s in new[] { "empty", "idle1", "idle", "military_idle", "work" })
+            foreach (string s in new[] { "empty", "idle1", "idle", "military_idle", "work", "captive" })
                 c.AddState(s, 1f, true, 1);
             c.AddTransition(null, "RunTo", -1, Anim.Trigger("GoToWork"));
-            c.AddTransition(null, "GoToFight", -1, Anim.Trigger("GoToFight"));
+            c.AddTransition(null, "RunToFight", -1, Anim.Trigger("GoToFight"));
             c.AddTransition("RunTo", "Work", -1, Anim.Trigger("Arived"));
             c.AddTransition("Work", "GoBack", -1, Anim.Trigger("FinishWork"));
             c.AddTransition(null, "GoBackWithBag", -1, Anim.Trigger("FinishWorkWithBag"));
