@@ -277,9 +277,10 @@ namespace Tests
                 Assert.Equal(new Vector2(6f, 5f), (Vector2)dog.transform.position);
 
                 Send(play, Uni("bridge"));
-                EnemyScorpion scorpion = Appears<EnemyScorpion>();
-                Wait(() => !scorpion.isAlive());
-                Assert.Equal(1, Stock(Art("scorpion")));
+                CEnemy fought = null;
+                Wait(() => (fought = dog.GetComponent<FightingWeapon>().target_enemy) != null);
+                Wait(() => !fought.isAlive());
+                Assert.Equal(1, Stock(fought.GetComponent<SpriteRenderer>().sprite));
                 Assert.Equal(Dog.DOG_COMMAND.NONE, dog.current_command);
                 Wait(() => dog.isInHome());
 

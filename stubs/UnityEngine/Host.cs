@@ -26,11 +26,13 @@ namespace UnityEngine
         /// <summary>Runs one frame of dt seconds (before Time.timeScale).</summary>
         public static void Frame(float dt = 1f / 60f) { Engine.Frame(dt); }
 
-        /// <summary>Destroys every object, clears time, input, the log and the scene, and keeps PlayerPrefs in dataPath.</summary>
+        /// <summary>Destroys every object, clears time, input, the log and the scene, keeps PlayerPrefs in dataPath, and
+        /// seeds Random, so that a run is the same each time.</summary>
         public static void Reset(string dataPath)
         {
             Engine.Clear();
             Time.Reset();
+            Random.Reset(0);
             Input.Reset();
             Log.Clear();
             Application.persistentDataPath = dataPath;

@@ -291,7 +291,9 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random generator = new System.Random();
+        static System.Random generator = new System.Random();
+
+        internal static void Reset(int seed) { generator = new System.Random(seed); }
 
         public static float value { get { return (float)generator.NextDouble(); } }
 
