@@ -154,12 +154,12 @@ namespace Example
             {
                 Dragon dragon = d;
                 Animator anim = dragon.GetComponentInChildren<Animator>();
-                ShowChanges(dragon.name, () => anim.GetCurrentAnimatorStateInfo(0).IsName("RunProces") ? "flying"
+                Show(dragon.name, () => anim.GetCurrentAnimatorStateInfo(0).IsName("RunProces") ? "flying"
                     : anim.GetCurrentAnimatorStateInfo(0).IsName("Attack") ? "attacks" : anim.GetCurrentAnimatorStateInfo(0).IsName("Damage") ? "hurt"
                     : anim.GetCurrentAnimatorStateInfo(0).IsName("Fall") ? "down" : "waiting at " + Vector3Text(dragon.transform.position));
             }
-            ShowChanges("herald", () => roar.activeSelf ? "roars before the castle" : Vector3Text(body.transform.position) == Vector3Text(start.transform.position) ? "away" : "flying");
-            ShowChanges("workers", FrozenWorkers);
+            Show("herald", () => roar.activeSelf ? "roars before the castle" : Vector3Text(body.transform.position) == Vector3Text(start.transform.position) ? "away" : "flying");
+            Show("workers", FrozenWorkers);
         }
 
         static string Vector3Text(Vector3 v) { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0}, {1:0})", v.x, v.y); }
@@ -226,10 +226,10 @@ namespace Example
             CHero hero = Unit<CHero>("hero", E_PEOPLE_TYPE.E_HERO, Art("hero"));
             hero.transform.position = points[0];
             PlayLevel(level);
-            ShowChanges("anubis", () => lives.GetComponentsInChildren<Image>().Length + " lives" + (anubis.IsContusion ? ", stunned" : "")
+            Show("anubis", () => lives.GetComponentsInChildren<Image>().Length + " lives" + (anubis.IsContusion ? ", stunned" : "")
                 + (!anubis.slider.gameObject.activeSelf && !anubis.IsContusion ? ", casting" : "") + (anubis.shield.activeSelf ? ", shielded" : ""));
-            ShowChanges("pillars", () => string.Join(", ", CLevelController.Instance.getUniObjects("firerain").Select(f => f.config.getCurrentStage() == null ? "out" : f.config.getCurrentStage().StageName == "active" ? "burning" : "cold")));
-            ShowChanges("workers", FrozenWorkers);
+            Show("pillars", () => string.Join(", ", CLevelController.Instance.getUniObjects("firerain").Select(f => f.config.getCurrentStage() == null ? "out" : f.config.getCurrentStage().StageName == "active" ? "burning" : "cold")));
+            Show("workers", FrozenWorkers);
         }
     }
 }

@@ -138,11 +138,11 @@ namespace Example
             CHero hero = Unit<CHero>("hero", E_PEOPLE_TYPE.E_HERO, Art("hero"));
             hero.transform.position = points[0];
             PlayLevel(level);
-            ShowChanges("ent", () => ent.transform.Find("main_image").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("active") ? "angry" : "still");
-            ShowChanges("cannon", () => tower.isEnabled() ? "aims at spot " + aims.FindIndex(a => a.radar == tower.radar) : "disarmed");
-            ShowChanges("berries", () => string.Join(", ", berries.SelectMany(b => b).Where(b => b.GetComponent<Collider2D>().enabled && b.config.current_stage == 1).Select(b => b.name)));
-            ShowChanges("scared workers", () => CUnitController.Instance.getWorkers().Count(w => w.isWorkerScary()));
-            ShowChanges("signs", () => (restoreSign.activeSelf ? "the west ground can be restored" : "") + (roadSign.activeSelf ? " the road north is open" : ""));
+            Show("ent", () => ent.transform.Find("main_image").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("active") ? "angry" : "still");
+            Show("cannon", () => tower.isEnabled() ? "aims at spot " + aims.FindIndex(a => a.radar == tower.radar) : "disarmed");
+            Show("berries", () => string.Join(", ", berries.SelectMany(b => b).Where(b => b.GetComponent<Collider2D>().enabled && b.config.current_stage == 1).Select(b => b.name)));
+            Show("scared workers", () => CUnitController.Instance.getWorkers().Count(w => w.isWorkerScary()));
+            Show("signs", () => (restoreSign.activeSelf ? "the west ground can be restored" : "") + (roadSign.activeSelf ? " the road north is open" : ""));
         }
     }
 }

@@ -76,18 +76,5 @@ namespace Example
             Press("no_button", ask, () => ask.SetActive(false));
             return panel;
         }
-
-        /// <summary>Prints a text each time it changes, as the player would read it.</summary>
-        static void Show(string what, Func<string> text)
-        {
-            string shown = null;
-            OnFrame(() =>
-            {
-                string now = text();
-                if (now != shown && now != null)
-                    Console.WriteLine(string.Format("  {0,6:0.0}s {1}: {2}", Time.time, what, now));
-                shown = now;
-            });
-        }
     }
 }

@@ -239,21 +239,6 @@ namespace Example
                     WhenEnds(s, spell);
         }
 
-        /// <summary>Prints what the player sees of a thing each time it changes, once the level has started.</summary>
-        static void ShowChanges(string what, Func<object> seen)
-        {
-            object last = null;
-            float from = Time.time + 0.5f;
-            OnFrame(() =>
-            {
-                if (Time.time < from)
-                    return;
-                object now = seen();
-                if (!Equals(now, last))
-                    Console.WriteLine("  " + what + ": " + now);
-                last = now;
-            });
-        }
 
         static string FrozenWorkers()
         {
@@ -354,13 +339,13 @@ namespace Example
             CHero hero = Unit<CHero>("hero", E_PEOPLE_TYPE.E_HERO, Art("hero"));
             hero.transform.position = points[0];
             PlayLevel(level);
-            ShowChanges("sorcerer's warning", () => string.Join(", ", signs.Where(w => w.activeSelf).Select(w => w.transform.parent.name)));
-            ShowChanges("bridges", () => string.Join(", ", bridges.Select(b => b.name + (b.config.current_stage == -1 ? " whole" : " broken"))));
-            ShowChanges("tower", () => (tower.GetComponent<UpgradeBuilding>().Upgrade >= 0 ? "built" : "broken") + (tower.isEnabled() ? ", shooting" : ", silent"));
-            ShowChanges("mill", () => mill.GetComponent<UpgradeBuilding>().Upgrade >= 0 ? "built" : "broken");
-            ShowChanges("speed altar", () => speedAltar.GetComponent<Collider2D>().enabled ? "can be lit" : "silenced");
-            ShowChanges("village", () => camp.GetComponent<Collider2D>().enabled ? "thawed" : "iced");
-            ShowChanges("workers", FrozenWorkers);
+            Show("sorcerer's warning", () => string.Join(", ", signs.Where(w => w.activeSelf).Select(w => w.transform.parent.name)));
+            Show("bridges", () => string.Join(", ", bridges.Select(b => b.name + (b.config.current_stage == -1 ? " whole" : " broken"))));
+            Show("tower", () => (tower.GetComponent<UpgradeBuilding>().Upgrade >= 0 ? "built" : "broken") + (tower.isEnabled() ? ", shooting" : ", silent"));
+            Show("mill", () => mill.GetComponent<UpgradeBuilding>().Upgrade >= 0 ? "built" : "broken");
+            Show("speed altar", () => speedAltar.GetComponent<Collider2D>().enabled ? "can be lit" : "silenced");
+            Show("village", () => camp.GetComponent<Collider2D>().enabled ? "thawed" : "iced");
+            Show("workers", FrozenWorkers);
         }
 
         // ---- Level 6: the valley of altars ----
@@ -482,14 +467,14 @@ namespace Example
             Add<FightingWeapon>(hero.gameObject, "damage", 1f);
             hero.transform.position = points[0];
             PlayLevel(level);
-            ShowChanges("enemies", () => string.Join(", ", enemies.getAllEnemies().Select(e => e.name.Replace("(Clone)", "") + (e.isFreedom() ? " walking" : " frozen"))));
-            ShowChanges("bonfire", () => bonfire.GetComponent<CUniversalObject>().getFirstWorker() ? "burning" : "out");
-            ShowChanges("time", () => CLevelTiming.Instance.DayOrNight ? "day" : "night");
-            ShowChanges("hero's damage", () => hero.GetComponent<FightingWeapon>().damage);
-            ShowChanges("workers' speed", () => CUnitController.Instance.default_speed);
-            ShowChanges("field's cooldown", () => field.config.arr_stage[1].WorkTime);
-            ShowChanges("villagers", () => villagers.Count(v => v.config.current_stage == -1) + " thawed");
-            ShowChanges("dragon", () => dragon.transform.position.x < -5f ? "away" : dragon.transform.position.x > 9.5f ? "gone by" : "flying over");
+            Show("enemies", () => string.Join(", ", enemies.getAllEnemies().Select(e => e.name.Replace("(Clone)", "") + (e.isFreedom() ? " walking" : " frozen"))));
+            Show("bonfire", () => bonfire.GetComponent<CUniversalObject>().getFirstWorker() ? "burning" : "out");
+            Show("time", () => CLevelTiming.Instance.DayOrNight ? "day" : "night");
+            Show("hero's damage", () => hero.GetComponent<FightingWeapon>().damage);
+            Show("workers' speed", () => CUnitController.Instance.default_speed);
+            Show("field's cooldown", () => field.config.arr_stage[1].WorkTime);
+            Show("villagers", () => villagers.Count(v => v.config.current_stage == -1) + " thawed");
+            Show("dragon", () => dragon.transform.position.x < -5f ? "away" : dragon.transform.position.x > 9.5f ? "gone by" : "flying over");
         }
     }
 }
