@@ -92,11 +92,7 @@ namespace Example
         {
             Type arg = argument == null ? null : argument.GetType();
             Type type = arg == null ? typeof(Action) : typeof(Action<>).MakeGenericType(arg);
-            Delegate call = Delegate.CreateDelegate(type, target, method);
-            if (argument == null)
-                e.AddPersistentListener(call);
-            else
-                e.AddPersistentListener(call, argument);
+            Wire(e, Delegate.CreateDelegate(type, target, method), argument);
         }
 
         /// <summary>After this stage the object goes on to the given stage (its end event sets NextStage, as the scene wires it).</summary>

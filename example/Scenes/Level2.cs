@@ -25,7 +25,7 @@ namespace Example
         /// <summary>The stage ends by coming back to the first stage (the scene sets the object's NextStage to 1).</summary>
         static void Loop(CUniversalObject o, int stage)
         {
-            Wire(o.config.arr_stage[stage - 1].interaction.EndInteraction, Delegate.CreateDelegate(typeof(Action<int>), o, "set_NextStage"), 1);
+            Then(o.config.arr_stage[stage - 1], o, 1);
         }
 
         static UnityEvent End(CUniversalObject o, int stage) { return o.config.arr_stage[stage - 1].interaction.EndInteraction; }
