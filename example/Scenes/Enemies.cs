@@ -54,6 +54,18 @@ namespace Example
             return Host.Prefab(enemy);
         }
 
+        /// <summary>A skeleton: its death image with the bodies that fade out, and its tip.</summary>
+        public static EnemySkeleton SkeletonPrefab()
+        {
+            return EnemyPrefab<EnemySkeleton>("skeleton", 3f, 1.5f, go =>
+            {
+                GameObject death = Obj("image_death", go, false);
+                Body(death, "body");
+                Body(death, "Cloth");
+                Obj("tip", go, false);
+            }, "enemy_type", E_ENEMY_TYPES.ENEMY_SKELETON);
+        }
+
         /// <summary>A body that fades out (its own material), as the skinned meshes of the undead have.</summary>
         static void Body(GameObject parent, string name)
         {
@@ -312,12 +324,7 @@ namespace Example
             Add<FightingWeapon>(unicorn.gameObject, "damage", 1f, "enabled", false);
 
             CUniversalObject ice = IcePrefab();
-            CEnemy skeleton = EnemyPrefab<EnemySkeleton>("skeleton", 3f, 1.5f, go =>
-            {
-                GameObject death = Obj("image_death", go, false);
-                Body(death, "body");
-                Body(death, "Cloth");
-            }, "enemy_type", E_ENEMY_TYPES.ENEMY_SKELETON);
+            CEnemy skeleton = SkeletonPrefab();
             CEnemy witch = EnemyPrefab<EnemyWitch>("witch", 3f, 1.5f, go => Body(go.transform.Find("image").gameObject, "body"),
                 "enemy_type", E_ENEMY_TYPES.ENEMY_WITCH, "iceblock_prefab", ice);
             CEnemy boar = EnemyPrefab<EnemyBoar>("boar", 3f, 2f, null, "enemy_type", E_ENEMY_TYPES.ENEMY_BOAR, "work_timer", 3f);

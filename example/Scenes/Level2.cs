@@ -59,30 +59,6 @@ namespace Example
             return Enumerable.Range(0, count).Select(i => Art(name + i)).ToList();
         }
 
-        static EnemySkeleton SkeletonPrefab()
-        {
-            GameObject go = Obj("skeleton");
-            Add<SpriteRenderer>(go, "sprite", Art("skeleton"));
-            Add<BoxCollider>(go, "size", new Vector3(1f, 1.5f, 10f));
-            var c = new Anim();
-            foreach (string s in new[] { "InHome", "Move", "Attack", "Die", "Work" })
-                c.AddState(s, 1f, true);
-            c.AddTransition(null, "Move", -1, Anim.Trigger("Move"));
-            c.AddTransition(null, "InHome", -1, Anim.Trigger("Stop"));
-            c.AddTransition(null, "Attack", -1, Anim.Trigger("Attack"));
-            c.AddTransition(null, "Die", -1, Anim.Trigger("LosingFight"));
-            c.AddTransition(null, "Work", -1, Anim.Trigger("Work"));
-            GameObject image = Obj("image", go);
-            Add<SpriteRenderer>(image);
-            Add<Animator>(image, "runtimeAnimatorController", c);
-            Add<BoxCollider>(Obj("radar_zone", go), "size", new Vector3(1.5f, 1.5f, 10f));
-            GameObject death = Obj("image_death", go, false);
-            foreach (string part in new[] { "body", "Cloth" })
-                Add<SkinnedMeshRenderer>(Obj(part, death), "sharedMaterials", new[] { new Material((Shader)null) { name = "skeleton_" + part } });
-            Obj("tip", go, false);
-            return Host.Prefab(Add<EnemySkeleton>(go, "max_HP", 3f, "speed", 1.5f, "enemy_type", E_ENEMY_TYPES.ENEMY_SKELETON));
-        }
-
         [Scene("Level_2")]
         static void Level_2()
         {
@@ -209,10 +185,8 @@ namespace Example
             Wire(End(volcano, 1), new Action(Add<Earthquake>(volcano.gameObject).enableAltar));
 
             // the north road: a skeleton walks it, a military tent and a tower guard it
-            GameObject enemies = Obj("Enemies");
-            Add<Graf>(enemies, "graph_name", "skeleton_path", "points", new List<Vector3> { points[12], points[13] });
-            var skeletons = new EnemyBase { path_name = "skeleton_path", Timer = 30f, enemyPrefrab = SkeletonPrefab(), block_some_objects = new List<CUniversalObject>() };
-            Add<CEnemyController>(enemies, "enemies_base", new List<EnemyBase> { skeletons });
+            EnemyController(new Dictionary<string, Vector3[]> { { "skeleton_path", new[] { points[12], points[13] } } },
+                Base("skeleton_path", SkeletonPrefab(), 10f, 30f));
 
             Stage guard = Work("stage1", 100000f);
             guard.Workers[0].Animation = "military_idle";

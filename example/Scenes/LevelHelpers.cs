@@ -29,7 +29,7 @@ namespace Example
             Level level = LevelBase(points, edges, points[0], 3, Res(Food, 20, Wood, 30, Gold, 10, Mana, 20),
                 new CObective { object_name = "anh_part", object_stage = -1, need_count = 1, dict_text = "objective_anh_part" });
             Set(level.config, "food_upgrade_count", 1);
-            RaiderController();
+            EnemyController(new Dictionary<string, Vector3[]>());
 
             // the ent and the two trees: the one it guards and one beyond its reach
             CUniversalObject guarded = Uni("tree", "tree_title", points[5] + new Vector3(-1f, 0f, 0f),

@@ -112,47 +112,6 @@ namespace Example
             return firerain;
         }
 
-        /// <summary>An enemy's animator controller: moving, stopped, attacking, dying.</summary>
-        public static Anim RaiderAnimator()
-        {
-            var c = new Anim().AddState("Move", 1f, true).AddState("Stop", 1f, true).AddState("Attack", 1f, true).AddState("Die", 1f);
-            c.AddTransition(null, "Move", -1, Anim.Trigger("Move"));
-            c.AddTransition(null, "Stop", -1, Anim.Trigger("Stop"));
-            c.AddTransition(null, "Attack", -1, Anim.Trigger("Attack"));
-            c.AddTransition(null, "Die", -1, Anim.Trigger("LosingFight"));
-            return c;
-        }
-
-        /// <summary>A plain enemy (CEnemy) as its prefab holds it: the click zone, the image's animator, the radar.</summary>
-        public static CEnemy RaiderPrefab(string name, IMMUNE_TYPE immune = IMMUNE_TYPE.NONE)
-        {
-            GameObject enemy = Obj(name);
-            Add<SpriteRenderer>(enemy, "sprite", Art(name));
-            Add<BoxCollider>(enemy, "size", new Vector3(1.5f, 1.5f, 10f));
-            GameObject image = Obj("image", enemy);
-            Add<SpriteRenderer>(image);
-            Add<Animator>(image, "runtimeAnimatorController", RaiderAnimator());
-            Add<BoxCollider>(Obj("radar_zone", enemy), "size", new Vector3(2f, 2f, 10f));
-            return Host.Prefab(Add<CEnemy>(enemy, "max_HP", 10f, "speed", 1.5f, "immune_type", immune));
-        }
-
-        /// <summary>The level's enemy controller; its bases are added with RaiderBase.</summary>
-        public static CEnemyController RaiderController()
-        {
-            return Add<CEnemyController>(Obj("Enemies"), "enemies_base", new List<EnemyBase>());
-        }
-
-        /// <summary>An enemy base: its enemies walk the given waypoints (a path named after them).</summary>
-        public static EnemyBase RaiderBase(CEnemyController controller, CEnemy prefab, float firstAfter, float timer, int count, params Vector3[] path)
-        {
-            Add<Graf>(controller.gameObject, "graph_name", prefab.name, "points", new List<Vector3>(path));
-            var enemyBase = new EnemyBase { path_name = prefab.name, enemyPrefrab = prefab, Timer = timer, block_some_objects = new List<CUniversalObject>() };
-            Set(enemyBase, "StartTimer", firstAfter);
-            Set(enemyBase, "MaxCount", count);
-            controller.enemies_base.Add(enemyBase);
-            return enemyBase;
-        }
-
         // A building that stands built and can be upgraded once (UpgradeBuilding), as a saved level holds it
         // (current_upgrade 0): its "build" stage's end raises the upgrade; the Exclamation shows when it can be paid.
         static UpgradeBuilding Upgradable(string name, Vector3 position, ResourceList price, ResourceList upgradePrice)
@@ -271,7 +230,7 @@ namespace Example
             Set(level.config, "food_upgrade_count", 1);
             Set(level.config, "wood_upgrade_count", 1);
             Set(level.config, "tower_upgrade_count", 1);
-            RaiderController();
+            EnemyController(new Dictionary<string, Vector3[]>());
             CUniversalObject iceBlock = IceBlockPrefab();
 
             var bridges = new List<CUniversalObject>();
@@ -371,9 +330,10 @@ namespace Example
             Set(level.config, "weather", E_WEATHER_TYPE.NIGHT);
             Set(level.config, "day_time", 60f);
             Set(level.config, "weather_time", 40f);
-            CEnemyController enemies = RaiderController();
-            RaiderBase(enemies, RaiderPrefab("skeleton"), 3f, 20f, 1, points[11], points[7], points[11]);
-            RaiderBase(enemies, RaiderPrefab("ghost", IMMUNE_TYPE.ONLY_ALTAR_SPELL), 4f, 20f, 1, points[11], points[7], points[11]);
+            Vector3[] raid = { points[11], points[7], points[11] };
+            CEnemyController enemies = EnemyController(new Dictionary<string, Vector3[]> { { "skeleton", raid }, { "ghost", raid } },
+                Base("skeleton", EnemyPrefab<CEnemy>("skeleton", 10f, 1.5f, null), 3f, 20f),
+                Base("ghost", EnemyPrefab<CEnemy>("ghost", 10f, 1.5f, null, "immune_type", IMMUNE_TYPE.ONLY_ALTAR_SPELL), 4f, 20f));
             CUniversalObject iceBlock = IceBlockPrefab();
             CWorker workerPrefab = Get<CWorker>(UnityEngine.Object.FindObjectOfType<CUnitController>(), "WorkerPrefrab");
             CWorker mercenary = Unit<CWorker>("mercenary", E_PEOPLE_TYPE.E_MERCENARY, Art("mercenary"));
