@@ -5,17 +5,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Example.Scenes;
-
 namespace Tests
 {
     // Level_2: the level's buildings and unit helpers as the scene joins them (stage interactions, building buttons).
-    public class BuildingsTests
+    public class BuildingsTests : InLevel
     {
-        static CLevelController Level { get { return CLevelController.Instance; } }
-        static CUniversalObject Uni(string name) { return Level.getUniObject(name); }
-        static int Stock(Sprite s) { int n; return Level.resource.TryGetValue(s, out n) ? n : 0; }
         static IList<CWorker> Units { get { return CUnitController.Instance.getWorkers(); } }
-        static CWorker Worker(CUniversalObject target) { return Units.FirstOrDefault(w => w.getTarget() == target); }
         static CEnemy Skeleton { get { return CEnemyController.Instance.getAllEnemies(true)[0]; } }
         static void Press(string button) { Play.Find<Button>(button).onClick.Invoke(); }
 

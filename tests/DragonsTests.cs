@@ -3,17 +3,13 @@ using game;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-
 namespace Tests
 {
     // Level_7: the dragons fly between their places and attack their zones until their traps bring them down; the herald
     // flies its scripted events. Level_8: Anubis casts on his timers; stunned by the mirror, each strike costs him a life.
-    public class DragonsTests
+    public class DragonsTests : InLevel
     {
-        static CLevelController Level { get { return CLevelController.Instance; } }
-        static CUniversalObject Uni(string name) { return Level.getUniObject(name); }
         static CUniversalObject Named(string goName) { return Level.objects_list.Find(o => o.name == goName); }
-        static CWorker Worker(CUniversalObject target) { return CUnitController.Instance.getWorkers().FirstOrDefault(w => w.getTarget() == target); }
         static bool Near(Vector3 a, Vector3 b) { return Vector2.Distance(a, b) < 0.01f; }
         static bool InState(Component dragon, string state) { return dragon.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state); }
 

@@ -4,20 +4,15 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Example.Scenes;
-
 namespace Tests
 {
     // Level_3: the simple enemies on their roads round the castle (skeletons west by the tree, the witch south-west by night,
     // boars to the field east, the goblin woodcutter to the sawmill south-east, mushrooms north-west, goblins north-east by
     // their base, the succubus far north-west, scorpions over the bridge far north-east), the hero, the dog from its kennel,
     // the unicorn and its food.
-    public class EnemiesTests
+    public class EnemiesTests : InLevel
     {
-        static CLevelController Level { get { return CLevelController.Instance; } }
-        static CUniversalObject Uni(string name) { return Level.getUniObject(name); }
-        static int Stock(Sprite s) { return Level.resource[s]; }
         static CWorker Unit(E_PEOPLE_TYPE type) { return CUnitController.Instance.getWorkerByType(type); }
-        static CWorker Worker(CUniversalObject target) { return CUnitController.Instance.getWorkers().FirstOrDefault(w => w.getTarget() == target); }
         static EnemyBase Base(string path) { return CEnemyController.Instance.enemies_base.First(b => b.path_name == path); }
         static T Enemy<T>() where T : CEnemy { return CEnemyController.Instance.getAllEnemies(true).OfType<T>().First(); }
         static bool Shown(CEnemy e) { return e.isAlive() && e.isVisible(); }

@@ -4,17 +4,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Example.Scenes;
-
 namespace Tests
 {
     // The helpers particular levels use: the bonfire of Level_6; the ent, wildfire, cannon trap, deer, witch's brew,
     // amulet piece and exclamations of Level_9.
-    public class LevelHelpersTests
+    public class LevelHelpersTests : InLevel
     {
-        static CLevelController Level { get { return CLevelController.Instance; } }
-        static CUniversalObject Uni(string name) { return Level.getUniObject(name); }
         static CUniversalObject Named(string goName) { return Level.objects_list.Find(o => o.name == goName); }
-        static CWorker Worker(CUniversalObject target) { return CUnitController.Instance.getWorkers().FirstOrDefault(w => w.getTarget() == target); }
 
         [Fact]
         public void TheBonfireBurnsTheEnemiesInItsRadarWhilePaidButNotAnImmuneOneAndGoesOutWhenTheWoodDoes()

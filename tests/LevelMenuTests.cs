@@ -5,15 +5,12 @@ using UnityEngine.UI;
 using Xunit;
 using static Example.Scenes;
 using static Tests.LevelTests;
-
 namespace Tests
 {
     // Level_1's menus and helpers: the in-game menu, the opening and end dialog, tutorial entries and the hint chain,
     // the inventory with the sandglass from the chest, profile bonuses, the puzzle piece and the cheats.
-    public class LevelMenuTests
+    public class LevelMenuTests : InLevel
     {
-        static CLevelController Level { get { return CLevelController.Instance; } }
-        static CUniversalObject Uni(string name) { return Level.getUniObject(name); }
         static string Say(string key) { return TextReplaceController.getTextByKey(key); }
         static Button Btn(string name) { return Level.GetComponentsInChildren<Button>(true).First(b => b.name == name); }
         static bool Shown(string hint) { return GameObject.Find("TutorialCanvas").transform.Find(hint + "/bubble").gameObject.activeInHierarchy; }

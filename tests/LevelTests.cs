@@ -4,18 +4,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Example.Scenes;
-
 namespace Tests
 {
     // Level_1: the castle, a tree (wood in a bag, then it grows again), a field (food at once, then a timed cooldown), stones that block
     // the short road to the gold mine and the only road to the chest, a bridge built step by step, a well without workers.
     // The level opens with a dialog that pauses it until the player clicks through.
-    public class LevelTests
+    public class LevelTests : InLevel
     {
-        static CLevelController Level { get { return CLevelController.Instance; } }
-        static CUniversalObject Uni(string name) { return Level.getUniObject(name); }
-        static int Stock(Sprite s) { return Level.resource[s]; }
-        static CWorker Worker(CUniversalObject target) { return CUnitController.Instance.getWorkers().FirstOrDefault(w => w.getTarget() == target); }
 
         static Play StartLevel()
         {

@@ -5,16 +5,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Example.Scenes;
-
 namespace Tests
 {
     // Level_5: the sorcerer's timed stages cast his curses; Level_6: the altars lend their spells while the hero lights them.
-    public class SpellsTests
+    public class SpellsTests : InLevel
     {
-        static CLevelController Level { get { return CLevelController.Instance; } }
-        static CUniversalObject Uni(string name) { return Level.getUniObject(name); }
         static CUniversalObject Named(string goName) { return Level.objects_list.Find(o => o.name == goName); }
-        static CWorker Worker(CUniversalObject target) { return CUnitController.Instance.getWorkers().FirstOrDefault(w => w.getTarget() == target); }
         static bool Warning(string curse) { return Uni("sorcerer").transform.Find(curse + "/warning").gameObject.activeSelf; }
 
         // The player lights an altar; checks what its spell does while it lasts and after.
