@@ -24,15 +24,9 @@ namespace Tests
             return play;
         }
 
-        /// <summary>Runs frames of dt seconds until the condition holds; fails after the given seconds of game time.</summary>
         static void Wait(System.Func<bool> condition, float seconds = 60f, float dt = 0.05f)
         {
-            float end = Time.time + seconds;
-            while (!condition())
-            {
-                Assert.True(Time.time < end, "timed out");
-                Host.Frame(dt);
-            }
+            Play.Wait(condition, seconds, dt);
         }
 
         static int Award(string name)

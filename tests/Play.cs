@@ -51,11 +51,17 @@ namespace Tests
         /// <summary>Runs frames until the condition holds; fails after the given seconds of game time.</summary>
         public void Until(Func<bool> condition, float seconds = 60f)
         {
+            Wait(condition, seconds, 1f / 60f);
+        }
+
+        /// <summary>Runs frames of the given length until the condition holds; fails after the given seconds of game time.</summary>
+        public static void Wait(Func<bool> condition, float seconds, float frame)
+        {
             float end = Time.time + seconds;
             while (!condition())
             {
                 Assert.True(Time.time < end, "timed out");
-                Host.Frame();
+                Host.Frame(frame);
             }
         }
 
