@@ -222,7 +222,7 @@ public class MajongController : MonoBehaviour {
 										 }));
 	}
 
-	public void ShowInGameMenu(bool b)
+	public void showInGameMenu(bool b)
 	{
 		if(LevelCompleted) return;
 		InGameMenuPanel.SetActive(b);

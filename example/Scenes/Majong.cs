@@ -66,7 +66,7 @@ namespace Example
             MajongController controller = null;
             InGameMenu menu = null;
             GameObject simple;
-            GameObject panel = MenuPanel(canvas, () => controller.ShowInGameMenu(false), () => menu.moveToScene("RestartScene"),
+            GameObject panel = MenuPanel(game, () => controller.showInGameMenu(false), () => menu.moveToScene("RestartScene"),
                 () => menu.showSimplePanel("MapScene"), out simple);
             menu = Add<InGameMenu>(panel, "child_panels", new List<GameObject> { simple });
             Press("ok_button", result, () => menu.moveToScene("MapScene"));
@@ -74,7 +74,7 @@ namespace Example
             controller = Add<MajongController>(game, "Layers", layers, "LayerFullWidth", width, "DifferentChipTypes", chipSprites.Length,
                 "Fireworks", fireworks, "LevelResultPanel", result, "InGameMenuPanel", panel);
             MajongTimer timer = Add<MajongTimer>(game);
-            Press("menu_button", canvas, () => controller.ShowInGameMenu(true));
+            Press("menu_button", canvas, () => controller.showInGameMenu(true));
             Press("rearrange_button", canvas, null).onClick.AddPersistentListener((UnityAction)controller.RearrangeTest);
 
             MajongChip[] chips = game.GetComponentsInChildren<MajongChip>();

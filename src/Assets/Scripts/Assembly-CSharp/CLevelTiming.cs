@@ -212,7 +212,7 @@ namespace game
 
             StopAllCoroutines();
             // enable or disable weather perticle system
-            if (weather_type != E_WEATHER_TYPE.NONE) { 
+            if (weather_type != E_WEATHER_TYPE.NIGHT) { 
                 if (weather_particle)
                 {
                     if (b)

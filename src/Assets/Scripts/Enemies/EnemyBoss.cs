@@ -238,11 +238,11 @@ namespace game{
     }
 
     public override void stopFight(CWorker warrior = null){
+      //сбрасываем счётчик нанятых наёмников
+      current_warrior_count = 0;
       if (isMoving) {
         return;
       }
-      //сбрасываем счётчик нанятых наёмников
-      current_warrior_count = 0;
       //если следующей стадии нет - босс погибает
       if(!hasNextStage ()){
         multi_marker.SetActive (false);
