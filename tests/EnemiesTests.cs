@@ -187,6 +187,23 @@ namespace Tests
         }
 
         [Fact]
+        public void DarknessFallsAtTheEndOfTheDayAndLiftsAtTheEndOfTheNight()
+        {
+            using (var play = StartLevel())
+            {
+                CLevelTiming timing = CLevelTiming.Instance;
+                Wait(() => !timing.DayOrNight);
+                play.Run(3.5f);
+                Assert.Equal(new Color(0.625f, 0.625f, 1f, 1f), timing.darkness.color);
+                Assert.Equal(1f, timing.night_image.color.a);
+                Wait(() => timing.DayOrNight);
+                play.Run(3.5f);
+                Assert.Equal(Color.white, timing.darkness.color);
+                Assert.Equal(0f, timing.night_image.color.a);
+            }
+        }
+
+        [Fact]
         public void AClickSendsTheWarriorTheEnemyCallsForWhoKillsItTheKillIsCountedAndTheRoadIsFree()
         {
             using (var play = StartLevel())
@@ -387,6 +404,23 @@ namespace Tests
                 Talk(panel);
                 Assert.Equal(1f, Time.timeScale);
                 Play.Clean();
+            }
+        }
+
+        [Fact]
+        public void KnightsClickedInTurnWhileTheyWalkStillTakeMercenaries()
+        {
+            using (StartKnights())
+            {
+                EnemyGoldKnight gold = Appears<EnemyGoldKnight>();
+                EnemyRedKnight red = Appears<EnemyRedKnight>();
+                Assert.True(gold.isMoving && red.isMoving);
+                Play.Click(gold);
+                Play.Click(gold);
+                Play.Click(red);
+                Play.Click(red);
+                PayWithMercenaries(gold);
+                PayWithMercenaries(red);
             }
         }
 

@@ -63,6 +63,28 @@ namespace Tests
         }
 
         [Fact]
+        public void EscapeClosesTheMenuAndTimeRunsAgain()
+        {
+            using (var play = MiniGameTests.FromMap(106, "MajongScene"))
+            {
+                MajongTimer timer = Object.FindObjectOfType<MajongTimer>();
+                GameObject menu = Object.FindObjectOfType<MajongController>().InGameMenuPanel;
+                MiniGameTests.Click("menu_button");
+                float stopped = timer.FullTime;
+                play.Run(1f);
+                Assert.Equal(stopped, timer.FullTime);
+                Host.KeyDown(KeyCode.Escape);
+                Host.Frame();
+                Host.KeyUp(KeyCode.Escape);
+                Host.Frame();
+                Assert.False(menu.activeSelf);
+                play.Run(1f);
+                Assert.True(timer.FullTime > stopped);
+                Play.Clean();
+            }
+        }
+
+        [Fact]
         public void ABlockedChipIsNotTakenAndRearrangingMakesAFreePair()
         {
             using (var play = MiniGameTests.FromMap(106, "MajongScene"))
