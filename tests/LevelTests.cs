@@ -273,5 +273,36 @@ namespace Tests
                 Assert.Equal("MapScene", Play.Scene);
             }
         }
+
+        [Fact]
+        public void AResultPastTheThresholdOffersABonusThatTheNextLevelApplies()
+        {
+            using (var play = new Play("Level_1"))
+            {
+                CProfileManager.createProfile("Ann");
+                CProfileManager.setProperty("full_game_total", 45000);
+                GameController.Current_level_number = 2;
+                System.Func<string> finish = () =>
+                {
+                    Level.setLevelComplete();
+                    Level.level_result.transform.Find("continue_button").GetComponent<Button>().onClick.Invoke();
+                    play.Until(() => Play.Scene != "Level_1");
+                    return Play.Scene;
+                };
+                EndDialog();
+                Assert.Equal("BonusScene", finish());
+                Host.Frame();
+                Play.Find<Button>("bonus14_button").onClick.Invoke();
+                play.Until(() => Play.Scene == "MapScene");
+                Assert.Equal((1, 1), (CProfileManager.getProperty("bonus14_"), CProfileManager.getProperty("current_point_level")));
+
+                CSceneManager.Instance.moveToScene("Level_1");
+                play.Until(() => Play.Scene == "Level_1");
+                EndDialog();
+                Assert.Equal(2.2f, Get<float>(CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_WORKER).First(), "walk_speed"), 3);
+                Assert.Equal("MapScene", finish());
+                Play.Clean();
+            }
+        }
     }
 }

@@ -82,7 +82,7 @@ namespace Tests
                 Assert.Equal("Left fall, fallen_from_horse, ", Fight(play, 1, ""));
                 Assert.Equal("Right spear, spear_to_armor_hit, 5000 points", Fight(play, 30, "body"));
                 play.Until(() => Part("Canvas/Final").activeSelf);
-                Assert.Equal("Fights won: 2", Part("Canvas/Final/WinCount").GetComponent<Text>().text);
+                Assert.Equal("Fights: 2", Part("Canvas/Final/WinCount").GetComponent<Text>().text);
                 Assert.Equal("Total: 12500 points", Part("Canvas/Final/TotalPoints").GetComponent<Text>().text);
                 Finish(play);
                 Assert.Equal(1, GameController.Current_level_number);
