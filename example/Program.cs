@@ -8,9 +8,9 @@ namespace Example
 {
     // Starts the game as the Unity player does: in its own folder, in the first scene, then runs frames.
     // Prints each scene the game moves to and each exception or error the game logs.
-    //   dotnet run --project example [-- --seconds N] [--data DIR] [--scene NAME] [--press STEPS] [--play] [--cheats] [--verbose]
+    //   dotnet run --project example [-- --seconds N] [--data DIR] [--scene NAME] [--press STEPS] [--play] [--cheats] [--collector] [--verbose]
     // --play: the host plays as a player would where a scene knows how (see Scenes.AutoPlay).
-    // --cheats: the game is a build with cheats (GameController's build type). --seconds counts the frames' time, paused or not.
+    // --cheats: the game is a build with cheats, --collector the collector's edition (GameController's build type). --seconds counts the frames' time, paused or not.
     public static class Program
     {
         public static int Main(string[] args)
@@ -30,6 +30,8 @@ namespace Example
                     Scenes.AutoPlay = true;
                 else if (args[i] == "--cheats")
                     Scenes.BuildType = game.BUILDS_TYPE.CHEATS;
+                else if (args[i] == "--collector")
+                    Scenes.BuildType = game.BUILDS_TYPE.COLLECTION;
                 else if (args[i] == "--press" && i + 1 < args.Length)
                     Player.Plan(args[++i]);
                 else if (args[i] == "--verbose")

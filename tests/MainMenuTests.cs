@@ -86,7 +86,7 @@ namespace Tests
                 Assert.True(Shown("create_panel"));
                 Create("Ann");
                 Create("Bob");
-                Create("Cid");
+                Create("C-i d"); // the name keeps only letters and digits
                 Press("player0");
                 Press("select_button");
                 Assert.Equal("Welcome, Ann!", Label("player_button"));

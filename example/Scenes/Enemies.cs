@@ -215,11 +215,12 @@ namespace Example
             return null;
         }
 
-        /// <summary>The dog's prefab: a unit with its weapon and the command marker (sit / guard) its script instantiates.</summary>
+        /// <summary>The dog's prefab: a unit with its click zone, its weapon and the command marker (sit / guard) its script instantiates.</summary>
         static Dog DogPrefab()
         {
             Dog dog = Unit<Dog>("dog", E_PEOPLE_TYPE.E_DOG, Art("dog"));
             dog.invisible_wait_state = false;
+            Add<BoxCollider>(dog.gameObject, "size", new Vector3(1f, 1f, 1f));
             Add<FightingWeapon>(dog.gameObject, "damage", 1f);
             GameObject marker = Obj("dog_marker");
             GameObject canvas = UI("canvas", marker);
