@@ -78,9 +78,9 @@ namespace Tests
         {
             using (Play play = Enter(101))
             {
-                Assert.Equal("Right fall, fallen_from_horse, 7500 points", Fight(play, 30, "head"));
+                Assert.Equal("Right fall, fallen_from_horse, 7500 points", Fight(play, 30, "hit_head"));
                 Assert.Equal("Left fall, fallen_from_horse, ", Fight(play, 1, ""));
-                Assert.Equal("Right spear, spear_to_armor_hit, 5000 points", Fight(play, 30, "body"));
+                Assert.Equal("Right spear, spear_to_armor_hit, 5000 points", Fight(play, 30, "hit_body"));
                 play.Until(() => Part("Canvas/Final").activeSelf);
                 Assert.Equal("Fights won: 2", Part("Canvas/Final/WinCount").GetComponent<Text>().text);
                 Assert.Equal("Total: 12500 points", Part("Canvas/Final/TotalPoints").GetComponent<Text>().text);
@@ -101,13 +101,13 @@ namespace Tests
             using (Play play = Enter(102))
             {
                 // no spurring: speed under 6; 10 clicks: between 6 and 9; 30 clicks: over 9
-                Assert.Equal("Left shild, spear_to_armor_hit, ", Fight(play, 1, "body"));
-                Assert.Equal("Right spear, spear_to_armor_hit, 5000 points", Fight(play, 1, "head"));
-                Assert.Equal("Left spear, hit_on_shield, ", Fight(play, 10, "head_behind_shield"));
+                Assert.Equal("Left shild, spear_to_armor_hit, ", Fight(play, 1, "hit_body"));
+                Assert.Equal("Right spear, spear_to_armor_hit, 5000 points", Fight(play, 1, "hit_head"));
+                Assert.Equal("Left spear, hit_on_shield, ", Fight(play, 10, "hit_head_behind_shield"));
                 Finish(play);
                 Enter(103, play);
-                Assert.Equal("Right shild, hit_on_shield, 6000 points", Fight(play, 30, "head_behind_shield"));
-                Assert.Equal("Left spear, hit_on_shield, ", Fight(play, 1, "shield"));
+                Assert.Equal("Right shild, hit_on_shield, 6000 points", Fight(play, 30, "hit_head_behind_shield"));
+                Assert.Equal("Left spear, hit_on_shield, ", Fight(play, 1, "hit_shield"));
                 Assert.Equal("Left fall, fallen_from_horse, ", Fight(play, 30, null));
                 Finish(play);
                 Assert.Equal(new[] { 1, 1, 11000 }, new[] { "level102_best_horses", "level103_best_horses", "full_game_total" }

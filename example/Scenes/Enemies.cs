@@ -370,6 +370,7 @@ namespace Example
             Warrior("hero", E_PEOPLE_TYPE.E_HERO, points[0], 1f);
             PlayLevel(level);
             WatchEnemies();
+            Show("dog", () => { Dog d = UnityEngine.Object.FindObjectOfType<Dog>(); return d ? (object)d.current_command : null; });
         }
 
         /// <summary>A building whose workers stay inside (YankeeBuilding) and that goes up a level (UpgradeBuilding): its "build"

@@ -79,7 +79,7 @@ namespace Example
             foreach (var t in new[] { Tuple.Create("head", HitMenuState.HIT_HEAD), Tuple.Create("shield", HitMenuState.HIT_SHILD),
                 Tuple.Create("head_behind_shield", HitMenuState.HIT_HEAD_THROUGH_SHILD), Tuple.Create("body", HitMenuState.HIT_BODY) })
             {
-                GameObject target = UI(t.Item1, hitPanel);
+                GameObject target = UI("hit_" + t.Item1, hitPanel);
                 Add<Image>(target);
                 targets.Add(new HitPanelControl.HitTarget { Target = Add<Button>(target), Hit = t.Item2 });
             }
@@ -167,7 +167,7 @@ namespace Example
                     shown[t] = now;
                 }
                 if (hitPanel.activeSelf != panel)
-                    Console.WriteLine((panel = hitPanel.activeSelf) ? "  hit panel: head, shield, head behind shield, body" : "  hit panel closed");
+                    Console.WriteLine((panel = hitPanel.activeSelf) ? "  hit panel: hit_head, hit_shield, hit_head_behind_shield, hit_body" : "  hit panel closed");
                 foreach (string k in new[] { "knightLeft", "knightRight" })
                 {
                     AnimatorStateInfo info = animators[k].GetCurrentAnimatorStateInfo(0);
