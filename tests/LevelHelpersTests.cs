@@ -90,7 +90,7 @@ namespace Tests
             {
                 play.Run(0.5f);
                 YankeeBuilding mill = Uni("mill").GetComponent<YankeeBuilding>();
-                Button work = mill.transform.Find("canvas/work_button").GetComponent<Button>();
+                Button work = mill.transform.Find("canvas/mill_button").GetComponent<Button>();
                 work.onClick.Invoke();
                 CWorker worker = null;
                 play.Until(() => (worker = Worker(Uni("mill_work"))) != null);

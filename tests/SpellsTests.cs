@@ -116,7 +116,7 @@ namespace Tests
                 Assert.True(camp.transform.Find("canvas").gameObject.activeSelf);
                 Assert.Equal(CLevelTiming.Instance.getSecondToNextNight() + 10f, warming.config.arr_stage[1].WorkTime, 1);
 
-                camp.transform.Find("canvas/work_button").GetComponent<Button>().onClick.Invoke();
+                camp.transform.Find("canvas/lumbercamp_button").GetComponent<Button>().onClick.Invoke();
                 play.Until(() => camp.workplaces[0].worker != null);
                 CWorker worker = camp.workplaces[0].worker;
                 play.Until(() => warming.config.current_stage == 3);

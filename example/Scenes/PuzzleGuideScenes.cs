@@ -66,6 +66,9 @@ namespace Example
             {
                 if (!level)
                     return;
+                foreach (Transform b in holder.transform) // named by their numbers, so that the player tells them apart
+                    if (b.name == "level_button(Clone)")
+                        b.gameObject.name = "level_button" + b.GetComponentInChildren<Text>().text;
                 string now = "  guide: " + level.text + " | " + (tasks.text ?? "").Replace("\n", "; ") + " | " + advice.text + " | "
                     + hint.text + " | " + strategy.text.Replace("\n", " ") + " | picture " + (picture.sprite != null ? picture.sprite.name : "none");
                 if (level.text != "" && now != shown)

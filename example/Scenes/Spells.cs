@@ -143,7 +143,7 @@ namespace Example
             for (int i = 0; i < work.Length; i++)
                 work[i] = NewStage("work", Res(), Res(), false, 600f, E_PEOPLE_TYPE.E_WORKER);
             CUniversalObject place = Uni(name + "_work", name + "_title", position + new Vector3(0f, -0.5f, 0f), work);
-            GameObject buttonGo = UI("work_button", canvas);
+            GameObject buttonGo = UI(name + "_button", canvas);
             Button button = Add<Button>(buttonGo);
             Add<ButtonBubble>(buttonGo, "title", "add_worker");
             Image image = Add<Image>(UI("image", buttonGo));
