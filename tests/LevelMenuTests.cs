@@ -312,6 +312,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AnotherLevelHoldsTheMenuAndTheCheatsToo()
+        {
+            using (new Play("Level_3"))
+            {
+                Set(Play.Find<GameController>(), "build_type", BUILDS_TYPE.CHEATS);
+                Press(KeyCode.Escape);
+                Assert.True(Level.in_game_menu.activeSelf);
+                Press(KeyCode.Escape);
+                Press(KeyCode.Return);
+                Assert.True(Level.level_result.gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
         public void WithoutTheCheatsBuildTheCheatsAreGone()
         {
             using (StartLevel())

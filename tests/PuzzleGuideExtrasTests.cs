@@ -13,7 +13,7 @@ namespace Tests
         [Fact]
         public void ThePuzzleShowsTheFoundPieces()
         {
-            using (MapTests.Open("PuzzleScene", "puzzle_attention", 1, "puzzle_part3", 1, "puzzle_part28", 1))
+            using (MapTests.Open("PuzzleScene", "puzzle_attention", 1, "puzzle_part1", 1, "puzzle_part28", 1))
             {
                 Assert.Equal(new[] { "puzzle_part8", "puzzle_part13", "puzzle_part18", "puzzle_part23", "puzzle_part33", "puzzle_part38", "puzzle_part43", "puzzle_part48" },
                     GameObject.Find("parts_holder").GetComponentsInChildren<Image>().Select(i => i.name));

@@ -159,6 +159,11 @@ namespace Example
             Add<Image>(UI("icon", income));
             level.controller.income_text = Add<CIncomeText>(income);
             TimingUI(level.canvas);
+            // what every level holds (LevelUI.cs): the in-game menu, the cheats and, on a level of PuzzleLevels, a puzzle piece
+            InGameMenuUI(level);
+            Cheats(level);
+            if (PuzzleLevels.Contains(int.Parse(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.Substring("Level_".Length))))
+                PuzzlePiece(level, home + new Vector3(2f, 1.5f, 0f));
             return level;
         }
 

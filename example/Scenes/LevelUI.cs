@@ -169,17 +169,14 @@ namespace Example
             return Add<CLevelCheats>(level.root, "cheatsResources", new[] { Food, Wood, Gold, Mana });
         }
 
-        // Level 1's menus and helpers: a dialog of two lines (and one at the end), tutorial entries for the field and the
-        // tree, hints at the well and at the menu button, the inventory (the chest holds a sandglass), a puzzle piece.
+        // Level 1's helpers: a dialog of two lines (and one at the end), tutorial entries for the field and the tree, hints
+        // at the well and at the menu button, the inventory (the chest holds a sandglass).
         static void Level1Helpers(Level level, CUniversalObject field, CUniversalObject tree, CUniversalObject well)
         {
-            InGameMenuUI(level);
             DialogUI(level, "level1_dialog", "level1_end_dialog", Art("d_king"), Art("d_hero"), Art("d_king"));
             TutorialUI(level, "tutorial_field", field, "cooldown", "tutorial_tree", tree, "grow");
             CTutorialControl hints = HintsUI(level, "%hint_well%", well, "%hint_menu%", "menu_button");
             InventoryUI(level);
-            PuzzlePiece(level, new Vector3(2f, -4.5f, 0f));
-            Cheats(level);
             ShowHelpers(level, hints.transform.Find("Skip_tutorial").gameObject);
         }
 

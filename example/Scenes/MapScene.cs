@@ -10,8 +10,8 @@ namespace Example
 {
     public static partial class Scenes
     {
-        /// <summary>The levels whose map button holds a puzzle piece (profile keys puzzle_part{N}).</summary>
-        public static readonly int[] PuzzleLevels = { 3, 8, 13, 18, 23, 28, 33, 38, 43, 48 };
+        /// <summary>The levels that hold a puzzle piece: their scenes place it, the map's buttons and the puzzle show it (profile keys puzzle_part{N}).</summary>
+        public static readonly int[] PuzzleLevels = { 1, 8, 13, 18, 23, 28, 33, 38, 43, 48 };
 
         /// <summary>The standard and collection levels on the map.</summary>
         public const int StandardLevels = 50, CollectionLevels = 15;
