@@ -22,6 +22,18 @@ namespace Tests
             }
         }
 
+        [Theory]
+        [InlineData("PuzzleScene"), InlineData("GuideScene"), InlineData("SaveSoundScene"), InlineData("SaveWallpaperScene")]
+        public void TheBackButtonLeadsToTheMainMenu(string scene)
+        {
+            using (var play = MapTests.Open(scene))
+            {
+                Play.Find<Button>("back_button").onClick.Invoke();
+                play.Until(() => Play.Scene == "MainMenuScene", 1f);
+                Play.Clean();
+            }
+        }
+
         [Fact]
         public void TheGuideShowsALevelsAdvice()
         {

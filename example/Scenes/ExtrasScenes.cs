@@ -23,6 +23,12 @@ namespace Example
             return Add<Button>(go);
         }
 
+        /// <summary>The back button a menu scene holds: CSceneManager leads back to the main menu.</summary>
+        static void BackButton(GameObject canvas)
+        {
+            ExtrasButton("back_button", canvas, -800f, -480f, "extras_back").onClick.AddListener(() => CSceneManager.Instance.moveToScene("MainMenuScene"));
+        }
+
         // The soundtrack: a row for the first melody (SaveSoundScene copies it for the others) with its play and save
         // buttons, and the folder button.
         [Scene("SaveSoundScene")]
@@ -30,6 +36,7 @@ namespace Example
         {
             GameObject canvas = MapUI("Canvas", null, 0f, 0f, 1920f, 1080f);
             Add<Canvas>(canvas);
+            BackButton(canvas);
             GameObject panel = MapUI("soundtrack_panel", canvas, 0f, 0f, 1200f, 900f);
             Sprite play = MapSprite("play"), stop = MapSprite("stop");
             AudioSource source = Add<AudioSource>(panel, "playOnAwake", false);
@@ -70,6 +77,7 @@ namespace Example
         {
             GameObject canvas = MapUI("Canvas", null, 0f, 0f, 1920f, 1080f);
             Add<Canvas>(canvas);
+            BackButton(canvas);
             GameObject wallPanel = MapUI("wallpapers_panel", canvas, 0f, 0f, 1200f, 900f);
             var wall = Add<SaveWallpaperScene>(wallPanel);
             GameObject small = UI("small_pictures", wallPanel), big = UI("big_picture", wallPanel, false);

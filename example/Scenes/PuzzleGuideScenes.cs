@@ -16,6 +16,7 @@ namespace Example
             GameObject canvas = MapUI("Canvas", null, 0f, 0f, 1920f, 1080f);
             Add<Canvas>(canvas);
             MapText("title", canvas, "%puzzle_title%");
+            BackButton(canvas);
             Add<Image>(MapUI("puzzle_picture", canvas, 0f, 0f, 1500f, 844f), "sprite", MapSprite("puzzle_picture", 16, 9));
             GameObject holder = MapUI("parts_holder", canvas, 0f, 0f, 1500f, 844f);
             var covers = new List<GameObject>();
@@ -47,6 +48,7 @@ namespace Example
             GameObject canvas = MapUI("Canvas", null, 0f, 0f, 1920f, 1080f);
             Add<Canvas>(canvas);
             MapText("title", canvas, "%guide_title%");
+            BackButton(canvas);
             GameObject holder = MapUI("buttons_holder", canvas, -700f, 0f, 400f, 1000f);
             GameObject template = MapUI("level_button", holder, 0f, 0f, 80f, 60f);
             Add<Image>(template);
