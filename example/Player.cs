@@ -102,7 +102,11 @@ namespace Example
             else if (go.GetComponent<Toggle>() != null)
                 go.GetComponent<Toggle>().isOn = !go.GetComponent<Toggle>().isOn;
             else if (go.GetComponent<Button>().interactable)
+            {
+                foreach (UnityEngine.EventSystems.IPointerEnterHandler h in go.GetComponents<UnityEngine.EventSystems.IPointerEnterHandler>())
+                    h.OnPointerEnter(null); // the pointer comes over the button to press it
                 go.GetComponent<Button>().onClick.Invoke();
+            }
             else
                 return false;
             return true;

@@ -31,7 +31,7 @@ namespace Tests
         {
             Transform target = bats[bat].transform.Find(part);
             play.Until(() => target.position.y < 3f && target.gameObject.activeInHierarchy);
-            Object.FindObjectOfType<BatShootingController>().mouseEnterZone();
+            Play.Find<SimpleButton>("shooting_zone").OnPointerEnter(null);
             Vector3 before = target.position;
             Host.Frame();
             Vector3 tip = GameObject.Find("tip").transform.position;

@@ -52,6 +52,7 @@ namespace Example
             RectTransform zone = Place(UI("shooting_zone", game), 0, 0, 1920, 1080);
             Add<Image>(zone.gameObject, "color", new Color(1f, 1f, 1f, 0f));
             Button shoot = Add<Button>(zone.gameObject);
+            SimpleButton pointer = Hover(zone.gameObject);
             GameObject bullet = Place(UI("bullet", zone.gameObject, false), 0, 0, 30, 30).gameObject;
             Add<Image>(bullet);
             Add<BoxCollider2D>(bullet, "size", new Vector2(30, 30));
@@ -106,8 +107,11 @@ namespace Example
                 "bubble_right", bubbleRight, "end_events", dialogEnd, "game_play_scene", false);
             Add<AudioSource>(game, "clip", Clip("staff_shot", 0.3f), "playOnAwake", false);
             shoot.onClick.AddPersistentListener((UnityAction)controller.shot);
+            pointer.enter_events.AddPersistentListener((UnityAction)controller.mouseEnterZone);
+            pointer.exit_events.AddPersistentListener((UnityAction)controller.mouseExitZone);
 
             Show("dialog", () => dialog.activeSelf ? (bubbleLeft.activeSelf ? sayLeft.text : sayRight.text) : "over");
+            Show("staff", () => "turned " + staff.transform.eulerAngles.z.ToString("0"));
             Show("score", () => score.text);
             Show("time left", () => Mathf.CeilToInt(timer.fillAmount * 10f) * 10 + "%");
             Show("bats escaped", () => bats.Count(b => b.isComplete()).ToString());
