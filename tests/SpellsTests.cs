@@ -193,7 +193,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheDragonAltarOnlyAnswersAtNightAndBringsBackTheDayAndTheKillAltarOnlyByDay()
+        public void TheDragonAltarOnlyAnswersAtNightAndBringsBackTheDayAndTheKillAltarOnlyByDayRoundAfterRound()
         {
             using (var play = new Play("Level_6"))
             {
@@ -202,8 +202,9 @@ namespace Tests
                 Play.Click(dragonAltar);
                 play.Run(3f);
                 Assert.Equal(1, dragonAltar.config.current_stage);
+                Light(play, "kill_altar", () => { });
 
-                play.Until(() => !CLevelTiming.Instance.DayOrNight, 70f);
+                play.Until(() => !CLevelTiming.Instance.DayOrNight && kill.config.current_stage == 1, 70f);
                 play.Run(0.2f);
                 Play.Click(kill);
                 play.Run(3f);
@@ -217,6 +218,10 @@ namespace Tests
                 });
                 play.Run(5f);
                 Assert.True(Vector3.Distance(new Vector3(10f, 7.5f, 5f), dragon.transform.position) < 0.01f);
+                play.Until(() => dragonAltar.config.current_stage == 1);
+                Play.Click(dragonAltar);
+                play.Run(3f);
+                Assert.Equal(1, dragonAltar.config.current_stage);
                 Play.Clean();
             }
         }

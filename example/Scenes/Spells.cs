@@ -168,19 +168,16 @@ namespace Example
         }
 
         // An altar: the hero lights it for mana (press_stage), its spell works while active_stage runs, then it
-        // recharges (default_stage); three rounds. A one-shot spell is wired to press_stage's end, a lasting one to
-        // active_stage's start (true) and end (false).
+        // recharges (default_stage) and is ready again (the round loops). A one-shot spell is wired to press_stage's end,
+        // a lasting one to active_stage's start (true) and end (false).
         static CUniversalObject Altar(string name, Vector3 position, int mana, float active, float recharge)
         {
-            var stages = new List<Stage>();
-            for (int i = 0; i < 3; i++)
-            {
-                stages.Add(NewStage("press_stage", Res(Mana, mana), Res(), false, 1f, E_PEOPLE_TYPE.E_HERO));
-                if (active > 0f)
-                    stages.Add(TimedStage("active_stage", active));
-                stages.Add(TimedStage("default_stage", recharge));
-            }
+            var stages = new List<Stage> { NewStage("press_stage", Res(Mana, mana), Res(), false, 1f, E_PEOPLE_TYPE.E_HERO) };
+            if (active > 0f)
+                stages.Add(TimedStage("active_stage", active));
+            stages.Add(TimedStage("default_stage", recharge));
             CUniversalObject altar = Uni(name, name + "_title", position, stages.ToArray());
+            Loop(altar, stages.Count);
             Add<SpriteRenderer>(Obj("indicator", altar.gameObject), "sprite", Art("altar_ready"));
             return altar;
         }
