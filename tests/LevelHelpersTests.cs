@@ -172,7 +172,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheBrewWakesOnlyTheFlowersThatWereCut()
+        public void TheBrewWakesOnlyTheFlowersThatWereCutAndLeavesTheRocksInTheWay()
         {
             using (var play = new Play("Level_9"))
             {
@@ -182,6 +182,7 @@ namespace Tests
                 play.Until(() => flowers[0].config.current_stage == 2);
                 play.Until(() => Uni("cauldron").config.current_stage == 2, 35f);
                 Assert.Equal(new[] { 3, 1 }, flowers.Select(f => f.config.current_stage));
+                Assert.True(CWaypoins.Instance.getPoint(Uni("rocks").place_pos).isDanger());
                 Play.Clean();
             }
         }

@@ -23,9 +23,9 @@ namespace Example
                 new Vector3(0f, -3f, 0f), new Vector3(-5f, -3f, 0f), new Vector3(5f, -3f, 0f), new Vector3(8f, -1f, 0f),
                 new Vector3(0f, 1f, 0f), new Vector3(-4f, 3f, 0f), new Vector3(4f, 3f, 0f), new Vector3(-6f, 5f, 0f),
                 new Vector3(6f, 5f, 0f), new Vector3(0f, 5f, 0f), new Vector3(0f, 9f, 0f), new Vector3(0f, 7f, 0f),
-                new Vector3(2f, -1f, 0f), new Vector3(-7f, -6f, 0f), new Vector3(-10f, -6f, 0f)
+                new Vector3(2f, -1f, 0f), new Vector3(-7f, -6f, 0f), new Vector3(-10f, -6f, 0f), new Vector3(-3.5f, 6.5f, 0f)
             };
-            int[] edges = { 0, 1, 0, 2, 0, 3, 0, 4, 4, 5, 4, 6, 6, 7, 4, 8, 8, 9, 8, 10, 9, 11, 10, 12, 8, 13, 13, 15, 15, 14, 4, 16, 5, 17, 17, 18 };
+            int[] edges = { 0, 1, 0, 2, 0, 3, 0, 4, 4, 5, 4, 6, 6, 7, 4, 8, 8, 9, 8, 10, 9, 11, 10, 12, 8, 13, 13, 15, 15, 14, 4, 16, 5, 17, 17, 18, 13, 19 };
             Level level = LevelBase(points, edges, points[0], 3, Res(Food, 20, Wood, 30, Gold, 10, Mana, 20),
                 new CObective { object_name = "anh_part", object_stage = -1, need_count = 1, dict_text = "objective_anh_part" });
             Set(level.config, "food_upgrade_count", 1);
@@ -120,7 +120,7 @@ namespace Example
                     NewStage("bloom", Res(), Res(Mana, 5), true, 2f, E_PEOPLE_TYPE.E_WORKER), TimedStage("cut", 120f)));
             GameObject hut = Obj("witch_hut");
             EvilFloversReanimator brew = Add<EvilFloversReanimator>(hut);
-            Uni("cauldron", "cauldron_title", points[13] + new Vector3(-3f, 2f, 0f),
+            Uni("cauldron", "cauldron_title", points[19] + new Vector3(0.5f, 0.5f, 0f),
                 WhenEnds(TimedStage("brew", 30f), new Action(brew.Reanimate)), WhenEnds(TimedStage("brew", 30f), new Action(brew.Reanimate)),
                 WhenEnds(TimedStage("brew", 30f), new Action(brew.Reanimate)));
 
