@@ -400,7 +400,7 @@ namespace Tests
                 var fields = Level.getUniObjects("food_field");
                 var fires = Level.getUniObjects("firerain");
                 Wait(() => fields.Any(f => f.config.getCurrentStage().StageName == "dust"));
-                Wait(() => fires.Any(f => f.config.getCurrentStage().StageName == "fire"));
+                Wait(() => fires.Any(f => f.config.getCurrentStage().StageName == "active"));
 
                 EnemyMummy mummy = Appears<EnemyMummy>();
                 CUniversalObject taken = null;

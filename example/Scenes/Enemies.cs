@@ -274,10 +274,13 @@ namespace Example
             Uni("spring", "spring_title", P(-10, -5.8f), NewStage("stage1", Res(), Res(Mana, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
             FoodField(P(8, -4.2f));
             CUniversalObject sawmill = Repeating(Uni("sawmill", "sawmill_title", P(10, -5.8f),
-                NewStage("ready", Res(), Res(Wood, 10), true, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("ready", Res(), Res(Wood, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("inactive", Res(), Res(), false, 10f, E_PEOPLE_TYPE.E_TIME)), 0, 1);
             Add(sawmill.gameObject, "enemy_marker");
             Add(sawmill.gameObject, "marker_red", false);
+            // ready again, the sawmill takes clicks and the woodcutter's visits again (a theft turned both off)
+            Wire(sawmill.config.arr_stage[1].interaction.EndInteraction, sawmill.GetComponent<Collider2D>(), "set_enabled", true);
+            Wire(sawmill.config.arr_stage[1].interaction.EndInteraction, sawmill.transform.Find("enemy_marker").gameObject, "SetActive", true);
             Uni("well", "well_title", P(-8, 2.2f), NewStage("stage1", Res(), Res(Mana, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
             Uni("gold_mine", "gold_mine_title", P(8, 2.2f), NewStage("stage1", Res(), Res(Gold, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("stage2", Res(), Res(Gold, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
@@ -439,12 +442,12 @@ namespace Example
             return knight;
         }
 
-        /// <summary>A place where fire rains: quiet ("disable"), set burning by an enemy ("fire") until a worker puts it out.</summary>
+        /// <summary>A place where fire rains: quiet ("disable"), set burning by an enemy ("active") until a worker puts it out.</summary>
         static CUniversalObject Firerain(Vector3 position)
         {
             Stage quiet = NewStage("disable", Res(), Res(), false, 0f);
             quiet.not_press = true;
-            CUniversalObject fire = Uni("firerain", "firerain_title", position, quiet, NewStage("fire", Res(Mana, 5), Res(), true, 1f, E_PEOPLE_TYPE.E_WORKER));
+            CUniversalObject fire = Uni("firerain", "firerain_title", position, quiet, NewStage("active", Res(Mana, 5), Res(), true, 1f, E_PEOPLE_TYPE.E_WORKER));
             return Repeating(fire, 2, 1);
         }
 
@@ -502,6 +505,9 @@ namespace Example
             Building("house", P(10, 6.2f));
             Repeating(Uni("tree", "tree_title", P(12, 2.2f), NewStage("active", Res(), Res(Wood, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("stump", Res(), Res(), false, 20f, E_PEOPLE_TYPE.E_TIME)), 0, 1);
+            // a gold mine behind the castle: the gold the chapel and the knights' price take
+            Repeating(Uni("gold_mine", "gold_mine_title", P(0, -8.7f), NewStage("active", Res(), Res(Gold, 20), false, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("cooldown", Res(), Res(), false, 8f, E_PEOPLE_TYPE.E_TIME)), 0, 1);
             Uni("chapel", "chapel_title", P(-6, 6.2f), NewStage("stage1", Res(Gold, 100), Res(), true, 3f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("stage2", Res(Gold, 100), Res(), true, 3f, E_PEOPLE_TYPE.E_WORKER));
 

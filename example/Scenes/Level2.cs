@@ -120,6 +120,10 @@ namespace Example
             Loop(flag, 1);
             Add<MarkerCounter>(flag.gameObject, "ObjectiveCount", 2, "ObjectiveSprite", flagGoal);
 
+            // a tree on the north-east road: wood, then it grows again
+            CUniversalObject tree = Uni("tree", "tree_title", new Vector3(8.5f, 6f, 0f), Work("stage1", 2f, null, Res(Wood, 10), false), Timer("grow", 10f));
+            Loop(tree, 2);
+
             // the west road: a trap before the berry bush
             Stage waitStage = Work("wait_stage", 0f);
             waitStage.Workers = new StageNeedWorker[0];
@@ -134,7 +138,8 @@ namespace Example
             CUniversalObject mill = Uni("mill", "mill_title", new Vector3(-6f, 1.5f, 0f), Work("build", 2f, Res(Wood, 10)), Work("occupy", 5f));
             Loop(mill, 1);
             GameObject millImage = mill.transform.Find("main_image").gameObject;
-            Add<CImageHolder>(millImage, "Sprites", Frames("mill", 2));
+            CImageHolder millFrames = Add<CImageHolder>(millImage, "Sprites", Frames("mill", 2));
+            Wire(mill.config.arr_stage[0].interaction.StartInteraction, new Action(millFrames.uniObjectUpdate));
             GameObject millIndicator = Obj("indicator", mill.gameObject);
             Add<SpriteRenderer>(Obj("up_image", millIndicator), "enabled", false);
             Add<SpriteRenderer>(Obj("build_image", millIndicator));
@@ -159,11 +164,12 @@ namespace Example
                 CUniversalObject place = Uni("mill_place" + i, "mill_title", mill.transform.position, Work("stage1", 100000f));
                 place.GetComponent<Collider2D>().enabled = false;
                 Loop(place, 1);
-                Button button = BuildingButton(millCanvas, "mill_button" + i, "add_worker");
+                GameObject star = Obj("star" + i, millCanvas, false); // the place's button shows once the upgrades open the place
+                Button button = BuildingButton(star, "mill_button" + i, "add_worker");
                 places.Add(new WorkerPlaceInBuilding
                 {
                     uni_object = place, button = button, button_image = button.transform.Find("image").GetComponent<Image>(),
-                    button_marker = button.transform.Find("marker").GetComponent<Image>(), star = Obj("star" + i, millCanvas, false)
+                    button_marker = button.transform.Find("marker").GetComponent<Image>(), star = star
                 });
             }
             CUniversalObject storage = Uni("mill_storage", "mill_title", new Vector3(-4f, 2f, 0f), Work("stage1", 0.5f));
