@@ -115,9 +115,12 @@ namespace Tests
             {
                 CUniversalObject mill = Uni("mill");
                 Stage build = mill.config.getCurrentStage();
-                List<Sprite> frames = mill.transform.Find("main_image").GetComponent<CImageHolder>().Sprites;
+                CImageHolder image = mill.transform.Find("main_image").GetComponent<CImageHolder>();
+                List<Sprite> frames = image.Sprites;
+                Assert.Null(GameObject.Find("mill_button1"));
                 Build(play, "mill");
-                Assert.Equal(new[] { 1, 1, 20 }, new[] { Level.buildings_built, Stock(Art("mill_built")), build.Need.Resources[Wood] });
+                Assert.Equal(new[] { 1, 1, 20, 1 }, new[] { Level.buildings_built, Stock(Art("mill_built")), build.Need.Resources[Wood], image.currentIndex });
+                Assert.NotNull(GameObject.Find("mill_button1"));
                 Assert.Equal(Art("mill2"), frames.Last());
                 Assert.Equal(3f, build.WorkTime);
                 Build(play, "mill");
@@ -130,6 +133,24 @@ namespace Tests
                 play.Run(0.5f);
                 Assert.Null(Worker(mill));
                 Assert.Equal(new[] { 1, 4 }, new[] { Level.buildings_built, frames.Count });
+                Play.Clean();
+            }
+        }
+
+        [Fact]
+        public void WithTheTreesWoodThePlayerTopsTheMillLightsTheLanternsAndWins()
+        {
+            using (var play = StartLevel())
+            {
+                foreach (string name in new[] { "flag", "tree", "berry_bush", "lantern1", "lantern2" })
+                    Play.Click(Uni(name));
+                play.Until(() => Uni("flag").getVMarkerState() == 0);
+                Play.Click(Uni("flag"));
+                Build(play, "mill");
+                Build(play, "mill");
+                play.Until(() => Stock(Wood) == 30);
+                Build(play, "mill");
+                play.Until(() => Level.level_result.gameObject.activeSelf, 5f);
                 Play.Clean();
             }
         }

@@ -232,11 +232,15 @@ namespace Tests
                 Appears<EnemyGoblinWoodcutter>();
                 GameObject red = sawmill.transform.Find("marker_red").gameObject;
                 Wait(() => red.activeSelf);
+                int wood = Stock(Wood);
                 Assert.False(sawmill.GetComponent<Collider2D>().enabled);
                 Assert.Equal(1, sawmill.config.current_stage);
                 Wait(() => sawmill.config.current_stage == 2, 11f);
                 Assert.False(red.activeSelf);
-                Assert.Equal(1, sawmill.finished_stage_count);
+                Assert.Equal(new[] { 1, wood }, new[] { sawmill.finished_stage_count, Stock(Wood) });
+                Wait(() => sawmill.config.current_stage == 1, 11f);
+                Assert.True(sawmill.GetComponent<Collider2D>().enabled);
+                Wait(() => red.activeSelf, 20f);
 
                 Appears<EnemyShroom>();
                 play.Run(1f);
@@ -358,7 +362,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AKnightIsPaidOffByMercenariesThenStruckByTheHeroOrTheWifeAndTheRedKnightsFallEndsTheTale()
+        public void AKnightIsPaidOffByMercenariesThenStruckByTheHeroOrTheWifeTheRedKnightsFallEndsTheTaleAndTheMinesGoldBuildsTheChapel()
         {
             using (StartKnights())
             {
@@ -386,6 +390,15 @@ namespace Tests
                 Assert.Contains(panel.GetComponentsInChildren<Text>(), t => t.text == TextReplaceController.getTextByKey("knights_end_1"));
                 Talk(panel);
                 Assert.Equal(1f, Time.timeScale);
+
+                CUniversalObject mine = Uni("gold_mine"), chapel = Uni("chapel");
+                Wait(() =>
+                {
+                    CUniversalObject next = Stock(Gold) >= 100 || chapel.is_working_now ? chapel : mine;
+                    if (next.getVMarkerState() == 0 && !next.is_working_now)
+                        Play.Click(next);
+                    return Level.level_result.gameObject.activeSelf;
+                }, 300f);
                 Play.Clean();
             }
         }
@@ -400,7 +413,11 @@ namespace Tests
                 var fields = Level.getUniObjects("food_field");
                 var fires = Level.getUniObjects("firerain");
                 Wait(() => fields.Any(f => f.config.getCurrentStage().StageName == "dust"));
-                Wait(() => fires.Any(f => f.config.getCurrentStage().StageName == "active"));
+                Wait(() => fires.All(f => f.config.getCurrentStage().StageName == "active"));
+                int mana = Stock(Mana);
+                play.Run(10f, 0.05f);
+                Assert.Equal(mana, Stock(Mana));
+                Assert.All(fires, f => Assert.Equal("active", f.config.getCurrentStage().StageName));
 
                 EnemyMummy mummy = Appears<EnemyMummy>();
                 CUniversalObject taken = null;

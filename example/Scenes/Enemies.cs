@@ -496,6 +496,9 @@ namespace Example
             level.config.food_upgrade_count = level.config.wood_upgrade_count = level.config.house_upgrade_count = 2;
             Dialog(level, "knights_start_", "knights_end_");
 
+            // a gold mine behind the castle: the gold the chapel and the knights' price take
+            Repeating(Uni("gold_mine", "gold_mine_title", P(0, -8.7f), NewStage("active", Res(), Res(Gold, 20), false, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("cooldown", Res(), Res(), false, 8f, E_PEOPLE_TYPE.E_TIME)), 0, 1);
             FoodField(P(-8, -4.2f));
             FoodField(P(-12, -4.2f));
             Firerain(P(8, -4.2f));
@@ -505,9 +508,6 @@ namespace Example
             Building("house", P(10, 6.2f));
             Repeating(Uni("tree", "tree_title", P(12, 2.2f), NewStage("active", Res(), Res(Wood, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("stump", Res(), Res(), false, 20f, E_PEOPLE_TYPE.E_TIME)), 0, 1);
-            // a gold mine behind the castle: the gold the chapel and the knights' price take
-            Repeating(Uni("gold_mine", "gold_mine_title", P(0, -8.7f), NewStage("active", Res(), Res(Gold, 20), false, 2f, E_PEOPLE_TYPE.E_WORKER),
-                NewStage("cooldown", Res(), Res(), false, 8f, E_PEOPLE_TYPE.E_TIME)), 0, 1);
             Uni("chapel", "chapel_title", P(-6, 6.2f), NewStage("stage1", Res(Gold, 100), Res(), true, 3f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("stage2", Res(Gold, 100), Res(), true, 3f, E_PEOPLE_TYPE.E_WORKER));
 
