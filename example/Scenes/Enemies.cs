@@ -392,6 +392,7 @@ namespace Example
             Obj("mummy_danger", go, false);
             CUniversalObject place = Repeating(Uni(name + "_place", "workplace_title", position + new Vector3(0.5f, 0f, 0f),
                 NewStage("work", Res(), Res(), false, 1000f, E_PEOPLE_TYPE.E_WORKER)), 1);
+            place.GetComponent<Collider2D>().enabled = false;
             GameObject button = UI("worker_button", canvas);
             Add<ButtonBubble>(button, "title", "add_worker");
             var workplace = new WorkerPlaceInBuilding { uni_object = place, button = Add<Button>(button), button_image = Add<Image>(button),
