@@ -275,10 +275,13 @@ namespace Example
             Uni("spring", "spring_title", P(-10, -5.8f), NewStage("stage1", Res(), Res(Mana, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
             FoodField(P(8, -4.2f));
             CUniversalObject sawmill = Repeating(Uni("sawmill", "sawmill_title", P(10, -5.8f),
-                NewStage("ready", Res(), Res(Wood, 10), true, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("ready", Res(), Res(Wood, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("inactive", Res(), Res(), false, 10f, E_PEOPLE_TYPE.E_TIME)), 0, 1);
             Add(sawmill.gameObject, "enemy_marker");
             Add(sawmill.gameObject, "marker_red", false);
+            // ready again, the sawmill takes clicks and the woodcutter's visits again (a theft turned both off)
+            Wire(sawmill.config.arr_stage[1].interaction.EndInteraction, sawmill.GetComponent<Collider2D>(), "set_enabled", true);
+            Wire(sawmill.config.arr_stage[1].interaction.EndInteraction, sawmill.transform.Find("enemy_marker").gameObject, "SetActive", true);
             Uni("well", "well_title", P(-8, 2.2f), NewStage("stage1", Res(), Res(Mana, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
             Uni("gold_mine", "gold_mine_title", P(8, 2.2f), NewStage("stage1", Res(), Res(Gold, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER),
                 NewStage("stage2", Res(), Res(Gold, 10), false, 2f, E_PEOPLE_TYPE.E_WORKER));
@@ -391,6 +394,7 @@ namespace Example
             Obj("mummy_danger", go, false);
             CUniversalObject place = Repeating(Uni(name + "_place", "workplace_title", position + new Vector3(0.5f, 0f, 0f),
                 NewStage("work", Res(), Res(), false, 1000f, E_PEOPLE_TYPE.E_WORKER)), 1);
+            place.GetComponent<Collider2D>().enabled = false;
             GameObject button = UI("worker_button", canvas);
             Add<ButtonBubble>(button, "title", "add_worker");
             var workplace = new WorkerPlaceInBuilding { uni_object = place, button = Add<Button>(button), button_image = Add<Image>(button),
@@ -441,12 +445,12 @@ namespace Example
             return knight;
         }
 
-        /// <summary>A place where fire rains: quiet ("disable"), set burning by an enemy ("fire") until a worker puts it out.</summary>
+        /// <summary>A place where fire rains: quiet ("disable"), set burning by an enemy ("active") until a worker puts it out.</summary>
         static CUniversalObject Firerain(Vector3 position)
         {
             Stage quiet = NewStage("disable", Res(), Res(), false, 0f);
             quiet.not_press = true;
-            CUniversalObject fire = Uni("firerain", "firerain_title", position, quiet, NewStage("fire", Res(Mana, 5), Res(), true, 1f, E_PEOPLE_TYPE.E_WORKER));
+            CUniversalObject fire = Uni("firerain", "firerain_title", position, quiet, NewStage("active", Res(Mana, 5), Res(), true, 1f, E_PEOPLE_TYPE.E_WORKER));
             return Repeating(fire, 2, 1);
         }
 
@@ -495,6 +499,9 @@ namespace Example
             level.config.food_upgrade_count = level.config.wood_upgrade_count = level.config.house_upgrade_count = 2;
             Dialog(level, "knights_start_", "knights_end_");
 
+            // a gold mine behind the castle: the gold the chapel and the knights' price take
+            Repeating(Uni("gold_mine", "gold_mine_title", P(0, -8.7f), NewStage("active", Res(), Res(Gold, 20), false, 2f, E_PEOPLE_TYPE.E_WORKER),
+                NewStage("cooldown", Res(), Res(), false, 8f, E_PEOPLE_TYPE.E_TIME)), 0, 1);
             FoodField(P(-8, -4.2f));
             FoodField(P(-12, -4.2f));
             Firerain(P(8, -4.2f));
