@@ -59,6 +59,21 @@ namespace Example
             return Enumerable.Range(0, count).Select(i => Art(name + i)).ToList();
         }
 
+        /// <summary>A building raised and upgraded by its "build" stage, which loops: its picture's frames follow that stage,
+        /// with its indicator and its exclamation.</summary>
+        static CUniversalObject Raised(string name, Vector3 position, int frames, params Stage[] stages)
+        {
+            CUniversalObject o = Uni(name, name + "_title", position, stages);
+            Loop(o, 1);
+            CImageHolder image = Add<CImageHolder>(o.transform.Find("main_image").gameObject, "Sprites", Frames(name, frames));
+            Wire(o.config.arr_stage[0].interaction.StartInteraction, new Action(image.uniObjectUpdate));
+            GameObject indicator = Obj("indicator", o.gameObject);
+            Add<SpriteRenderer>(Obj("up_image", indicator), "enabled", false);
+            Add<SpriteRenderer>(Obj("build_image", indicator));
+            Add<Exclamation>(o.gameObject);
+            return o;
+        }
+
         [Scene("Level_2")]
         static void Level_2()
         {
@@ -135,15 +150,7 @@ namespace Example
             Uni("berry_bush", "berry_bush_title", new Vector3(-11f, -3f, 0f), Work("stage1", 1f, null, Res(Food, 5), false));
 
             // the mill: built and upgraded, two places for workers inside, a storage where bags of food are brought
-            CUniversalObject mill = Uni("mill", "mill_title", new Vector3(-6f, 1.5f, 0f), Work("build", 2f, Res(Wood, 10)), Work("occupy", 5f));
-            Loop(mill, 1);
-            GameObject millImage = mill.transform.Find("main_image").gameObject;
-            CImageHolder millFrames = Add<CImageHolder>(millImage, "Sprites", Frames("mill", 2));
-            Wire(mill.config.arr_stage[0].interaction.StartInteraction, new Action(millFrames.uniObjectUpdate));
-            GameObject millIndicator = Obj("indicator", mill.gameObject);
-            Add<SpriteRenderer>(Obj("up_image", millIndicator), "enabled", false);
-            Add<SpriteRenderer>(Obj("build_image", millIndicator));
-            Add<Exclamation>(mill.gameObject);
+            CUniversalObject mill = Raised("mill", new Vector3(-6f, 1.5f, 0f), 2, Work("build", 2f, Res(Wood, 10)), Work("occupy", 5f));
             var millUpgrades = new List<UpgradeConfig>
             {
                 new UpgradeConfig { price = Res(Wood, 20), new_main_image = Art("mill2"), new_work_time = 3f },
@@ -207,15 +214,7 @@ namespace Example
                 "radar", Add<CircleCollider2D>(tentRadar, "radius", 4f), "radar_image", tentRadarImage);
             Wire(tentButton.onClick, new Action(military.buttonPress));
 
-            CUniversalObject tower = Uni("tower", "tower_title", new Vector3(2f, 6f, 0f), Work("build", 2f, Res(Wood, 10)));
-            Loop(tower, 1);
-            GameObject towerImage = tower.transform.Find("main_image").gameObject;
-            CImageHolder towerFrames = Add<CImageHolder>(towerImage, "Sprites", Frames("tower", 4));
-            Wire(tower.config.arr_stage[0].interaction.StartInteraction, new Action(towerFrames.uniObjectUpdate));
-            GameObject towerIndicator = Obj("indicator", tower.gameObject);
-            Add<SpriteRenderer>(Obj("up_image", towerIndicator), "enabled", false);
-            Add<SpriteRenderer>(Obj("build_image", towerIndicator));
-            Add<Exclamation>(tower.gameObject);
+            CUniversalObject tower = Raised("tower", new Vector3(2f, 6f, 0f), 4, Work("build", 2f, Res(Wood, 10)));
             UpgradeBuilding towerUpgrade = Add<UpgradeBuilding>(tower.gameObject, "upgrades", new List<UpgradeConfig>
                 {
                     new UpgradeConfig { price = Res(Wood, 20, Gold, 5), new_main_image = Art("tower_up1"), new_work_time = 3f },
