@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using game;
 using UnityEngine;
@@ -467,6 +468,37 @@ namespace Tests
                 Wait(() => Upgrader("mill").Upgrade == -1);
                 Appears<EnemyBlackKnight>();
                 Wait(() => Upgrader("lumbercamp").Upgrade == -1 || Upgrader("house").Upgrade == -1 || Uni("tree").config.current_stage == 2);
+                Play.Clean();
+            }
+        }
+
+        [Fact]
+        public void ABuildingsButtonPutsAWorkerInsideForWoodAndBagsOfWoodBroughtThereAreTakenIn()
+        {
+            using (var play = StartKnights())
+            {
+                YankeeBuilding lumbercamp = Uni("lumbercamp").GetComponent<YankeeBuilding>();
+                int next = Upgrader("lumbercamp").Upgrade + 1;
+                Play.Click(Uni("lumbercamp"));
+                play.Until(() => Upgrader("lumbercamp").Upgrade == next);
+                play.Run(0.1f);
+                Play.Find<Button>("lumbercamp_button").onClick.Invoke();
+                CWorker carrier = Send(play, Uni("tree"));
+                play.Until(() => lumbercamp.workplaces[0].worker && !lumbercamp.workplaces[0].worker.isVisible());
+                play.Until(() => carrier.getTarget() == lumbercamp.helper_object);
+                play.Until(() => !carrier.bagContainsKey(Wood));
+                Assert.True(carrier.isVisible());
+                var gains = new List<int>();
+                int wood = Stock(Wood);
+                float end = Time.time + 10.5f;
+                play.Until(() =>
+                {
+                    if (Stock(Wood) != wood)
+                        gains.Add(Stock(Wood) - wood);
+                    wood = Stock(Wood);
+                    return Time.time > end;
+                }, 11f);
+                Assert.Equal(new[] { 20, 20 }, gains);
                 Play.Clean();
             }
         }

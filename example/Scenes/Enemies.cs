@@ -376,8 +376,9 @@ namespace Example
             Show("dog", () => { Dog d = UnityEngine.Object.FindObjectOfType<Dog>(); return d ? (object)d.current_command : null; });
         }
 
-        /// <summary>A building whose workers stay inside (YankeeBuilding) and that goes up a level (UpgradeBuilding): its "build"
-        /// stage raises it, an "occupy" stage is a mummy inside that mercenaries drive out. Upgraded once as the scene saves it.</summary>
+        /// <summary>A building whose workers stay inside (YankeeBuilding), entered by its button, with a storage that takes in the bags
+        /// of wood brought to it, and that goes up a level (UpgradeBuilding): its "build" stage raises it, an "occupy" stage is a
+        /// mummy inside that mercenaries drive out. Upgraded once as the scene saves it.</summary>
         static CUniversalObject Building(string name, Vector3 position)
         {
             Stage build = NewStage("build", Res(Wood, 10), Res(), true, 2f, E_PEOPLE_TYPE.E_WORKER);
@@ -395,7 +396,7 @@ namespace Example
             CUniversalObject place = Repeating(Uni(name + "_place", "workplace_title", position + new Vector3(0.5f, 0f, 0f),
                 NewStage("work", Res(), Res(), false, 1000f, E_PEOPLE_TYPE.E_WORKER)), 1);
             place.GetComponent<Collider2D>().enabled = false;
-            GameObject button = UI("worker_button", canvas);
+            GameObject button = UI(name + "_button", canvas);
             Add<ButtonBubble>(button, "title", "add_worker");
             var workplace = new WorkerPlaceInBuilding { uni_object = place, button = Add<Button>(button), button_image = Add<Image>(button),
                 button_marker = Add<Image>(UI("marker", button), "enabled", false) };
@@ -403,7 +404,14 @@ namespace Example
             UpgradeBuilding upgrader = Add<UpgradeBuilding>(go, "upgrades", new List<UpgradeConfig> { new UpgradeConfig { price = Res(Wood, 20), new_work_time = 2f } },
                 "objective_images", new List<Sprite> { Art(name + "_1"), Art(name + "_2") }, "buildplace_objective", Art(name + "_place"),
                 "max_upgr_objective", Art(name + "_max"), "current_upgrade", 0);
-            Add<YankeeBuilding>(go, "resource", Wood, "workplaces", new List<WorkerPlaceInBuilding> { workplace }, "work_animations", new List<GameObject>());
+            CUniversalObject storage = Uni(name + "_storage", name + "_title", position - new Vector3(0.5f, 0f, 0f), Work("stage1", 0.5f));
+            storage.GetComponent<Collider2D>().enabled = false;
+            YankeeBuilding yankee = Add<YankeeBuilding>(go, "resource", Wood, "helper_object", storage, "workplaces", new List<WorkerPlaceInBuilding> { workplace },
+                "work_animations", new List<GameObject>());
+            Wire(End(storage, 1), new Action(yankee.addProductToQueue));
+            Repeating(storage, 1);
+            Wire(workplace.button.onClick, new Action<Button>(yankee.buttonPress), workplace.button);
+            Wire(button.GetComponent<ButtonBubble>().right_click, new Action<Button>(yankee.buttonRightClick), workplace.button);
             Wire(build.interaction.EndInteraction, upgrader, "incUpgrade");
             Then(build, b, 1);
             Wire(occupy.interaction.EndInteraction, go.GetComponent<YankeeBuilding>(), "deoccupyBuilding");

@@ -65,7 +65,7 @@ namespace Example
                 if (!panel)
                     return;
                 foreach (Button b in panel.GetComponentsInChildren<Button>()) // named by their rows, so that the player tells them apart
-                    if (b.name == "play" || b.name == "save")
+                    if ((b.name == "play" || b.name == "save") && b.transform.parent.name != "row") // once Start has numbered the rows
                         b.gameObject.name = b.name + b.transform.parent.name;
                 string now = "  soundtrack: " + string.Join(", ", panel.GetComponentsInChildren<Text>().Where(t => t.name == "sound_name").Select(t => t.text))
                     + (source.isPlaying ? "; playing " + source.clip.name : "") + (saved.gameObject.activeSelf ? "; " + saved.text : "");
