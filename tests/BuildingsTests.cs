@@ -21,7 +21,7 @@ namespace Tests
             return play;
         }
 
-        static void Build(Play play, string name)
+        internal static void Build(Play play, string name)
         {
             UpgradeBuilding building = Uni(name).GetComponent<UpgradeBuilding>();
             int next = building.Upgrade + 1;

@@ -478,10 +478,7 @@ namespace Tests
             using (var play = StartKnights())
             {
                 YankeeBuilding lumbercamp = Uni("lumbercamp").GetComponent<YankeeBuilding>();
-                int next = Upgrader("lumbercamp").Upgrade + 1;
-                Play.Click(Uni("lumbercamp"));
-                play.Until(() => Upgrader("lumbercamp").Upgrade == next);
-                play.Run(0.1f);
+                BuildingsTests.Build(play, "lumbercamp");
                 Play.Find<Button>("lumbercamp_button").onClick.Invoke();
                 CWorker carrier = Send(play, Uni("tree"));
                 play.Until(() => lumbercamp.workplaces[0].worker && !lumbercamp.workplaces[0].worker.isVisible());

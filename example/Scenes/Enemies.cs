@@ -404,17 +404,10 @@ namespace Example
             UpgradeBuilding upgrader = Add<UpgradeBuilding>(go, "upgrades", new List<UpgradeConfig> { new UpgradeConfig { price = Res(Wood, 20), new_work_time = 2f } },
                 "objective_images", new List<Sprite> { Art(name + "_1"), Art(name + "_2") }, "buildplace_objective", Art(name + "_place"),
                 "max_upgr_objective", Art(name + "_max"), "current_upgrade", 0);
-            CUniversalObject storage = Uni(name + "_storage", name + "_title", position - new Vector3(0.5f, 0f, 0f), Work("stage1", 0.5f));
-            storage.GetComponent<Collider2D>().enabled = false;
-            YankeeBuilding yankee = Add<YankeeBuilding>(go, "resource", Wood, "helper_object", storage, "workplaces", new List<WorkerPlaceInBuilding> { workplace },
-                "work_animations", new List<GameObject>());
-            Wire(End(storage, 1), new Action(yankee.addProductToQueue));
-            Repeating(storage, 1);
-            Wire(workplace.button.onClick, new Action<Button>(yankee.buttonPress), workplace.button);
-            Wire(button.GetComponent<ButtonBubble>().right_click, new Action<Button>(yankee.buttonRightClick), workplace.button);
+            YankeeBuilding yankee = WorksInside(go, Wood, new List<WorkerPlaceInBuilding> { workplace }, position - new Vector3(0.5f, 0f, 0f));
             Wire(build.interaction.EndInteraction, upgrader, "incUpgrade");
             Then(build, b, 1);
-            Wire(occupy.interaction.EndInteraction, go.GetComponent<YankeeBuilding>(), "deoccupyBuilding");
+            Wire(occupy.interaction.EndInteraction, yankee, "deoccupyBuilding");
             Then(occupy, b, 1);
             return b;
         }

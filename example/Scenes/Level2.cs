@@ -54,6 +54,25 @@ namespace Example
             return b;
         }
 
+        /// <summary>A building whose workers work inside it (YankeeBuilding), wired as a scene wires it: each work place's button sends
+        /// or calls back its worker (a right click shows the way), and the storage where the others bring their bags of the
+        /// building's resource queues each bag.</summary>
+        static YankeeBuilding WorksInside(GameObject building, Sprite resource, List<WorkerPlaceInBuilding> places, Vector3 storagePosition)
+        {
+            CUniversalObject storage = Uni(building.name + "_storage", building.name + "_title", storagePosition, Work("stage1", 0.5f));
+            storage.GetComponent<Collider2D>().enabled = false;
+            YankeeBuilding yankee = Add<YankeeBuilding>(building, "resource", resource, "helper_object", storage, "workplaces", places,
+                "work_animations", new List<GameObject>());
+            Wire(End(storage, 1), new Action(yankee.addProductToQueue));
+            Loop(storage, 1);
+            foreach (WorkerPlaceInBuilding p in places)
+            {
+                Wire(p.button.onClick, new Action<Button>(yankee.buttonPress), p.button);
+                Wire(p.button.GetComponent<ButtonBubble>().right_click, new Action<Button>(yankee.buttonRightClick), p.button);
+            }
+            return yankee;
+        }
+
         static List<Sprite> Frames(string name, int count)
         {
             return Enumerable.Range(0, count).Select(i => Art(name + i)).ToList();
@@ -179,17 +198,7 @@ namespace Example
                     button_marker = button.transform.Find("marker").GetComponent<Image>(), star = star
                 });
             }
-            CUniversalObject storage = Uni("mill_storage", "mill_title", new Vector3(-4f, 2f, 0f), Work("stage1", 0.5f));
-            storage.GetComponent<Collider2D>().enabled = false;
-            YankeeBuilding yankee = Add<YankeeBuilding>(mill.gameObject, "resource", Food, "helper_object", storage, "workplaces", places,
-                "work_animations", new List<GameObject>());
-            Wire(End(storage, 1), new Action(yankee.addProductToQueue));
-            Loop(storage, 1);
-            foreach (WorkerPlaceInBuilding p in places)
-            {
-                Wire(p.button.onClick, new Action<Button>(yankee.buttonPress), p.button);
-                Wire(p.button.GetComponent<ButtonBubble>().right_click, new Action<Button>(yankee.buttonRightClick), p.button);
-            }
+            WorksInside(mill.gameObject, Food, places, new Vector3(-4f, 2f, 0f));
 
             // an earthquake that breaks the mill late in the level
             CUniversalObject volcano = Uni("volcano", "volcano_title", new Vector3(-10f, 1f, 0f), Timer("default_stage", 100f));
