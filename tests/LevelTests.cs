@@ -133,6 +133,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ATimedStageStandsStillOnceTheLevelIsOver()
+        {
+            using (var play = StartLevel())
+            {
+                CUniversalObject field = Uni("field");
+                Play.Click(field);
+                play.Until(() => field.config.current_stage == 2);
+                Level.setLevelComplete();
+                play.Run(12f);
+                Assert.Equal(2, field.config.current_stage);
+            }
+        }
+
+        [Fact]
         public void AStepByStepStagePaysAUnitAtATimeWhileItsWorkersWork()
         {
             using (var play = StartLevel())

@@ -433,7 +433,7 @@ namespace game
             {
                 while (current_work_time < Stage.WorkTime)
                 {
-                    if (CLevelController.Instance.game_pause)
+                    while (CLevelController.Instance.game_pause)
                         yield return null;
                     current_work_time += Time.deltaTime; // увеличиваем время работы
                     if (Stage.Workers.Length > 0 && CUnitController.Instance.inc_work_speed)
