@@ -245,6 +245,21 @@ namespace Tests
         }
 
         [Fact]
+        public void TheBoulderTakesTheHeroAndThenAWorkerWhoWorkTogether()
+        {
+            using (var play = StartLevel())
+            {
+                CUniversalObject boulder = Uni("boulder");
+                Play.Click(boulder);
+                Play.Click(boulder);
+                Assert.Equal(2, boulder.getVMarkerState());
+                play.Until(() => boulder.getArrivedWorkersCount() == 2);
+                play.Until(() => boulder.config.current_stage == -1);
+                Play.Clean();
+            }
+        }
+
+        [Fact]
         public void TheTrapTakesAWorkerOnItsRoadUntilHeIsFreedAndItsImageCounts()
         {
             using (var play = StartLevel())

@@ -147,6 +147,12 @@ namespace Example
             Add<Animator>(Obj("ring", bell.gameObject), "runtimeAnimatorController", new Anim().AddState("default").AddState("bell_active"));
             Add<ForWhomTheBellTolls>(bell.gameObject);
 
+            // a boulder by the castle that the hero and a worker roll away together
+            Stage roll = Work("stage1", 2f);
+            roll.Workers = new[] { E_PEOPLE_TYPE.E_HERO, E_PEOPLE_TYPE.E_WORKER }.Select(t => new StageNeedWorker { workerType = t, Animation = "work" }).ToArray();
+            roll.isPapallelWorks = true;
+            Uni("boulder", "boulder_title", new Vector3(-2f, -6.5f, 0f), roll);
+
             // fields and a flag whose markers count toward an objective
             CUniversalObject field = Uni("field", "field_title", new Vector3(-6f, -4f, 0f), Work("stage1", 1f, null, Res(Food, 10), false));
             Loop(field, 1);

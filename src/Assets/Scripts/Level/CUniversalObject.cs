@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -262,7 +263,7 @@ namespace game
             int markers_count = current_V_marker_visible;
             if (st.isPapallelWorks) // Different types of workers
             {
-                if (markers_count >= st.Workers.Length || markers_count >= CUnitController.Instance.getAllWarkersByType(st.Workers[0].workerType).Count)
+                if (markers_count >= st.Workers.Length || st.Workers.Take(markers_count).Count(w => w.workerType == st.Workers[markers_count].workerType) >= CUnitController.Instance.getAllWarkersByType(st.Workers[markers_count].workerType).Count)
                     return; // all the workers are used 
 
                 CUnitController.Instance.addWorkerTarget(this, st.Workers[markers_count].workerType, Offsets[0], E_PEOPLE_TYPE.E_TIME);
