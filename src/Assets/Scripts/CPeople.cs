@@ -155,6 +155,7 @@ namespace game
             currentRoadIndex = -1;
             isMoving = true;
             isArrived = false;
+            isRandomMove = false;
             this.peopleTarget = null;
         }
 
@@ -232,7 +233,7 @@ namespace game
             {
                 if(CWaypoins.Instance.getPoint(road[currentRoadIndex - 1]).position.z >= 0.1f)
                 {
-                    if(CWaypoins.Instance.getPoint(road[currentRoadIndex]).position.z >= 0.1f)
+                    if(p != null && p.position.z >= 0.1f)
                     {
                         this.transform.position = nextPointPosition;
                         return NextTargetRoad();
@@ -254,8 +255,10 @@ namespace game
                 if (!curPoint.childs[i].isDanger())
                     posCoosePoints.Add(i);
             }
+            if (posCoosePoints.Count == 0)
+                return curPoint.position;
             int nextIndex = posCoosePoints[UnityEngine.Random.Range(0, posCoosePoints.Count)];
-            road[0] = nextIndex;
+            road[0] = curPoint.childs[nextIndex].point_number;
             return curPoint.childs[nextIndex].position;
         }
 
