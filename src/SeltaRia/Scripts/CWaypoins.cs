@@ -70,6 +70,7 @@ namespace game
             foreach (var p in points)
             {
                 p.search_type = -1;
+                p.search_parent = null;
             }
 
             current_arr.Add(points[from]);

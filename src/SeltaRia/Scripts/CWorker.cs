@@ -481,7 +481,7 @@ namespace game
             if (!target) return false;
             if (target.config.getCurrentStage().Incom.immediately) return false;
             ResourceList res = target.config.getCurrentStage().Incom.Resources;
-            if (res.isEmpy()) CLevelController.Instance.AddHidenResources(res);
+            if (res != null && res.isEmpy()) CLevelController.Instance.AddHidenResources(res);
             if (res == null || res.isEmpy()) return false;
             res = CLevelController.Instance.UseAllIncomeResourcesBonus(res);
             if(!is_bag) CLevelController.Instance.AddResource(res);
