@@ -20,7 +20,7 @@ public class CIncomeText: MonoBehaviour
 							yield return new WaitForSeconds(waitTime);	
 												
 						}
-            			LastTime = Time.time + 0.5f;
+            			LastTime = Mathf.Max(LastTime, Time.time + 0.5f);
     				}
 					gameObject.SetActive(true);
 					gameObject.GetComponent<Text>().text = prefix_text + count;

@@ -10,6 +10,8 @@ namespace game
 		
 		public void Slow()
 		{
+			if (slow_enabled)
+				return;
 			slow_enabled = true;
 			CUnitController.Instance.speedUp(-2f, true, "slow_particle", true);
 
