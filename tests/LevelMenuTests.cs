@@ -123,6 +123,9 @@ namespace Tests
                 Assert.Equal(Say("level1_end_dialog1"), dialog.bubble_left.GetComponentInChildren<Text>().text);
                 Assert.Same(Art("d_king"), dialog.pers_left.sprite);
                 ClickScreen();
+                Assert.Equal(Say("level1_end_dialog2"), dialog.bubble_right.GetComponentInChildren<Text>().text);
+                Assert.Same(Art("d_hero"), dialog.pers_right.sprite);
+                ClickScreen();
                 Assert.False(dialog.dialog_panel.activeSelf);
                 Assert.Equal(1f, Time.timeScale);
                 dialog.showEndLevelDialog();

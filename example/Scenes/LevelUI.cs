@@ -41,7 +41,7 @@ namespace Example
         }
 
         /// <summary>CDialog on the level controller; the level's config names the lines' key and one portrait per line
-        /// (the opening lines, then the end lines).</summary>
+        /// (the opening lines, then the end lines; a line past the portraits keeps its side's last one).</summary>
         public static CDialog DialogUI(Level level, string key, string endKey, params Sprite[] portraits)
         {
             level.config.dialog_key = key;
@@ -169,8 +169,8 @@ namespace Example
             return Add<CLevelCheats>(level.root, "cheatsResources", new[] { Food, Wood, Gold, Mana });
         }
 
-        // Level 1's helpers: a dialog of two lines (and one at the end), tutorial entries for the field and the tree, hints
-        // at the well and at the menu button, the inventory (the chest holds a sandglass).
+        // Level 1's helpers: a dialog of two lines (and two at the end, the second without a portrait of its own), tutorial
+        // entries for the field and the tree, hints at the well and at the menu button, the inventory (the chest holds a sandglass).
         static void Level1Helpers(Level level, CUniversalObject field, CUniversalObject tree, CUniversalObject well)
         {
             DialogUI(level, "level1_dialog", "level1_end_dialog", Art("d_king"), Art("d_hero"), Art("d_king"));

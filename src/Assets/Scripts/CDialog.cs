@@ -172,7 +172,7 @@ namespace game
 			Text text = bubble_left_isActive ? text_right : text_left;
 
 			text.text = str;
-			if (current_string <= persSprites.Length) {
+			if (current_string + pers_sprite_offset <= persSprites.Length) {
 				Image temp_pers = bubble_left_isActive ? pers_right : pers_left;
 				temp_pers.sprite = persSprites [current_string - 1+pers_sprite_offset];
 
