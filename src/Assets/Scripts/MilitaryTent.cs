@@ -57,7 +57,7 @@ namespace game
             }
             else
             {
-                if (worker.GetComponent<FightingWeapon>().target_enemy != null)
+                if (worker.GetComponent<FightingWeapon>() && worker.GetComponent<FightingWeapon>().target_enemy != null)
                 {
                     worker.GetComponent<FightingWeapon>().stopFight("StopFight");
                 }
