@@ -193,12 +193,18 @@ namespace Tests
             using (var play = new Play("Level_9"))
             {
                 CProfileManager.createProfile("Ann");
-                for (int run = 0; run < 2; run++)
+                for (int run = 0; run < 3; run++)
                 {
                     if (run == 1)
                     {
                         play.Start("Level_9");
                         CProfileManager.loadProfile("Ann");
+                    }
+                    if (run == 2)
+                    {
+                        CLevelController done = Level;
+                        CSceneManager.Instance.moveToScene("Level_9");
+                        play.Until(() => Level != done);
                     }
                     GameController.Current_level_number = 9;
                     play.Run(0.5f);

@@ -13,6 +13,11 @@ namespace game
             found_count = CProfileManager.getProperty("anh_part" + game.GameController.Current_level_number);
         }
 
+        void OnDestroy()
+        {
+            full_level_count--;
+        }
+
         public void addPart()
         {
             int level = game.GameController.Current_level_number;
