@@ -236,16 +236,25 @@ namespace Tests
 
                 CLevelTiming timing = CLevelTiming.Instance;
                 Image gold = timing.gold_image.GetComponent<Image>();
+                Play.Find<FreezeTimer>().timer = 10f;
                 item.button.onClick.Invoke();
                 Assert.False(item.gameObject.activeSelf);
                 Assert.Null(Level.GetComponentInChildren<game.InventoryObject>());
                 Assert.True(timing.freeze_icon.activeSelf);
                 float fill = gold.fillAmount;
-                play.Run(14.5f);
+                play.Run(9.5f);
                 Assert.Equal(fill, gold.fillAmount);
                 play.Run(1f);
                 Assert.False(timing.freeze_icon.activeSelf);
                 Assert.True(gold.fillAmount < fill);
+
+                CLevelController first = Level;
+                CSceneManager.Instance.moveToScene("Level_1");
+                play.Until(() => Level != first);
+                EndDialog();
+                Level.AddHidenResources(Sandglass);
+                Level.GetComponentInChildren<game.InventoryObject>().button.onClick.Invoke();
+                Assert.True(CLevelTiming.Instance.freeze_icon.activeSelf);
                 Play.Clean();
             }
         }

@@ -22,6 +22,8 @@ namespace game
             SpriteDelegate del = delegates.Find((d) => d.sprite == _sprite);
             if (del == null)
                 delegates.Add( new SpriteDelegate() { sprite = _sprite, del = _del } );
+            else
+                del.del = _del;
         }
 
         public static SimpleDelegate getDelegate(Sprite _sprite)

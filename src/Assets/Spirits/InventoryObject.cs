@@ -92,13 +92,7 @@ namespace game
         {
             if (count <= 0 || click_delegate == null)
                 return;
-            transform.parent.GetComponent<MonoBehaviour>().StopAllCoroutines();
-            CLevelTiming.Instance.setFreezePause(true);
-            transform.parent.GetComponent<MonoBehaviour>().StartCoroutine(CommonIncludes.doAfterSeconds(15, () =>
-            {
-                CLevelTiming.Instance.setFreezePause(false);
-            }));
-            CInGameAwards.Instance.addProgress("sandglass", 1); 
+            click_delegate();
             CUIinventory.ChangeInventoryObject(icon_image.sprite, -1);
         }
     }

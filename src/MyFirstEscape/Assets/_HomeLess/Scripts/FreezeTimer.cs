@@ -15,6 +15,13 @@ namespace game
 
 		public void freeze()
 		{
+			StopAllCoroutines();
+			CLevelTiming.Instance.setFreezePause(true);
+			StartCoroutine(CommonIncludes.doAfterSeconds(timer, () =>
+			{
+				CLevelTiming.Instance.setFreezePause(false);
+			}));
+			CInGameAwards.Instance.addProgress("sandglass", 1);
 		}
 	}
 }
