@@ -163,17 +163,22 @@ namespace Tests
                 CUniversalObject mill = Uni("mill");
                 UpgradeBuilding building = mill.GetComponent<UpgradeBuilding>();
                 Build(play, "mill");
+                Build(play, "mill");
+                Build(play, "mill");
                 Press("mill_button1");
                 WorkerPlaceInBuilding place = mill.GetComponent<YankeeBuilding>().workplaces[0];
                 play.Until(() => place.worker);
                 CWorker worker = place.worker;
-                play.Run(98f, 0.1f);
-                play.Until(() => building.Upgrade == -1);
+                Play.Wait(() => building.Upgrade == -1, 110f, 0.1f);
                 Assert.Equal(10, mill.config.getCurrentStage().Need.Resources[Wood]);
                 Assert.Equal(0, Stock(Art("mill_built")));
                 Assert.Equal(2, mill.transform.Find("main_image").GetComponent<CImageHolder>().Sprites.Count);
                 Assert.True(worker.isVisible());
                 Assert.Null(place.worker);
+                Level.AddResource(Res(Wood, 30));
+                Build(play, "mill");
+                Build(play, "mill");
+                Assert.Equal(30, mill.config.getCurrentStage().Need.Resources[Wood]);
             }
         }
 

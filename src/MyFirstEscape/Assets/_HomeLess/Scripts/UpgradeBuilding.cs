@@ -115,7 +115,7 @@ namespace game
 				CLevelController.Instance.AddHidenResources(max_upgr_objective, 1);
 
 				uni_object.config.getCurrentStage().not_press = true;
-				uni_object.config.getCurrentStage().Need.Resources.Clear();
+				uni_object.config.getCurrentStage().Need.Resources = new ResourceList();
 
 				if(indicator)
 				{ 
