@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using game;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Example.Scenes;
@@ -210,9 +211,18 @@ namespace Tests
             {
                 Build(play, "mill");
                 Press("mill_button1");
-                Host.MouseButton(1, true);
-                Host.Frame();
-                Host.MouseButton(1, false);
+                System.Action rightClick = () =>
+                {
+                    Host.MouseButton(1, true);
+                    Host.Frame();
+                    Host.MouseButton(1, false);
+                };
+                rightClick();
+                Assert.Equal(1, Uni("mill_place1").getVMarkerState());
+                GameObject button = Play.Find<Button>("mill_button1").gameObject;
+                button.GetComponent<IPointerEnterHandler>().OnPointerEnter(new PointerEventData());
+                rightClick();
+                button.GetComponent<IPointerExitHandler>().OnPointerExit(new PointerEventData());
                 Assert.Equal(0, Uni("mill_place1").getVMarkerState());
                 Press("mill_button1");
                 play.Until(() => Uni("mill_place1").getFirstWorker());

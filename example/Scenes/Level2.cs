@@ -4,6 +4,7 @@ using System.Linq;
 using game;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Anim = UnityEngine.RuntimeAnimatorController;
 
@@ -55,8 +56,8 @@ namespace Example
         }
 
         /// <summary>A building whose workers work inside it (YankeeBuilding), wired as a scene wires it: each work place's button sends
-        /// or calls back its worker (a right click shows the way), and the storage where the others bring their bags of the
-        /// building's resource queues each bag.</summary>
+        /// or calls back its worker (a right click shows the way) and shows its bubble while the pointer is on it, and the storage
+        /// where the others bring their bags of the building's resource queues each bag.</summary>
         static YankeeBuilding WorksInside(GameObject building, Sprite resource, List<WorkerPlaceInBuilding> places, Vector3 storagePosition)
         {
             CUniversalObject storage = Uni(building.name + "_storage", building.name + "_title", storagePosition, Work("stage1", 0.5f));
@@ -68,7 +69,13 @@ namespace Example
             foreach (WorkerPlaceInBuilding p in places)
             {
                 Wire(p.button.onClick, new Action<Button>(yankee.buttonPress), p.button);
-                Wire(p.button.GetComponent<ButtonBubble>().right_click, new Action<Button>(yankee.buttonRightClick), p.button);
+                ButtonBubble bubble = p.button.GetComponent<ButtonBubble>();
+                Wire(bubble.right_click, new Action<Button>(yankee.buttonRightClick), p.button);
+                var enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+                var exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
+                Wire(enter.callback, new Action(bubble.showBubble));
+                Wire(exit.callback, new Action(bubble.hideBibble));
+                Add<EventTrigger>(p.button.gameObject).triggers.AddRange(new[] { enter, exit });
             }
             return yankee;
         }

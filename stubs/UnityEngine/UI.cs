@@ -144,7 +144,35 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData { }
 
-    public class EventTrigger : MonoBehaviour { }
+    public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4 }
+
+    /// <summary>The pointer's enter and exit passed to the entries a scene wires (the events the game's scenes use).</summary>
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    {
+        [Serializable]
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        [SerializeField] System.Collections.Generic.List<Entry> m_Delegates = new System.Collections.Generic.List<Entry>();
+
+        public System.Collections.Generic.List<Entry> triggers { get { return m_Delegates; } set { m_Delegates = value; } }
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (Entry e in m_Delegates)
+                if (e.eventID == id && e.callback != null)
+                    e.callback.Invoke(eventData);
+        }
+
+        public virtual void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
+        public virtual void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
+    }
 }
 
 namespace UnityEngine.SceneManagement

@@ -64,7 +64,7 @@ namespace game
 
 		void Update()
 		{
-			if( Input.GetMouseButtonDown(1) && right_click !=null)
+			if( Input.GetMouseButtonDown(1) && button_highlighted && right_click !=null)
 				right_click.Invoke();
 		}
 		
