@@ -119,7 +119,7 @@ namespace Example
                     NewStage("bloom", Res(), Res(Mana, 5), true, 2f, E_PEOPLE_TYPE.E_WORKER), TimedStage("cut", 120f),
                     NewStage("bloom", Res(), Res(Mana, 5), true, 2f, E_PEOPLE_TYPE.E_WORKER), TimedStage("cut", 120f)));
             GameObject hut = Obj("witch_hut");
-            EvilFloversReanimator brew = Add<EvilFloversReanimator>(hut);
+            EvilFlowersReanimator brew = Add<EvilFlowersReanimator>(hut);
             Uni("cauldron", "cauldron_title", points[19] + new Vector3(0.5f, 0.5f, 0f),
                 WhenEnds(TimedStage("brew", 30f), new Action(brew.Reanimate)), WhenEnds(TimedStage("brew", 30f), new Action(brew.Reanimate)),
                 WhenEnds(TimedStage("brew", 30f), new Action(brew.Reanimate)));

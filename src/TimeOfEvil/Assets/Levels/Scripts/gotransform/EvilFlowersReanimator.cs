@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using game;
 
-public class EvilFloversReanimator : MonoBehaviour
+public class EvilFlowersReanimator : MonoBehaviour
 {
     public void Reanimate()
     {
