@@ -25,6 +25,7 @@ namespace Tests
         /// <summary>Starts the program anew, as a fresh process would: the game's static state is reset, the saved data stays.</summary>
         public void Start(string firstScene = "LogoScene")
         {
+            Host.Reset(DataPath); // the objects of a run before go first, as they do when its process ends
             foreach (Type t in typeof(game.GameController).Assembly.GetTypes())
             {
                 if (t.ContainsGenericParameters)
