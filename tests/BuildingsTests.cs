@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using game;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Example.Scenes;
@@ -163,17 +164,22 @@ namespace Tests
                 CUniversalObject mill = Uni("mill");
                 UpgradeBuilding building = mill.GetComponent<UpgradeBuilding>();
                 Build(play, "mill");
+                Build(play, "mill");
+                Build(play, "mill");
                 Press("mill_button1");
                 WorkerPlaceInBuilding place = mill.GetComponent<YankeeBuilding>().workplaces[0];
                 play.Until(() => place.worker);
                 CWorker worker = place.worker;
-                play.Run(98f, 0.1f);
-                play.Until(() => building.Upgrade == -1);
+                Play.Wait(() => building.Upgrade == -1, 110f, 0.1f);
                 Assert.Equal(10, mill.config.getCurrentStage().Need.Resources[Wood]);
                 Assert.Equal(0, Stock(Art("mill_built")));
                 Assert.Equal(2, mill.transform.Find("main_image").GetComponent<CImageHolder>().Sprites.Count);
                 Assert.True(worker.isVisible());
                 Assert.Null(place.worker);
+                Level.AddResource(Res(Wood, 30));
+                Build(play, "mill");
+                Build(play, "mill");
+                Assert.Equal(30, mill.config.getCurrentStage().Need.Resources[Wood]);
             }
         }
 
@@ -205,9 +211,18 @@ namespace Tests
             {
                 Build(play, "mill");
                 Press("mill_button1");
-                Host.MouseButton(1, true);
-                Host.Frame();
-                Host.MouseButton(1, false);
+                System.Action rightClick = () =>
+                {
+                    Host.MouseButton(1, true);
+                    Host.Frame();
+                    Host.MouseButton(1, false);
+                };
+                rightClick();
+                Assert.Equal(1, Uni("mill_place1").getVMarkerState());
+                GameObject button = Play.Find<Button>("mill_button1").gameObject;
+                button.GetComponent<IPointerEnterHandler>().OnPointerEnter(new PointerEventData());
+                rightClick();
+                button.GetComponent<IPointerExitHandler>().OnPointerExit(new PointerEventData());
                 Assert.Equal(0, Uni("mill_place1").getVMarkerState());
                 Press("mill_button1");
                 play.Until(() => Uni("mill_place1").getFirstWorker());
