@@ -52,6 +52,7 @@ public class ChainOfInteraction : MonoBehaviour
 
 	public void StartInteraction()
 	{
+		StopInteraction();
 		chain = StartCoroutine(startChain());
 	}
 
@@ -76,13 +77,19 @@ public class ChainOfInteraction : MonoBehaviour
 	{
 		do
 		{
+			bool waited = false;
 			for(int i=0; i<Interactions.Length; i++)
 			{
 				if(Times[i] > float.Epsilon)
 				{
+					waited = true;
 					yield return new WaitForSeconds(Times[i]);
 				}
 				Interactions[i].Invoke();
+			}
+			if(!waited)
+			{
+				yield return null;
 			}
 		} while(IsLoop);
 	}
