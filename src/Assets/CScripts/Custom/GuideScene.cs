@@ -27,7 +27,7 @@ namespace game
         void Start()
         {
             UnityEngine.UI.Button template_button = buttons_holder.GetComponentInChildren<UnityEngine.UI.Button>(true);
-            for (int a = 1; a <= 65; a++)
+            for (int a = 1; a <= levels_count; a++)
             {
                 UnityEngine.UI.Button next_button = Instantiate(template_button, template_button.transform.parent);
                 next_button.GetComponentInChildren<Text>().text = a.ToString();
@@ -113,11 +113,11 @@ namespace game
                 var curentLine = lines[a];
                 if (curentLine.Length < 14)
                 {
-                    if (curentLine.Substring(0, search_level.Length) == search_level)
+                    if (curentLine.StartsWith(search_level))
                     {
                         curent_level = int.Parse(curentLine.Substring(search_level.Length, curentLine.Length - search_level.Length - start));
                     }
-                    else
+                    else if (curentLine.StartsWith("</"))
                     {
                         levelsTasksStrings.Add(curent_level, string.Join("\n", levelsStrings.ToArray()));
                         levelsStrings.Clear();
