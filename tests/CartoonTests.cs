@@ -34,6 +34,21 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void AClickWhileTheNextComicOpensIsPassedOver()
+        {
+            using (var play = MapTests.Open("Cartoon2"))
+            {
+                Play.Find<Button>("next_button").onClick.Invoke();
+                Play.Find<Button>("next_button").onClick.Invoke();
+                Host.Frame();
+                Play.Find<Button>("next_button").onClick.Invoke();
+                play.Run(0.5f);
+                Assert.StartsWith("Cartoon 2, comic 2, picture 1", Texts());
+                Play.Clean();
+            }
+        }
+
         [Theory]
         [InlineData(0, "MapScene")]
         [InlineData(3, "Cartoon8")]

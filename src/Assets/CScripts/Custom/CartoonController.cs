@@ -55,6 +55,10 @@ namespace game
 
         public void next()
         {
+            if (!comics[current_comics].gameObject.activeSelf)
+            {
+                return;
+            }
             CSoundManager.buttonClick();
             current_wait_timer = 0f;
             if (!comics[current_comics].showNextSubscene())
