@@ -51,6 +51,8 @@ namespace Tests
                 Assert.False(Level(102).activeSelf);
                 Assert.False(Child("map", "SwitchLevels").activeSelf);
                 Assert.Equal(1, CProfileManager.getProperty("level9_firsttime"));
+                AudioSource music = Play.Find<CSoundManager>().GetComponents<AudioSource>()[0];
+                Assert.True(music.isPlaying && music.clip.name == "map");
                 Play.Clean();
             }
         }
@@ -121,6 +123,14 @@ namespace Tests
                 Assert.True(Level(51).activeSelf && !Level(52).activeSelf && !Level(1).activeSelf);
                 Assert.Equal("0/15", Play.Find<Text>("complete_ce").text);
                 Assert.True(GameObject.Find("road_CE") != null && GameObject.Find("road_SE") == null);
+                Play.Clean();
+            }
+            // the first visit of the second collection level draws the road to it
+            using (var play = Open(BUILDS_TYPE.COLLECTION, "MapScene", Medals(51, "level52_medal", -1, "collect_levels_enable", 1)))
+            {
+                Play.Find<Button>("SwitchButton").onClick.Invoke();
+                play.Run(2f);
+                Assert.Equal(5, GameObject.Find("road_CE").GetComponentsInChildren<Image>().Length);
                 Play.Clean();
             }
         }

@@ -196,7 +196,8 @@ namespace game {
                 _button_rect.localScale = new Vector3(0f, 0f, 0f);
                 finger_image.color = new Color(1f, 1f, 1f, 0f);
                 StartCoroutine(CommonIncludes.doAfterSeconds(0f, delegate {
-                    StartCoroutine(showPath((standard_levels_visible)?path_points_SE:path_points_CE, (_cur_level-2)*4, (_cur_level-1)*4, 0.5f));
+                    int _path_level = (standard_levels_visible)?_cur_level:_cur_level-standard_levels.Count;
+                    StartCoroutine(showPath((standard_levels_visible)?path_points_SE:path_points_CE, (_path_level-2)*4, (_path_level-1)*4, 0.5f));
                 }));
                 StartCoroutine(CommonIncludes.doAfterSeconds(0.5f, delegate {
                     StartCoroutine(CommonIncludes.universalTimeLerp(0f, 1f, 1f, delegate(float v) {                        

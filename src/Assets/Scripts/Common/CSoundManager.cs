@@ -174,7 +174,7 @@ namespace game
                 innerClip = Instance.innerAudio.clip;
                 ambientClip = Instance.ambient.clip;
             }
-            else
+            else if (innerClip == null)
             {
                 innerClip = Instance.main_menu;
             }
