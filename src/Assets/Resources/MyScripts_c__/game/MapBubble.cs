@@ -13,7 +13,7 @@ namespace game{
 				if(value<=50)
 					level_number.text = value.ToString();
 				else
-					level_number.text = (value%50).ToString()+" (A)";
+					level_number.text = ((value-1)%50+1).ToString()+" (A)";
 			}
 		}
 		public int CompleteCount {set{complete_count.text = value.ToString();}}
