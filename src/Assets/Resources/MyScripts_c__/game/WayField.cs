@@ -230,6 +230,10 @@ namespace game
             s.previous = Point.empy;
             s.cost = 0;
             s.fullCost = heuristic(start, goal);
+            if (Point.Compare(start, goal))
+            {
+                return getPassForNode(goal);
+            }
 
 
             while (openSet.Count > 0)
@@ -303,7 +307,7 @@ namespace game
             }
             for (int i = 0; i < N; ++i)
             {
-                int k = Random.Range(0, N - i - 1);
+                int k = Random.Range(0, N - i);
                 int p = pos[k];
                 if (!isCellContain(p, block))
                 {
@@ -330,7 +334,7 @@ namespace game
             Vector2 a = AB;
             Vector2 p = position - (shift - (AB * hCount + BC * wCount) / 2);
 
-            if (Mathf.Abs(b.x) <= float.Epsilon || Mathf.Abs(a.y) <= float.Epsilon)
+            if (Mathf.Abs(b.y) <= float.Epsilon)
             {
                 b = new Vector2(b.y, b.x);
                 a = new Vector2(a.y, a.x);
@@ -343,8 +347,8 @@ namespace game
 
             //p.x - b.x*p.y/b.y = a.x*Y - b.x*a.y*Y/b.y
             //p.x - b.x*p.y/b.y = Y(a.x - b.x*a.y/b.y)
-            ret.x = (p.x - b.x * p.y / b.y) / (a.x - b.x * a.y / b.y);
-            ret.y = (p.y - ret.x * a.y) / b.y;
+            ret.y = (p.x - b.x * p.y / b.y) / (a.x - b.x * a.y / b.y);
+            ret.x = (p.y - ret.y * a.y) / b.y;
             return ret;
         }
 
