@@ -19,13 +19,17 @@ public class Test : MonoBehaviour {
         dy.y *= 2;
         Vector3 newTailPos = tailCalc(A, dy);
         newTailPos.y /= 2;
-        Tail.position = newTailPos;
+        Tail.position = runDirection.position + newTailPos;
     }
 
     Vector3 tailCalc(Vector2 aV, Vector2 dyV)
     {
         float A = aV.magnitude;
         float dy = dyV.magnitude;
+        if (dy == 0f)
+        {
+            return -aV;
+        }
         Vector2 N = dyV / dy;
         float i_2 = aV.x * N.x + aV.y * N.y;
         float x_abs = Mathf.Abs(i_2);

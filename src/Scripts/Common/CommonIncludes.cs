@@ -142,7 +142,7 @@ namespace game
             for (float t = 0; t < 1f; t += _UnityEngine.Time.deltaTime / forTime)
             {
                 if (startValue is float || startValue is int)
-                    func(_UnityEngine.Mathf.Lerp((float)startValue, (float)endValue, t));
+                    func(_UnityEngine.Mathf.Lerp(Convert.ToSingle(startValue), Convert.ToSingle(endValue), t));
                 else  if (startValue is _UnityEngine.Vector3)
                     func(_UnityEngine.Vector3.Lerp((_UnityEngine.Vector3)startValue, (_UnityEngine.Vector3)endValue, t));
                 yield return null;
