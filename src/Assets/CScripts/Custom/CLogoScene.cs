@@ -42,7 +42,8 @@ namespace game
                     if (File.Exists(image))
                     {
                         Sprites.Add(CommonIncludes.LoadNewSprite(image));
-                        Times.Add(int.Parse(match.Groups[2].Value));
+                        int.TryParse(match.Groups[2].Value, out int time);
+                        Times.Add(time);
                         Skippables.Add(match.Groups[3].Value[0] == 't');
                     }
                 }

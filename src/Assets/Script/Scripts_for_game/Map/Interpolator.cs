@@ -77,7 +77,7 @@ public class Interpolation : MonoBehaviour
 		{
 			float length = (dots[1]-dots[0]).magnitude;
 			float delta = oldLength + length;
-			Vector3 dir = (dots[2]-dots[dots.Length-2]);
+			Vector3 dir = (dots[1]-dots[dots.Length-2]);
 			AllDots[AllDots.Length-2] = dots[0] - oldLength/delta*dir;
 			AllDots[1] = dots[0] + length/delta*dir;
 		}

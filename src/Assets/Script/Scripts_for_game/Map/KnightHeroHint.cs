@@ -13,6 +13,7 @@ namespace game
         {
             if (obj == null)
             {
+                enabled = false;
                 Destroy(this);
                 return;
             }
