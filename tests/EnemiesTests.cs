@@ -528,6 +528,27 @@ namespace Tests
         }
 
         [Fact]
+        public void AMercenaryStillOnItsWayWhenThePriceRunsOutKeepsItsPlaceAndTheOtherIsHiredAgain()
+        {
+            using (StartKnights())
+            {
+                EnemyGoldKnight gold = Appears<EnemyGoldKnight>();
+                Level.EnoughAndConsiderPrice(Res(Gold, 59));
+                Play.Click(gold);
+                CWorker first = CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_MERCENARY).Single(m => Weapon(m).target_enemy == gold);
+                Wait(() => Weapon(first).active);
+                Play.Click(gold);
+                Wait(() => Weapon(first).target_enemy == null);
+                Assert.All(CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_MERCENARY), m => Assert.Equal(m != first, Weapon(m).target_enemy == gold));
+                Level.AddResource(Res(Gold, 10));
+                Play.Click(gold);
+                Play.Click(gold);
+                Assert.All(CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_MERCENARY), m => Assert.Same(gold, Weapon(m).target_enemy));
+                Play.Clean();
+            }
+        }
+
+        [Fact]
         public void TheGreenKnightFallsAfterItsFirstStageTheBlackOneTurnsImmuneAfterItsSecond()
         {
             using (var play = StartKnights())

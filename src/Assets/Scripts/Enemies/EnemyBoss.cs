@@ -139,7 +139,7 @@ namespace game{
           return;
         }
         List<CWorker> mercenaries = CUnitController.Instance.getAllWarkersByType (E_PEOPLE_TYPE.E_MERCENARY);
-        if (mercenaries.Count <= current_warrior_count) {
+        if (mercenaries.Count <= current_warrior_count || mercenaries.TrueForAll (v => v.GetComponent<FightingWeapon>().target_enemy == this)) {
           return;
         }
 
