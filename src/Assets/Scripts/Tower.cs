@@ -34,6 +34,7 @@ namespace game
 
         private UpgradeBuilding upgrade;
         private CUniversalObject uni_object;
+        private Coroutine fire_coroutine;
 #pragma warning disable CS0108 // Member hides inherited member; missing new keyword
         void Start()
 #pragma warning restore CS0108 // Member hides inherited member; missing new keyword
@@ -56,7 +57,7 @@ namespace game
             }
             if (tower_enabled)
             {
-                StartCoroutine(fire());
+                fire_coroutine = StartCoroutine(fire());
             }
             radar_image.enabled = false;
             if (upgrade)
@@ -105,7 +106,10 @@ namespace game
                 tower_enabled = b;
                 if (tower_enabled)
                 {
-                    StartCoroutine(fire());
+                    if (fire_coroutine == null)
+                    {
+                        fire_coroutine = StartCoroutine(fire());
+                    }
                 }
                 else
                 {
@@ -151,7 +155,7 @@ namespace game
                     }
                     else if (target.GetComponent<CEnemy>())
                     {
-                        target.GetComponent<CEnemy>().HitEnemy(damage[upgrade.Upgrade]);
+                        target.GetComponent<CEnemy>().HitEnemy(damage[Mathf.Max(last_upgrade, 0)]);
                     }
                     bullet.GetComponent<SpriteRenderer>().enabled = false;
                     bullet.transform.position = start_bullet_position;
@@ -163,6 +167,7 @@ namespace game
                     yield return new WaitForSeconds(wait_radar_cooldown);
                 }
             }
+            fire_coroutine = null;
         }
 
         private delegate CPeople search_delegate();
