@@ -60,7 +60,10 @@ namespace game
         void Update()
         {
             base.Update();
-            canvas_marker.transform.position = new Vector3(transform.position.x, transform.position.y, -7.5f);
+            if (canvas_marker)
+            {
+                canvas_marker.transform.position = new Vector3(transform.position.x, transform.position.y, -7.5f);
+            }
 
             if ((current_command == DOG_COMMAND.SIT_DOWN || current_command == DOG_COMMAND.PROTECT)) // the dog is free in the room
             {
@@ -293,7 +296,7 @@ namespace game
 
         void OnMouseDown()
         {
-            if (isFreeState() && !weapon.active) {
+            if (isFreeState() && !weapon.active && canvas_marker) {
                 playSound(LevelSounds.Instance.cat);
 
                 if (current_command == DOG_COMMAND.NONE) {
