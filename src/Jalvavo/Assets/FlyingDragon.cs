@@ -121,7 +121,10 @@ namespace game
                     StartCoroutine(Events[current_event].Move(dragon_body, start_rotation));
                 else
                     if (looping)
-                    setDefaultValues();
+                    {
+                        setDefaultValues();
+                        startEvents();
+                    }
             }
         }
 
