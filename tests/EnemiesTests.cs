@@ -313,6 +313,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TheWoodcutterLeavesASawmillWithNothingToTakeAsItFoundIt()
+        {
+            using (var play = StartLevel())
+            {
+                CUniversalObject sawmill = Uni("sawmill");
+                Send(play, sawmill);
+                Wait(() => sawmill.config.current_stage == 2);
+                EnemyGoblinWoodcutter woodcutter = Appears<EnemyGoblinWoodcutter>();
+                Wait(() => !woodcutter.isVisible(), 10f);
+                Assert.Equal(2, sawmill.config.current_stage);
+                Assert.False(sawmill.transform.Find("marker_red").gameObject.activeSelf);
+                Assert.True(sawmill.GetComponent<Collider2D>().enabled);
+                Play.Clean();
+            }
+        }
+
+        [Fact]
         public void AnImmuneEnemyIgnoresHitsAndWarriorsAndOnlyTheAltarKillsWhatItMay()
         {
             using (var play = StartLevel())

@@ -182,7 +182,11 @@ namespace game{
       is_worked = true;
       Stage work_stage = target_object.config.getCurrentStage ();
       if (work_stage == null || work_stage.StageName.Contains ("inactive")) {
+        CUniversalObject dropped_object = target_object;
         goToTargetObject ();
+        dropped_object.gameObject.GetComponent<Collider2D>().enabled = true;
+        CommonIncludes.getChildGameObject(dropped_object.gameObject,"marker_red").SetActive(false);
+        CommonIncludes.getChildGameObject (dropped_object.gameObject, "enemy_marker").SetActive (true);
       } else {
         StateMashine.SetTrigger (trigerWork);
         work_stage.interaction.StartInteraction.Invoke (0f);
