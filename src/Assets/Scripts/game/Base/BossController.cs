@@ -99,17 +99,19 @@ namespace game
                 return;
             }
 
+            var warrior = CUnitController.Instance.getFreeUnit(E_PEOPLE_TYPE.E_MERCENARY, enemy.LastRoadPoint);
+            if (!warrior)
+            {
+                return;
+            }
+
             if (markers != null && markers.Length > current_warrior_count)
             {
                 markers[current_warrior_count].gameObject.SetActive(true);
             }
             current_warrior_count++;
 
-            var warrior = CUnitController.Instance.getFreeUnit(E_PEOPLE_TYPE.E_MERCENARY, enemy.LastRoadPoint);
-            if (warrior)
-            {
-                warrior.GetComponent<FightingWeapon>().addTargetEnemy(enemy, false);
-            }
+            warrior.GetComponent<FightingWeapon>().addTargetEnemy(enemy, false);
         }
 
         private void OnMouseEnter()
@@ -164,9 +166,12 @@ namespace game
                 w.GetComponent<FightingWeapon>().stopFight("StopFight");
             });            
             warriors.Clear();            
-            Array.ForEach<SpriteRenderer>(markers, delegate(SpriteRenderer m) {
-                m.gameObject.SetActive(false);
-            });
+            if (markers != null)
+            {
+                Array.ForEach<SpriteRenderer>(markers, delegate(SpriteRenderer m) {
+                    m.gameObject.SetActive(false);
+                });
+            }
             enemy.stopFight();
         
             current_warrior_count = 0;
@@ -175,7 +180,10 @@ namespace game
         private void killBoss()
         {
             stopFight();
-            multi_marker.SetActive(false);
+            if (multi_marker)
+            {
+                multi_marker.SetActive(false);
+            }
             enemy.HitEnemy(-1f);
         }
 
