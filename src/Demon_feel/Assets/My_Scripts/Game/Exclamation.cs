@@ -106,7 +106,7 @@ namespace game
 
                     if(path_monitoring == true)
                     {
-                        enough = CWaypoins.Instance.isRoadDangerIndex(path) == -1;
+                        enough = (enough || resource_monitoring == false) && CWaypoins.Instance.isRoadDangerIndex(path) == -1;
                     }
 
                     if (enough)
@@ -131,7 +131,7 @@ namespace game
 
         IEnumerator updatePath()
         {
-            while (path_monitoring && active)
+            while (path_monitoring)
             {
                 yield return new WaitForSeconds(UnityEngine.Random.Range(1.2f, 1.6f));
                 path = CWaypoins.Instance.getPath(place_pos, 0);
