@@ -151,7 +151,7 @@ namespace game
 
             if (always_visible_marker)
             {
-                if (CProfileManager.getProperty("isShowHint") != 0)
+                if (CProfileManager.getProperty("isShowHint") != 0 && always_visible_timer > 0f)
                 {
                     always_visible_marker.SetActive(true);
                 }

@@ -210,7 +210,7 @@ public class Anubis : MonoBehaviour {
 
         StartCoroutine(CommonIncludes.doAfterSeconds(1f, delegate
         {
-            contusion.SetActive(true);
+            contusion.SetActive(IsContusion);
         }));
 
         slider.gameObject.SetActive(false);
