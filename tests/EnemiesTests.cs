@@ -313,6 +313,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TheWoodcutterLeavesASawmillWithNothingToTakeAsItFoundIt()
+        {
+            using (var play = StartLevel())
+            {
+                CUniversalObject sawmill = Uni("sawmill");
+                Send(play, sawmill);
+                Wait(() => sawmill.config.current_stage == 2);
+                EnemyGoblinWoodcutter woodcutter = Appears<EnemyGoblinWoodcutter>();
+                Wait(() => !woodcutter.isVisible(), 10f);
+                Assert.Equal(2, sawmill.config.current_stage);
+                Assert.False(sawmill.transform.Find("marker_red").gameObject.activeSelf);
+                Assert.True(sawmill.GetComponent<Collider2D>().enabled);
+                Play.Clean();
+            }
+        }
+
+        [Fact]
         public void AnImmuneEnemyIgnoresHitsAndWarriorsAndOnlyTheAltarKillsWhatItMay()
         {
             using (var play = StartLevel())
@@ -524,6 +541,27 @@ namespace Tests
                 Wait(() => Unit(E_PEOPLE_TYPE.E_HERO).isFreeState() && gold.isMoving);
                 Play.Click(gold);
                 Assert.Null(Weapon(Unit(E_PEOPLE_TYPE.E_HERO)).target_enemy);
+            }
+        }
+
+        [Fact]
+        public void AMercenaryStillOnItsWayWhenThePriceRunsOutKeepsItsPlaceAndTheOtherIsHiredAgain()
+        {
+            using (StartKnights())
+            {
+                EnemyGoldKnight gold = Appears<EnemyGoldKnight>();
+                Level.EnoughAndConsiderPrice(Res(Gold, 59));
+                Play.Click(gold);
+                CWorker first = CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_MERCENARY).Single(m => Weapon(m).target_enemy == gold);
+                Wait(() => Weapon(first).active);
+                Play.Click(gold);
+                Wait(() => Weapon(first).target_enemy == null);
+                Assert.All(CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_MERCENARY), m => Assert.Equal(m != first, Weapon(m).target_enemy == gold));
+                Level.AddResource(Res(Gold, 10));
+                Play.Click(gold);
+                Play.Click(gold);
+                Assert.All(CUnitController.Instance.getAllWarkersByType(E_PEOPLE_TYPE.E_MERCENARY), m => Assert.Same(gold, Weapon(m).target_enemy));
+                Play.Clean();
             }
         }
 
