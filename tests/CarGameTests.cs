@@ -87,6 +87,30 @@ namespace Tests
         }
 
         [Fact]
+        public void ASecondShieldKeepsTheDragonShieldedForItsWholeTime()
+        {
+            using (var play = MiniGameTests.FromMap(105, "AncientEgypt_1_5"))
+            {
+                Object.FindObjectOfType<CarGameController>().Pattern = new List<int> { 4, 0, 0, 0, 4 }.Concat(Enumerable.Repeat(0, 40)).ToList();
+                var shields = new HashSet<Border>();
+                var taken = new List<float>();
+                play.Until(() =>
+                {
+                    Chase("shield");
+                    foreach (Border b in Object.FindObjectsOfType<Border>().Where(b => b.isHit && shields.Add(b)))
+                        taken.Add(Time.time);
+                    return taken.Count == 2;
+                });
+                GameObject shield = Object.FindObjectOfType<game.CarController>().shield_obj;
+                play.Run(taken[0] + 10.5f - Time.time);
+                Assert.True(shield.activeSelf);
+                play.Run(taken[1] + 10.5f - Time.time);
+                Assert.False(shield.activeSelf);
+                Play.Clean();
+            }
+        }
+
+        [Fact]
         public void AnHourglassFreezesTheTimerAndAnAnkhClearsTheStones()
         {
             using (var play = MiniGameTests.FromMap(105, "AncientEgypt_1_5"))

@@ -124,10 +124,13 @@ namespace CarGame
             GetComponentInChildren<CountDownTimer>().PauseTimer(7, from_pos);
         }
 
+        private Coroutine shieldTimer;
         public void ActivateShield()
         {
             dragon.Shield = true;
-           StartCoroutine(CommonIncludes.doAfterSeconds(10, ()=> { dragon.Shield = false; }));
+            if (shieldTimer != null)
+                StopCoroutine(shieldTimer);
+           shieldTimer = StartCoroutine(CommonIncludes.doAfterSeconds(10, ()=> { dragon.Shield = false; }));
         }
 
         public void destroyBorders() {
