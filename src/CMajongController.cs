@@ -155,6 +155,8 @@ public class MajongController : MonoBehaviour {
 		}
 
 		if(sameTypePair.y == -1 || newTypePair.y == -1) return false;
+		if(sameTypePair.y == newTypePair.x)	// the first free chip is already of this type: it keeps it, the other free chip takes it
+			sameTypePair = new Vector2(sameTypePair.y, sameTypePair.x);
 
 		Sprite tempSprite = allChips[(int)sameTypePair.x].ChipImage.sprite;
 		allChips[(int)sameTypePair.x].ChangeType(allChips[(int)newTypePair.x].ChipImage.sprite);

@@ -63,6 +63,33 @@ namespace Tests
         }
 
         [Fact]
+        public void RearrangingUnderTheKeptTopPairPairsTwoFreeChipsShownAsTheirType()
+        {
+            using (var play = MiniGameTests.FromMap(106, "MajongScene"))
+            {
+                // the player clears the lower layer around the top pair, rearranging whenever none of its free chips pair
+                MajongChip[] chips = Chips(), below = chips.Where(c => c.Layer == 0).ToArray();
+                for (int i = 0; i < 30 && chips.Count(c => !c.IsCompleted) > 4; i++)
+                {
+                    MajongChip[] pair = FreePair(below);
+                    if (pair == null)
+                    {
+                        MiniGameTests.Click("rearrange_button");
+                        play.Run(1.1f);
+                        Assert.NotNull(FreePair(below));
+                        Assert.All(chips.Where(c => !c.IsCompleted), c => Assert.Equal("chip_" + c.Type, c.ChipImage.sprite.name));
+                        continue;
+                    }
+                    pair[0].SendMessage("OnMouseUp");
+                    pair[1].SendMessage("OnMouseUp");
+                    play.Run(1.1f);
+                }
+                Assert.Equal(4, chips.Count(c => !c.IsCompleted));
+                Play.Clean();
+            }
+        }
+
+        [Fact]
         public void EscapeClosesTheMenuAndTimeRunsAgain()
         {
             using (var play = MiniGameTests.FromMap(106, "MajongScene"))
