@@ -107,12 +107,15 @@ public class MajongChip : MonoBehaviour {
 				selectedCoroutine = StartCoroutine(CommonIncludes.universalTimeLerp(0, 1, 0.25f, 
                                                                                     (float a) => SelectionImage.color = new Color(enableColor.r,enableColor.g,enableColor.b, a)));
 			}
+			else if(selectedCoroutine != null)
+				StopCoroutine(selectedCoroutine);
 		}
 	}
 
 	public void SetCompleted()
 	{
-		notifications(this);
+		if(notifications != null)
+			notifications(this);
 		StartCoroutine(completeAnim());
 		GetComponent<Collider2D>().enabled = false;
 		isCompleted = true;
