@@ -636,7 +636,7 @@ namespace tournament
             }
             for (int i = 0; i <= N; i++)
             {
-                int index = UnityEngine.Random.Range(i, N);
+                int index = UnityEngine.Random.Range(i, N + 1);
                 T buf = array[i];
                 array[i] = array[index];
                 array[index] = buf;

@@ -36,7 +36,7 @@ namespace CarGame
             curentScore += delta;
             if (curentScore < 0)
                 curentScore = 0;
-            SilverStar.fillAmount = (float)curentScore/(float)NeedToSilver;
+            SilverStar.fillAmount = NeedToSilver > 0 ? (float)curentScore/(float)NeedToSilver : 1f;
             GoldStar.fillAmount = (float)(curentScore- NeedToSilver) / (float)deltaSilverGold;
             Count.text = curentScore.ToString();
         }
