@@ -141,7 +141,11 @@ namespace Example
             else if (equals > 0)
                 go.GetComponent<Slider>().value = float.Parse(step.Substring(equals + 1), CultureInfo.InvariantCulture);
             else if (go.GetComponent<Toggle>() != null)
+            {
+                if (!go.GetComponent<Toggle>().interactable)
+                    return false; // like a button's, a toggle that is not interactable takes no press
                 go.GetComponent<Toggle>().isOn = !go.GetComponent<Toggle>().isOn;
+            }
             else if (go.GetComponent<Button>() == null)
             {
                 foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>())

@@ -158,7 +158,8 @@ namespace Example
                     : anim.GetCurrentAnimatorStateInfo(0).IsName("Attack") ? "attacks" : anim.GetCurrentAnimatorStateInfo(0).IsName("Damage") ? "hurt"
                     : anim.GetCurrentAnimatorStateInfo(0).IsName("Fall") ? "down" : "waiting at " + Vector3Text(dragon.transform.position));
             }
-            Show("herald", () => roar.activeSelf ? "roars before the castle" : Vector3Text(body.transform.position) == Vector3Text(start.transform.position) ? "away" : "flying");
+            Show("herald", () => roar.activeSelf ? "roars before the castle" : Vector3Text(body.transform.position) == Vector3Text(start.transform.position)
+                || Vector3Text(body.transform.position) == Vector3Text(away.transform.position) ? "away" : "flying");
             Show("workers", FrozenWorkers);
         }
 
