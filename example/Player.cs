@@ -13,7 +13,7 @@ namespace Example
     /// a button or toggle to press, name=value to set a slider, name:text to type text into an input field (what was
     /// there is erased first), key:Name to press a key, click for a left click on the screen (not on an object),
     /// clicks:N for N such clicks one a frame, the name of an object of a level to click it (left; name:right for the
-    /// right button), hover:name to move the pointer onto an object, mouse:X Y to move the mouse to a screen point,
+    /// right button, on a button too), hover:name to move the pointer onto an object, mouse:X Y to move the mouse to a screen point,
     /// hold:seconds to hold the left button, or wait:seconds. The pointer stays on the object of the last step until
     /// another step moves it.</summary>
     public static class Player
@@ -114,22 +114,22 @@ namespace Example
             Point(collider || flat == null && solid == null ? go : null);
             if (hover)
                 return true;
-            if ((flat != null || solid != null) && go.GetComponent<Button>() == null)
+            bool solidObject = (flat != null || solid != null) && go.GetComponent<Button>() == null;
+            if (step.EndsWith(":right") && go.GetComponent<InputField>() == null && (collider || !solidObject))
+            {
+                // the right button pressed for a frame over the object: a level's object or a button under the pointer
+                Host.MouseButton(1, true);
+                Host.Frame();
+                Host.MouseButton(1, false);
+                if (collider)
+                    go.SendMessage("OnMouseOver", SendMessageOptions.DontRequireReceiver);
+            }
+            else if (solidObject)
             {
                 if (!collider)
                     return true; // like Unity's, the click passes by a disabled collider: nothing gets it
-                if (step.EndsWith(":right"))
-                {
-                    Host.MouseButton(1, true);
-                    Host.Frame();
-                    Host.MouseButton(1, false);
-                    go.SendMessage("OnMouseOver", SendMessageOptions.DontRequireReceiver);
-                }
-                else
-                {
-                    go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
-                    go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
-                }
+                go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+                go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
             }
             else if (colon > 0)
             {
