@@ -66,7 +66,7 @@ namespace game
 		{
 			bubble.SetActive(true);
 
-			bubbleRectTransform = bubble.GetComponent<RectTransform>() as RectTransform;
+			bubbleRectTransform = bubble.GetComponent<RectTransform>();
 			halfInterfaceSize = bubble.transform.parent.GetComponent<RectTransform>().sizeDelta / 2;
 
 			incomeTexts.AddRange(IncomeRow.GetComponentsInChildren<Text>());

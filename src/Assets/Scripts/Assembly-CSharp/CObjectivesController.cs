@@ -62,7 +62,7 @@ namespace game
             objectives[0].dict_text = TextReplaceController.getTextByKey(objectives[0].dict_text);
 
             for (int i = 1; i < objectives.Count; ++i) {
-                Text t = (Text)Instantiate(task_texts[0], task_texts[0].transform.parent);
+                Text t = Instantiate(task_texts[0], task_texts[0].transform.parent);
                 objectives[i].dict_text = TextReplaceController.getTextByKey(objectives[i].dict_text);
                 task_texts.Add(t);
             }

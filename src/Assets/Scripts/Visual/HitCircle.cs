@@ -13,7 +13,7 @@ namespace game {
 
         void Start () {
             // creating
-            circle = (GameObject)Instantiate(circle);
+            circle = Instantiate(circle);
             img_red = CommonIncludes.getChildGameObject(circle, "red").GetComponent<SpriteRenderer>();
             img_green = CommonIncludes.getChildGameObject(circle, "green").GetComponent<SpriteRenderer>();
             circle.SetActive(false);

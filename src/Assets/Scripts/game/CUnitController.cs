@@ -52,15 +52,15 @@ namespace game
 			place_pos = CWaypoins.Instance.getNearPoint(tmp_pos, false);
 			workersCount = CLevelConfig.Instance.start_worker_count;
 			instantiateWorkers ();
-            from_teleport = Instantiate(teleport_prefab) as GameObject;
-            to_teleport = Instantiate(teleport_prefab) as GameObject;
+            from_teleport = Instantiate(teleport_prefab);
+            to_teleport = Instantiate(teleport_prefab);
 		}
 
         void instantiateWorkers()
         {
             for (int i = 0; i < workersCount; i++)
             {
-                CWorker tmp_worker = Instantiate(WorkerPrefrab) as CWorker;
+                CWorker tmp_worker = Instantiate(WorkerPrefrab);
                 tmp_worker.setHomePoint(door_position);
 
                 tmp_worker.LastRoadPoint = i + 1;
@@ -96,7 +96,7 @@ namespace game
         {
            CInGameAwards.Instance.addProgress("workers_ready", 1);
 
-            CWorker tmp_worker = Instantiate(WorkerPrefrab) as CWorker;
+            CWorker tmp_worker = Instantiate(WorkerPrefrab);
             tmp_worker.setHomePoint(door_position);
 
             tmp_worker.LastRoadPoint = from_point;
