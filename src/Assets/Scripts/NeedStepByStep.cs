@@ -59,9 +59,7 @@ namespace game
                 return price;
             }
         }
-#pragma warning disable CS0108 // Member hides inherited member; missing new keyword
         void Start()
-#pragma warning restore CS0108 // Member hides inherited member; missing new keyword
         {
             start_price = price;
             uni_object = gameObject.GetComponent<CUniversalObject>();
