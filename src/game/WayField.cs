@@ -354,16 +354,16 @@ namespace game
 
         public ROAD_CELL_TYPE PositionToCell(Vector2 position)
         {
-            Vector2 ypc = PositionToIndex(position);
-            Point newer = new Point(ypc);
-            return getCell(newer).type;
+            Vector2 index = PositionToIndex(position);
+            Point p = new Point(index);
+            return getCell(p).type;
         }
 
         public int PositionToFullIndex(Vector2 position)
         {
-            Vector2 ypc = PositionToIndex(position);
-            Point newer = new Point(ypc);
-            return newer.x + wCount * newer.y;
+            Vector2 index = PositionToIndex(position);
+            Point p = new Point(index);
+            return p.x + wCount * p.y;
         }
 
         private Vector2 PointToPosition(Point p)
