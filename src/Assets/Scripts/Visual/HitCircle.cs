@@ -63,18 +63,18 @@ namespace game {
                 while (elapsed_time < max_time)
                 {
                     elapsed_time += Time.deltaTime;
-                    float step1 = Mathf.Lerp(start_scale.x, max_scale.x, elapsed_time / (max_time));
-                    float step2 = Mathf.Lerp(max_scale.y, start_scale.y, elapsed_time / (max_time));
-                    c_transform.localScale = new Vector3(step1, step2, 1);
+                    float scale_x = Mathf.Lerp(start_scale.x, max_scale.x, elapsed_time / (max_time));
+                    float scale_y = Mathf.Lerp(max_scale.y, start_scale.y, elapsed_time / (max_time));
+                    c_transform.localScale = new Vector3(scale_x, scale_y, 1);
                     yield return new WaitForEndOfFrame();
                 }
                 elapsed_time = 0;
                 while (elapsed_time < max_time)
                 {
                     elapsed_time += Time.deltaTime;
-                    float step1 = Mathf.Lerp(max_scale.x, start_scale.x, elapsed_time / (max_time));
-                    float step2 = Mathf.Lerp(start_scale.y, max_scale.y, elapsed_time / (max_time));
-                    c_transform.localScale = new Vector3(step1, step2, 1);
+                    float scale_x = Mathf.Lerp(max_scale.x, start_scale.x, elapsed_time / (max_time));
+                    float scale_y = Mathf.Lerp(start_scale.y, max_scale.y, elapsed_time / (max_time));
+                    c_transform.localScale = new Vector3(scale_x, scale_y, 1);
                     yield return new WaitForEndOfFrame();
                 }
             }
