@@ -354,11 +354,11 @@ namespace game
 
             RaycastHit2D[] allHits = Physics2D.LinecastAll(outPoint, inPoint);
 
-            RaycastHit2D array = System.Array.FindLast(allHits, r => r.transform.name != "radar");
-            if (!array)
+            RaycastHit2D hit = System.Array.FindLast(allHits, r => r.transform.name != "radar");
+            if (!hit)
                 return inPoint;
 
-            return array.point;
+            return hit.point;
         }
 
         private Vector3 getOffset(int penult, int last)
@@ -471,9 +471,9 @@ namespace game
 
         protected void RandomMove()
         {
-            int ct_road_index = lastRoadPoint;
+            int start_point = lastRoadPoint;
             this.road.Clear();
-            this.road.Add(ct_road_index);
+            this.road.Add(start_point);
             this.startMoving();
             this.goToNextPoint();
             this.isRandomMove = true;
