@@ -155,9 +155,9 @@ public class CInGameBonus : MonoBehaviour {
 	}
     
     static void updateBuildingTimer(string build_name, float ratio) {
-        CUniversalObject mill = CLevelController.Instance.getUniObject(build_name);
-        if (mill) {            
-            mill.GetComponent<YankeeBuilding>().work_timer = mill.GetComponent<YankeeBuilding>().work_timer * ratio;
+        CUniversalObject building = CLevelController.Instance.getUniObject(build_name);
+        if (building) {            
+            building.GetComponent<YankeeBuilding>().work_timer = building.GetComponent<YankeeBuilding>().work_timer * ratio;
          }
     }
 }

@@ -111,9 +111,9 @@ namespace game
             }
 
             var main_camera = GameObject.Find("Main Camera").GetComponent<Camera>();
-            foreach(var takeover in GetComponentsInChildren<Canvas>())
+            foreach(var canvas in GetComponentsInChildren<Canvas>())
             {
-                takeover.worldCamera = main_camera; 
+                canvas.worldCamera = main_camera; 
             }
         }
 
