@@ -22,8 +22,7 @@ public class HitImage : MonoBehaviour
     // Find all hit material component and change on them
     void addNodeMaterial(Transform node)
     {
-        Renderer r = null;
-        r = node.GetComponent<Renderer>();
+        Renderer r = node.GetComponent<Renderer>();
 
         if (r != null && r.material.name == MaterialName)
         {
