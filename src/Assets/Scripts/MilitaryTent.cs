@@ -24,9 +24,7 @@ namespace game
 
         private Material worker_material;
         private Material warrior_material;
-#pragma warning disable CS0108 // Member hides inherited member; missing new keyword
         private void Start()
-#pragma warning restore CS0108 // Member hides inherited member; missing new keyword
         {
             uni_object = gameObject.GetComponent<CUniversalObject>();
             if (!uni_object)

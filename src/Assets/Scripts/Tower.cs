@@ -35,9 +35,7 @@ namespace game
         private UpgradeBuilding upgrade;
         private CUniversalObject uni_object;
         private Coroutine fire_coroutine;
-#pragma warning disable CS0108 // Member hides inherited member; missing new keyword
         void Start()
-#pragma warning restore CS0108 // Member hides inherited member; missing new keyword
         {
             start_bullet_position = bullet.transform.position;
             start_bullet_position.z -= 10.0f;
