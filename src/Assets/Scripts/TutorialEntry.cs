@@ -1,6 +1,6 @@
 using UnityEngine;
 
-﻿using UnityEngine.UI;
+using UnityEngine.UI;
 
 namespace game
 {
