@@ -24,7 +24,7 @@ namespace game
 				return;
 			}
 
-			radar.transform.position = new Vector3(radar.transform.position.x, radar.transform.position.y, 200);;
+			radar.transform.position = new Vector3(radar.transform.position.x, radar.transform.position.y, 200);
 		}
 
 		private void Update()
@@ -43,7 +43,7 @@ namespace game
 
 						StartCoroutine(CommonIncludes.doAfterSeconds(0.5f, delegate 
 						{ 
-							worker.setEffectByName("contusion", true); ;
+							worker.setEffectByName("contusion", true);
 						}));
 
 						worker_pos = worker.transform.position;
