@@ -144,7 +144,7 @@ namespace game
 
 			if(upgrades[current_upgrade].new_main_image)
 			{
-				var image_holder = CommonIncludes.getChildGameObject(gameObject, "main_image").GetComponent<CImageHolder>() as CImageHolder;
+				var image_holder = CommonIncludes.getChildGameObject(gameObject, "main_image").GetComponent<CImageHolder>();
 				
 				if(image_holder)
 				{
