@@ -30,7 +30,7 @@ public class CUIinventory : MonoBehaviour
 
 					private InventoryObject addNext()
 					{
-						var new_inv = (InventoryObject)Instantiate(inv_prefab, inventory_panel.transform);
+						var new_inv = Instantiate(inv_prefab, inventory_panel.transform);
 						inventory_list.Add(new_inv);
 						return new_inv;	
 					}
