@@ -50,15 +50,15 @@ public class CUIinventory : MonoBehaviour
 							return;
 						}
 						// ищем по null иконке
-						InventoryObject obj2 = Instance.inventory_list.Find((InventoryObject obj) => obj.icon_image.sprite == null);
-						if (obj2 == null) // не нашли добавляем еще
-							obj2 = Instance.addNext();
+						InventoryObject empty_obj = Instance.inventory_list.Find((InventoryObject obj) => obj.icon_image.sprite == null);
+						if (empty_obj == null) // не нашли добавляем еще
+							empty_obj = Instance.addNext();
 
-						obj2.show(_sprite, _count);
-						if (obj2.hasDelegate() == false) {
+						empty_obj.show(_sprite, _count);
+						if (empty_obj.hasDelegate() == false) {
 							// move to normal positions
 							int last_not_delegated_index = Instance.inventory_list.FindAll(( InventoryObject obj ) => obj.gameObject.activeSelf && !obj.hasDelegate()).Count;
-							obj2.gameObject.transform.SetSiblingIndex(last_not_delegated_index - 1);
+							empty_obj.gameObject.transform.SetSiblingIndex(last_not_delegated_index - 1);
 						}
 					}
 
