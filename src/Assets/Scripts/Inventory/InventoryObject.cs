@@ -31,7 +31,7 @@ public class InventoryObject : MonoBehaviour {
             res = true;
             if (hasDelegate() == false) { // не имеет Drag&Drop
                 gameObject.transform.SetAsLastSibling();
-                var d = gameObject.AddComponent<EventDelegate>(); // не используется, как триггер
+                gameObject.AddComponent<EventDelegate>(); // не используется, как триггер
             }
         }
 
