@@ -18,16 +18,16 @@ namespace game
 		}
 
 		void addShieldScript() {
-			int temp = 0;
+			int worker_count = 0;
 			foreach (CWorker w in CUnitController.Instance.getWorkers()) {
 				if (w.gameObject.GetComponent<WorkerShield> () == null && w.unit_type != E_PEOPLE_TYPE.E_MERCENARY) {
 					w.gameObject.AddComponent<WorkerShield> ();
 					w.gameObject.GetComponent<WorkerShield> ().enableShield (shields_enabled);
 
 				}
-				temp++;
+				worker_count++;
 			}
-			workers_with_shield_script = temp;
+			workers_with_shield_script = worker_count;
 		
 		}
 

@@ -18,16 +18,16 @@ namespace game
 		}
 		
 		void addUntouchScript() {
-			int temp = 0;
+			int worker_count = 0;
 			foreach (CWorker w in CUnitController.Instance.getWorkers()) {
 				if (w.gameObject.GetComponent<WorkerUntouch> () == null ) {
 					w.gameObject.AddComponent<WorkerUntouch> ();
 					w.gameObject.GetComponent<WorkerUntouch> ().enableUntouch (untouch_enabled);
 				
 				}
-				temp++;
+				worker_count++;
 			}
-			workers_with_untouch_script = temp;
+			workers_with_untouch_script = worker_count;
 			
 		}
 
