@@ -36,16 +36,16 @@ namespace game
 			all_materials = new List<Material>();
 			GameObject body = CommonIncludes.getChildGameObject (gameObject, "body");
 			if (body) {
-				Material[] temp;
-				temp = body.GetComponent<SkinnedMeshRenderer> ().materials;
-				all_materials.AddRange (temp);
-				normal_color = temp [0].color;
+				Material[] materials;
+				materials = body.GetComponent<SkinnedMeshRenderer> ().materials;
+				all_materials.AddRange (materials);
+				normal_color = materials [0].color;
 			}
 			GameObject head = CommonIncludes.getChildGameObject (gameObject, "head_shape");
 			if (head) {
-				Material[] temp;
-				temp = head.GetComponent<SkinnedMeshRenderer> ().materials;
-				all_materials.AddRange (temp);
+				Material[] materials;
+				materials = head.GetComponent<SkinnedMeshRenderer> ().materials;
+				all_materials.AddRange (materials);
 			}
 
 		}
