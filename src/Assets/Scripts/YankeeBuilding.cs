@@ -141,7 +141,7 @@ namespace game {
 				updateUpgrade();
 				return;
 			}
-			bool workers_count = false;
+			bool has_workers = false;
 			foreach (WorkerPlaceInBuilding place in workplaces) {
 				if (place.button_marker.enabled) {
 					if (place.uni_object.getVMarkerState() == 0) {
@@ -151,7 +151,7 @@ namespace game {
 				
 				place.worker = place.uni_object.getFirstWorker();
 				if (place.worker) {
-					workers_count = true;
+					has_workers = true;
 					if (place.worker.isVisible()) {
 						place.worker.setVisible(false);
 						place.button_marker.enabled = false;
@@ -162,7 +162,7 @@ namespace game {
 			}
 			
 			// send workers, who have bags to helper object
-			if (workers_count) {
+			if (has_workers) {
 				foreach (CWorker worker in CUnitController.Instance.getWorkers()) {
 					if (worker.getCurrentStateInfo().IsName("GoBackWithBag") && worker.is_bag && 
 					    worker.getTarget() == null && !worker.isWorkerScary() && worker.bagContainsKey(resource)) {
