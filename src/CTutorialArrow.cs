@@ -33,11 +33,11 @@ public class CTutorialArrow : MonoBehaviour {
 		}else if(tipObjectName!=string.Empty){
 			Debug.Log("Find Button Name "+ tipObjectName);
 			Button[] buttons = CLevelController.Instance.transform.GetComponentsInChildren<Button>(true);
-			foreach(Button iterator in buttons){
-				if(iterator.name != tipObjectName){
+			foreach(Button button in buttons){
+				if(button.name != tipObjectName){
 					continue;
 				}
-				tipButton = iterator;
+				tipButton = button;
 			}
 			Debug.Log(buttons.Length.ToString());
 			Debug.Log(tipButton.ToString());
