@@ -136,8 +136,8 @@ namespace game
 
         private void showBubble()
         {
-            var mailInfo = new BubbleInfo("green_boss", bubble_pos.transform.position, GetComponent<NeedStepByStep>().getCurrentNeed());
-            CLevelController.Instance.Bubble.ShowBubble(mailInfo);
+            var bubble_info = new BubbleInfo("green_boss", bubble_pos.transform.position, GetComponent<NeedStepByStep>().getCurrentNeed());
+            CLevelController.Instance.Bubble.ShowBubble(bubble_info);
         }
 
         public void startFight(CWorker warrior)
