@@ -32,7 +32,7 @@ namespace game{
       need_sbs = GetComponent<NeedStepByStep>();
       //инициализация отображения битвы
       if (multi_marker) {
-        multi_marker = Instantiate (multi_marker) as GameObject;
+        multi_marker = Instantiate (multi_marker);
         //индикаторы для установки наёмников
         GameObject marker_objects = CommonIncludes.getChildGameObject (multi_marker, "markers");
         markers = marker_objects.GetComponentsInChildren<SpriteRenderer> (true);
