@@ -150,13 +150,13 @@ namespace game{
         showMarker();
         current_warrior_count++;
         //добавить наëмника
-        List<CWorker> freeWorkers = new List<CWorker>();
+        List<CWorker> busyWorkers = new List<CWorker>();
         CWorker w = null;
         foreach (CWorker v in mercenaries) {
           if (v.GetComponent<FightingWeapon>().target_enemy != this) {
             if (v.getTarget () != null) {
               //если занят - запомнить как запасного и искать дальше
-              freeWorkers.Add (v);
+              busyWorkers.Add (v);
               continue;
             }else{
               //иначе - свободный наёмник найден
@@ -166,7 +166,7 @@ namespace game{
           }
         }
         if (w == null) {
-          w = freeWorkers [0];
+          w = busyWorkers [0];
         }
         CUnitController.Instance.removeWorkerTarget (w.getTarget (), w);
         w.GetComponent<FightingWeapon>().stopFight("StopFight");
