@@ -55,8 +55,8 @@ namespace game {
                 index++;
             }
 
-            maxIndex = (int)System.Math.Min(places.Count, directions.Count) - 1;
-            maxIndex = (int)System.Math.Min(maxIndex, Colliders.Count) - 1;
+            maxIndex = System.Math.Min(places.Count, directions.Count) - 1;
+            maxIndex = System.Math.Min(maxIndex, Colliders.Count) - 1;
 
             startRotation = transform.rotation;
             StateMashine = GetComponentInChildren<Animator>();
