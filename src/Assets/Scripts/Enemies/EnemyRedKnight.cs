@@ -26,12 +26,12 @@ namespace game
             }
             else
             {
-                bool res = CLevelController.Instance.EnoughResource(need_res_type, 1);
-                if (res)
+                bool enough = CLevelController.Instance.EnoughResource(need_res_type, 1);
+                if (enough)
                 {
                     FightingWeapon weapon = CUnitController.Instance.getWorkerByType(E_PEOPLE_TYPE.E_WIFE).GetComponent<FightingWeapon>();
-                    bool ss = weapon.addTargetEnemy(this, true);
-                    if (ss)
+                    bool isNew = weapon.addTargetEnemy(this, true);
+                    if (isNew)
                     {
                         showMarker();
                     }
