@@ -15,7 +15,7 @@ namespace game
 
         CUniversalObject food_place;
 
-        int still_hunger = 0;
+        int feed_times = 0;
 
         List<int> evil_path;
 
@@ -158,9 +158,9 @@ namespace game
 
             moveTo(evil_path[moveIndex]);
 
-            still_hunger++;
+            feed_times++;
 
-            if (still_hunger >= need_feed_times)
+            if (feed_times >= need_feed_times)
             {
                 evil_stage = false;
                 gameObject.GetComponent<FightingWeapon>().enabled = true;
