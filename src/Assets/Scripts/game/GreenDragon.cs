@@ -11,10 +11,10 @@ namespace game {
         }
 
         protected override void attack(Collider2D collider) {
-            List<CWorker> warriors = CUnitController.Instance.getWorkersInZone(collider);
-            foreach (var warrior in warriors) {
-                if (!warrior.GetComponent<WorkerIceBlock>() && warrior.isVisible() && warrior.takeCaptiveMe()) {
-                    warrior.gameObject.AddComponent<WorkerIceBlock>().createIceBlockObject(iceblock_prefab, 15);
+            List<CWorker> workers = CUnitController.Instance.getWorkersInZone(collider);
+            foreach (var worker in workers) {
+                if (!worker.GetComponent<WorkerIceBlock>() && worker.isVisible() && worker.takeCaptiveMe()) {
+                    worker.gameObject.AddComponent<WorkerIceBlock>().createIceBlockObject(iceblock_prefab, 15);
                 }
             }
 
