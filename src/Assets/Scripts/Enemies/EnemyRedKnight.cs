@@ -4,9 +4,17 @@ using System.Collections.Generic;
 
 namespace game
 {
-    public class EnemyGoldKnight : EnemyBoss
+    public class EnemyRedKnight : EnemyBoss
     {
-        List<CUniversalObject> broken_objects = new List<CUniversalObject>();
+        int fires_count = 0;
+
+        protected void Start()
+        {
+            base.Start();
+            StartCoroutine(CommonIncludes.doAfterSeconds(0.1f, delegate {
+                CUnitController.Instance.getWorkerByType(E_PEOPLE_TYPE.E_WIFE).gameObject.AddComponent<FightingWeapon>();
+            }));
+        }
 
         protected void OnMouseUp()
         {
@@ -18,13 +26,14 @@ namespace game
             }
             else
             {
-                bool res = CLevelController.Instance.EnoughResource(need_res_type, 1);
-                if (res)
+                bool enough = CLevelController.Instance.EnoughResource(need_res_type, 1);
+                if (enough)
                 {
-                    FightingWeapon weapon = CUnitController.Instance.getWorkerByType(E_PEOPLE_TYPE.E_HERO).GetComponent<FightingWeapon>();
-                	bool ss = weapon.addTargetEnemy(this, true);
-                    if (ss) {
-                    	showMarker();
+                    FightingWeapon weapon = CUnitController.Instance.getWorkerByType(E_PEOPLE_TYPE.E_WIFE).GetComponent<FightingWeapon>();
+                    bool isNew = weapon.addTargetEnemy(this, true);
+                    if (isNew)
+                    {
+                        showMarker();
                     }
                 }
             }
@@ -56,44 +65,43 @@ namespace game
 
         IEnumerator fightWithHero(CWorker warrior)
         {
-        	CLevelController.Instance.EnoughAndConsiderPrice(new ResourceList(need_res_type, 1));
+            int inventory_count = CLevelController.Instance.getInventoryObjectCount(need_res_type);
+            CLevelController.Instance.EnoughAndConsiderPrice(new ResourceList(need_res_type, Mathf.Min(inventory_count, 1000)));
+            CommonIncludes.getChildGameObject(multi_marker, "rain").SetActive(true);
             yield return new WaitForSeconds(7);
+            CommonIncludes.getChildGameObject(multi_marker, "rain").SetActive(false);
             CommonIncludes.getChildGameObject(multi_marker, "sword" + need_res_count).GetComponent<SpriteRenderer>().color = CommonIncludes.ConvertColor(255, 255, 255, 100);
             need_res_count--;
 
-            freeMercenaries();
+			freeMercenaries();
             yield break;
         }
 
         protected override bool hasNextStage()
         {
-        	return need_res_count > 0;
+            return need_res_count > 0;
         }
 
         protected override CUniversalObject searchStaticTarget()
         {
-        	List<CUniversalObject> objects = CLevelController.Instance.objects_list.FindAll(obj => obj.Name == "food_field");
-        	objects.RemoveAll(obj => obj.config.getCurrentStage().StageName == "dust");
-        	objects.RemoveAll(obj => CWaypoins.Instance.isRoadDanger(LastRoadPoint, obj.place_pos) >= 0);
-        	return objects.Count > 0 ? objects[Random.Range(0, objects.Count)] : null;
+            List<CUniversalObject> objects = CLevelController.Instance.objects_list.FindAll(obj => obj.Name == "firerain");
+            objects.RemoveAll(obj => obj.config.getCurrentStage().StageName == "active");
+            objects.RemoveAll(obj => CWaypoins.Instance.isRoadDanger(LastRoadPoint, obj.place_pos) >= 0);
+            return objects.Count > 0 ? objects[Random.Range(0, objects.Count)] : null;
         }
 
         protected override IEnumerator breakStaticTarget()
         {
             static_pause_enable = true;
             yield return new WaitForSeconds(0.5f);
-
             CUnitController.Instance.removeWorkerTarget(static_target, false);
             static_target.resetObject();
-            static_target.config.setStageByName("reset");
             static_target.finishWorking();
-
-            if (!broken_objects.Contains(static_target))
-            {
-                broken_objects.Add(static_target);
-            }
             static_target = null;
-            yield return new WaitForSeconds(8f);
+
+            fires_count++;
+
+            yield return new WaitForSeconds(1);
             if (getActiveWarriorsCount() > 0) yield break;
             StateMashine.SetTrigger(CEnemy.trigerGo);
             Arrived();
@@ -103,10 +111,12 @@ namespace game
 
         protected override IEnumerator destroyEnemy()
         {
-            print("broken_objects: " + broken_objects.Count);
+            if (fires_count == 10)
+            {
+                CInGameAwards.Instance.addProgress("red_boss");
+            }
 
-            if(broken_objects.Count <= 4)
-            	CInGameAwards.Instance.addProgress("gold_boss");
+            StartCoroutine(CommonIncludes.doAfterSeconds(5, () => CLevelController.Instance.gameObject.GetComponent<CDialog>().showEndLevelDialog()));
 
             StartCoroutine(base.destroyEnemy());
             yield break;
