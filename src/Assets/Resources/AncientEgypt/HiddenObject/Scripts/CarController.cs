@@ -22,7 +22,7 @@ namespace game
                     shield_obj.SetActive(value);
                     if (value) {
                         var ScaleTo = shield_obj.transform.localScale;
-                        StartCoroutine(CommonIncludes.universalLerp((object)(new Vector3(0, 0, 0)), (object)(ScaleTo),0.3f,(obj) => {
+                        StartCoroutine(CommonIncludes.universalLerp(new Vector3(0, 0, 0), ScaleTo,0.3f,(obj) => {
                         shield_obj.transform.localScale = (Vector3)obj;
                         }));
                     }
