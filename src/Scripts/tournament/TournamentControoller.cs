@@ -314,7 +314,7 @@ namespace tournament
             soundByLasthit(LastHit);
             AnimateResult(result);
             pointsFromResult(result);
-            wins[fightNumber - 1] = (int)result < 4;
+            wins[fightNumber - 1] = result < FightResult.LEFT_FALL;
             if (wins[fightNumber - 1])
             {
                 winCount += 1;
