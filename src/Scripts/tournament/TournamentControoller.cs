@@ -262,8 +262,8 @@ namespace tournament
             }
             showHint("NotClick", MouseClick.none);
             //всадники разогнались, центрирование
-            float first = (leftCurentDistance + rightCurentDistance) / (SpeedLeft + SpeedRight);
-            float ZeroShift = leftCurentDistance - first * SpeedLeft;
+            float meetTime = (leftCurentDistance + rightCurentDistance) / (SpeedLeft + SpeedRight);
+            float ZeroShift = leftCurentDistance - meetTime * SpeedLeft;
             ZeroOffset = new Vector2(ZeroShift, 0);
             while (-leftCurentDistance < rightCurentDistance)
             {//двигаемся до столкновения
