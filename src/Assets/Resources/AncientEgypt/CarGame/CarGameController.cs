@@ -168,11 +168,11 @@ namespace CarGame
                 buf = CProfileManager.getProperty("level"+ index + "_scarab");
                 CProfileManager.setProperty("level" + index + "_scarab", buf + score);
 
-                int temp_full_game_total = CProfileManager.getProperty("level" + index + "_best_total");
-                if (temp_full_game_total < full_score || temp_full_game_total == 0)
+                int old_best_total = CProfileManager.getProperty("level" + index + "_best_total");
+                if (old_best_total < full_score || old_best_total == 0)
                 {
                     CProfileManager.setProperty("level" + index + "_best_total", full_score);
-                    CProfileManager.setProperty("full_game_total", CProfileManager.getProperty("full_game_total")+Mathf.Abs(full_score - temp_full_game_total));
+                    CProfileManager.setProperty("full_game_total", CProfileManager.getProperty("full_game_total")+Mathf.Abs(full_score - old_best_total));
                 }
 
                 CProfileManager.setProperty("award27_", CProfileManager.getProperty("award27_") + score);
