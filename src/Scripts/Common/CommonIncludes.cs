@@ -5,7 +5,7 @@ using System.Linq;
 using System.IO;
 
 
-using _UnityEngine = UnityEngine;
+using UnityEngine;
 
 
 
@@ -13,7 +13,7 @@ using game;
 
 namespace game
 {
-    public class CommonIncludes : _UnityEngine.MonoBehaviour
+    public class CommonIncludes : MonoBehaviour
     {
         public const bool COLLECTION_MODE = true;
         public const bool DEMO_MODE = false;
@@ -34,18 +34,18 @@ namespace game
         public const bool MAP_CHEATS_ON = true;
 
 
-        public static _UnityEngine.Vector3 NanVector3 = new _UnityEngine.Vector3(float.NaN, float.NaN, float.NaN);
+        public static Vector3 NanVector3 = new Vector3(float.NaN, float.NaN, float.NaN);
 
-        private static float sqrt2 = _UnityEngine.Mathf.Sqrt(2f);
+        private static float sqrt2 = Mathf.Sqrt(2f);
         
-        public static _UnityEngine.GameObject getChildGameObject(_UnityEngine.GameObject fromGameObject, string withName)
+        public static GameObject getChildGameObject(GameObject fromGameObject, string withName)
         {
             string[] names = withName.Split('/');
-            _UnityEngine.GameObject ret = fromGameObject;
+            GameObject ret = fromGameObject;
             for (int i = 0; i < names.Length; ++i)
             {
-                _UnityEngine.Transform[] all_transforms = ret.transform.GetComponentsInChildren<_UnityEngine.Transform>(true);
-                foreach (_UnityEngine.Transform t in all_transforms)
+                Transform[] all_transforms = ret.transform.GetComponentsInChildren<Transform>(true);
+                foreach (Transform t in all_transforms)
                 {
                     if (t.gameObject.name == names[i])
                         ret = t.gameObject;
@@ -56,57 +56,57 @@ namespace game
             return null;
         }
 
-        public static void setAllChildVisible(_UnityEngine.GameObject _obj, bool b)
+        public static void setAllChildVisible(GameObject _obj, bool b)
         {
-            if (_obj.GetComponent<_UnityEngine.Renderer>())
-                _obj.GetComponent<_UnityEngine.Renderer>().enabled = b;
-            _UnityEngine.Component[] renders = _obj.GetComponentsInChildren(typeof(_UnityEngine.Renderer));
-            foreach (_UnityEngine.Component c in renders)
+            if (_obj.GetComponent<Renderer>())
+                _obj.GetComponent<Renderer>().enabled = b;
+            Component[] renders = _obj.GetComponentsInChildren(typeof(Renderer));
+            foreach (Component c in renders)
             {
-                _UnityEngine.Renderer _r = (_UnityEngine.Renderer)c;
+                Renderer _r = (Renderer)c;
                 _r.enabled = b;
             }
         }
 
-        public static _UnityEngine.Color ConvertColor(float r, float g, float b, float a)
+        public static Color ConvertColor(float r, float g, float b, float a)
         {
-            return new _UnityEngine.Color(r / 255.0f, g / 255.0f, b / 255.0f, a / 255.0f);
+            return new Color(r / 255.0f, g / 255.0f, b / 255.0f, a / 255.0f);
         }
 
-        public static _UnityEngine.Quaternion DirectionByVector2(_UnityEngine.Vector2 vector)
+        public static Quaternion DirectionByVector2(Vector2 vector)
         {
-            _UnityEngine.Vector3 dir = new _UnityEngine.Vector3(vector.x, 0, vector.y * sqrt2);
+            Vector3 dir = new Vector3(vector.x, 0, vector.y * sqrt2);
 
-            return _UnityEngine.Quaternion.FromToRotation(_UnityEngine.Vector2.left, dir);
+            return Quaternion.FromToRotation(Vector2.left, dir);
         }
 
-        public static float AngleBetweenVector2(_UnityEngine.Vector2 vec1, _UnityEngine.Vector2 vec2)
+        public static float AngleBetweenVector2(Vector2 vec1, Vector2 vec2)
         {
-            _UnityEngine.Vector2 dir = vec2 - vec1;
+            Vector2 dir = vec2 - vec1;
             float sign = (vec2.y < vec1.y) ? -1f : 1.0f;
-            return _UnityEngine.Vector2.Angle(_UnityEngine.Vector2.right, dir) * sign;
+            return Vector2.Angle(Vector2.right, dir) * sign;
         }
 
-        public static _UnityEngine.Sprite LoadNewSprite(string FilePath, float PixelsPerUnit = 100.0f, bool isMinimazed = false)
+        public static Sprite LoadNewSprite(string FilePath, float PixelsPerUnit = 100.0f, bool isMinimazed = false)
         {
 
-            _UnityEngine.Sprite NewSprite = new _UnityEngine.Sprite();
+            Sprite NewSprite = new Sprite();
 
             if (!System.IO.File.Exists(FilePath))
                 return null;
             
             var FileData = System.IO.File.ReadAllBytes(FilePath);
-            _UnityEngine.Texture2D Tex2D = new _UnityEngine.Texture2D(4,4, _UnityEngine.TextureFormat.DXT1, isMinimazed);
+            Texture2D Tex2D = new Texture2D(4,4, TextureFormat.DXT1, isMinimazed);
 
             if (!Tex2D.LoadImage(FileData))           //..Load the imagedata into the texture (size is set automatically)
                 return null;
             if (Tex2D)
-                return _UnityEngine.Sprite.Create(Tex2D, new _UnityEngine.Rect(0, 0, Tex2D.width, Tex2D.height), new _UnityEngine.Vector2(0, 0), PixelsPerUnit);
+                return Sprite.Create(Tex2D, new Rect(0, 0, Tex2D.width, Tex2D.height), new Vector2(0, 0), PixelsPerUnit);
 
             return null;                               //..Return null if load failed
         }
 
-        private _UnityEngine.Texture2D LoadTexture(string FilePath)
+        private Texture2D LoadTexture(string FilePath)
         {
 
             // Load a PNG or JPG file from disk to a Texture2D
@@ -114,7 +114,7 @@ namespace game
             if (System.IO.File.Exists(FilePath))
             {
                 var FileData = System.IO.File.ReadAllBytes(FilePath);
-                var Tex2D = new _UnityEngine.Texture2D(2, 2);
+                var Tex2D = new Texture2D(2, 2);
                 if (Tex2D.LoadImage(FileData))           //..Load the imagedata into the texture (size is set automatically)
                     return Tex2D;                 //..If data = readable -> return texture
             }
@@ -128,9 +128,9 @@ namespace game
 
         public static IEnumerator universalTimeLerp(float startValue, float endValue, float forTime, changeParametr func)
         {
-            for (float t = 0; t < 1f; t += _UnityEngine.Time.deltaTime / forTime)
+            for (float t = 0; t < 1f; t += Time.deltaTime / forTime)
             {
-                func(_UnityEngine.Mathf.Lerp(startValue, endValue, t));
+                func(Mathf.Lerp(startValue, endValue, t));
 
                 yield return null;
             }
@@ -139,12 +139,12 @@ namespace game
 
         public static IEnumerator universalLerp(object startValue, object endValue, float forTime, changeObjParametr func)
         {
-            for (float t = 0; t < 1f; t += _UnityEngine.Time.deltaTime / forTime)
+            for (float t = 0; t < 1f; t += Time.deltaTime / forTime)
             {
                 if (startValue is float || startValue is int)
-                    func(_UnityEngine.Mathf.Lerp(Convert.ToSingle(startValue), Convert.ToSingle(endValue), t));
-                else  if (startValue is _UnityEngine.Vector3)
-                    func(_UnityEngine.Vector3.Lerp((_UnityEngine.Vector3)startValue, (_UnityEngine.Vector3)endValue, t));
+                    func(Mathf.Lerp(Convert.ToSingle(startValue), Convert.ToSingle(endValue), t));
+                else  if (startValue is Vector3)
+                    func(Vector3.Lerp((Vector3)startValue, (Vector3)endValue, t));
                 yield return null;
             }
 
@@ -154,15 +154,15 @@ namespace game
         {
             while (true)
             {
-                for (float t = 0; t < 1f; t += _UnityEngine.Time.deltaTime / forTime)
+                for (float t = 0; t < 1f; t += Time.deltaTime / forTime)
                 {
-                    func(_UnityEngine.Mathf.Lerp(startValue,endValue, t));
+                    func(Mathf.Lerp(startValue,endValue, t));
                     yield return null;
                 }
 
-                for (float t = 0; t < 1f; t += _UnityEngine.Time.deltaTime / forTime)
+                for (float t = 0; t < 1f; t += Time.deltaTime / forTime)
                 {
-                    func(_UnityEngine.Mathf.Lerp(endValue, startValue, t));
+                    func(Mathf.Lerp(endValue, startValue, t));
                     yield return null;
                 }
                 func(startValue);
@@ -178,9 +178,9 @@ namespace game
                 yield break;
 
             if (waitSecond == 0f)
-                yield return new _UnityEngine.WaitForEndOfFrame();
+                yield return new WaitForEndOfFrame();
             else
-                yield return new _UnityEngine.WaitForSeconds(waitSecond);
+                yield return new WaitForSeconds(waitSecond);
 
             proc();
         }
@@ -194,9 +194,9 @@ namespace game
                     do_proc();
                     yield break;
                 }else if (wait_pause == 0f)
-                    yield return new _UnityEngine.WaitForEndOfFrame();
+                    yield return new WaitForEndOfFrame();
                 else
-                    yield return new _UnityEngine.WaitForSeconds(wait_pause);
+                    yield return new WaitForSeconds(wait_pause);
 
             }
         }
@@ -211,7 +211,7 @@ namespace game
                 ++n;
             }
 
-            _UnityEngine.Debug.Log(str);
+            Debug.Log(str);
         }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using _UnityEngine = UnityEngine;
+using UnityEngine;
 
 using System.Text;
 
@@ -8,9 +8,9 @@ namespace game
 {
 
     [System.Serializable]
-    public class ResourceList : SerializableDictionary<_UnityEngine.Sprite, int>
+    public class ResourceList : SerializableDictionary<Sprite, int>
     {
-        public static _UnityEngine.Sprite[] BaseResources = new _UnityEngine.Sprite[4];
+        public static Sprite[] BaseResources = new Sprite[4];
 
         public ResourceList() : base(BaseResources.Length)
         {
@@ -26,12 +26,12 @@ namespace game
             AddBaseResource(res);
         }
 
-        public ResourceList(_UnityEngine.Sprite sprite, int count) : this()
+        public ResourceList(Sprite sprite, int count) : this()
         {
             this.AddResource(sprite, count);
         }
 
-        public int this[_UnityEngine.Sprite key]
+        public int this[Sprite key]
         {
             get
             {
@@ -92,7 +92,7 @@ namespace game
             }
         }
 
-        public void AddResource(_UnityEngine.Sprite sprite, int count)
+        public void AddResource(Sprite sprite, int count)
         {
             if (ContainsKey(sprite))
                 this[sprite] += count;
@@ -109,7 +109,7 @@ namespace game
 
         public void RemoveNegativeValues()
         {
-            var list = new List<_UnityEngine.Sprite>(Keys);
+            var list = new List<Sprite>(Keys);
             foreach (var item in list)
             {
                 if (this[item] < 0)
@@ -119,7 +119,7 @@ namespace game
 
         public void RemovePositiveValues()
         {
-            var list = new List<_UnityEngine.Sprite>(Keys);
+            var list = new List<Sprite>(Keys);
             foreach (var item in list)
             {
                 if (this[item] > 0)
@@ -183,7 +183,7 @@ namespace game
             return builder.ToString();
         }
 
-        public static bool isNeedShow(_UnityEngine.Sprite _sprite)
+        public static bool isNeedShow(Sprite _sprite)
         {
             return _sprite.texture.height > 1 && _sprite.texture.width > 1;
         }
@@ -215,7 +215,7 @@ namespace game
             return result;
         }
 
-        public static bool isBase(_UnityEngine.Sprite key)
+        public static bool isBase(Sprite key)
         {
             foreach (var item in BaseResources)
                 if (key == item)
@@ -223,7 +223,7 @@ namespace game
             return false;
         }
 
-        public static int getBaseIndex(_UnityEngine.Sprite key)
+        public static int getBaseIndex(Sprite key)
         {
             for (int i = 0; i < BaseResources.Length; i++)
             {

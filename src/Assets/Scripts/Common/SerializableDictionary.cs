@@ -1,16 +1,16 @@
-using _UnityEngine = UnityEngine;
+using UnityEngine;
 using System.Collections.Generic;
 
 
 namespace game
 {
 	[System.Serializable]
-	public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, _UnityEngine.ISerializationCallbackReceiver
+	public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, ISerializationCallbackReceiver
 	{
-		[_UnityEngine.SerializeField]
+		[SerializeField]
 		private List<TKey> keys = new List<TKey>();
         
-		[_UnityEngine.SerializeField]
+		[SerializeField]
 		private List<TValue> values = new List<TValue>();
 
         public SerializableDictionary(int length) : base(length)
@@ -52,7 +52,7 @@ namespace game
         {
             foreach (KeyValuePair<TKey, TValue> _pair in this)
             {
-                _UnityEngine.GUILayout.Label("Key: " + _pair.Key + " value: " + _pair.Value);
+                GUILayout.Label("Key: " + _pair.Key + " value: " + _pair.Value);
             }
         }
     }
