@@ -29,8 +29,8 @@ namespace game
             first_time_open = true;
             bubble_text = bubble.GetComponentInChildren<Text>(true);
 
-            base.gameObject.GetComponentInChildren<NewPlayerPanel>(true).configCurrentPlayer();
-            base.gameObject.GetComponentInChildren<SettingsPanelControl>(true).loadSettings();
+            gameObject.GetComponentInChildren<NewPlayerPanel>(true).configCurrentPlayer();
+            gameObject.GetComponentInChildren<SettingsPanelControl>(true).loadSettings();
 
 
             if (CProfileManager.getProperty("puzzle_attention") != 0)
