@@ -69,7 +69,7 @@ namespace game
             mainImage.color = fadeColor;
             mainImage.sprite = Sprites[index];
             curentSkippable = Skippables[index];
-            curentTime = (float)Times[index] / 1000f + (2f * timeToHide);
+            curentTime = Times[index] / 1000f + (2f * timeToHide);
             midleTime = curentTime / 2f;
         }
 
