@@ -103,7 +103,7 @@ namespace game
                 string loadPlayerName = CProfileManager.GetString(key + a, string.Empty);
                 if (loadPlayerName != string.Empty)
                 {
-                    if ((int)CProfileManager.loadProfile(loadPlayerName, DIFFICULTY_NAMES.NORMAL, false) == 0)
+                    if (CProfileManager.loadProfile(loadPlayerName, DIFFICULTY_NAMES.NORMAL, false) == READ_PROFILE_RESULT.READ_SUCCESS)
                     {
                         playersNames.Add(loadPlayerName);
                     }
