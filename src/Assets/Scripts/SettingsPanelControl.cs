@@ -107,7 +107,7 @@ namespace game
 
         void allHintOff()
         {
-            TutorialEntry[] tutorEntrys = GameObject.FindObjectsOfType<TutorialEntry>() as TutorialEntry[];
+            TutorialEntry[] tutorEntrys = GameObject.FindObjectsOfType<TutorialEntry>();
             foreach (TutorialEntry te in tutorEntrys)
             {
                 te.setComplete();
