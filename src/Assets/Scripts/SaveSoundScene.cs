@@ -33,7 +33,7 @@ namespace game
             CommonIncludes.getChildGameObject(melody_rows[0], "sound_name").GetComponent<Text>().text = TextReplaceController.getTextByKey(melodies[0].name);
             for (int i = 1; i < melodies.Count; i++)
             {
-                GameObject tmp = (GameObject.Instantiate(example, example.transform.parent) as GameObject);
+                GameObject tmp = GameObject.Instantiate(example, example.transform.parent);
                 tmp.GetComponent<Image>().sprite = isDark ? dark_line_sprite : light_line_sprite;
                 isDark = !isDark;
                 melody_rows.Add(tmp);
