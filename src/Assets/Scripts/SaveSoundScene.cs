@@ -33,10 +33,10 @@ namespace game
             CommonIncludes.getChildGameObject(melody_rows[0], "sound_name").GetComponent<Text>().text = TextReplaceController.getTextByKey(melodies[0].name);
             for (int i = 1; i < melodies.Count; i++)
             {
-                GameObject tmp = GameObject.Instantiate(example, example.transform.parent);
-                tmp.GetComponent<Image>().sprite = isDark ? dark_line_sprite : light_line_sprite;
+                GameObject row = GameObject.Instantiate(example, example.transform.parent);
+                row.GetComponent<Image>().sprite = isDark ? dark_line_sprite : light_line_sprite;
                 isDark = !isDark;
-                melody_rows.Add(tmp);
+                melody_rows.Add(row);
                 melody_rows[i].name = i.ToString();
                 CommonIncludes.getChildGameObject(melody_rows[i], "sound_name").GetComponent<Text>().text = TextReplaceController.getTextByKey(melodies[i].name);
             }
