@@ -79,14 +79,14 @@ namespace game
             hint_text.text = TextReplaceController.getTextByKey(prefix + "hint");
             List<string> strategyStrings = new List<string>();
             int strcount = 1;
-            string tryCliking = prefix + "strategy" + strcount;
-            string curentStratage = TextReplaceController.getTextByKey(tryCliking);
-            while (curentStratage != tryCliking)
+            string strategyKey = prefix + "strategy" + strcount;
+            string curentStratage = TextReplaceController.getTextByKey(strategyKey);
+            while (curentStratage != strategyKey)
             {
                 strategyStrings.Add(strcount + ". " + curentStratage);
                 strcount++;
-                tryCliking = prefix + "strategy" + strcount;
-                curentStratage = TextReplaceController.getTextByKey(tryCliking);
+                strategyKey = prefix + "strategy" + strcount;
+                curentStratage = TextReplaceController.getTextByKey(strategyKey);
             }
             strategy_text.text = string.Join("\n", strategyStrings.ToArray());
             level_image.sprite = Resources.Load<Sprite>("guide" + level_num);
@@ -102,7 +102,7 @@ namespace game
             {
                 return;
             }
-            int start = 2;
+            int end_length = 2;
             string what_search = "\t<obj";
             string search_level = "<level";
             var lines = LevelsTasksXML.text.Split('\n');
@@ -115,7 +115,7 @@ namespace game
                 {
                     if (curentLine.StartsWith(search_level))
                     {
-                        curent_level = int.Parse(curentLine.Substring(search_level.Length, curentLine.Length - search_level.Length - start));
+                        curent_level = int.Parse(curentLine.Substring(search_level.Length, curentLine.Length - search_level.Length - end_length));
                     }
                     else if (curentLine.StartsWith("</"))
                     {
